@@ -1,0 +1,83 @@
+// Stand-in for the Unity Analytics API (UnityEngine.Analytics): only the members the game's
+// scripts call. Nothing is sent anywhere: each accepted call is recorded in memory
+// (RecordedEvents) and logged as one line to the console.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult
+    {
+        Ok,
+        TooManyItems,
+        InvalidData
+    }
+
+    public static class Analytics
+    {
+        /// <summary>The most parameters one custom event may carry; the game's events use exactly this many.</summary>
+        public const int MaxCustomEventParameters = 10;
+
+        /// <summary>One line per accepted call, oldest first. Lock on the list to read it while calls may arrive.</summary>
+        public static readonly List<string> RecordedEvents = new List<string>();
+
+        /// <summary>
+        /// Records the event. An empty name gives InvalidData, more than MaxCustomEventParameters
+        /// parameters give TooManyItems; neither is recorded.
+        /// </summary>
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            if (string.IsNullOrEmpty(customEventName))
+            {
+                return Reject("CustomEvent without a name", AnalyticsResult.InvalidData);
+            }
+            if (eventData != null && eventData.Count > MaxCustomEventParameters)
+            {
+                return Reject("CustomEvent " + customEventName + " has " + eventData.Count + " parameters",
+                    AnalyticsResult.TooManyItems);
+            }
+
+            StringBuilder line = new StringBuilder("CustomEvent " + customEventName);
+            if (eventData != null)
+            {
+                foreach (KeyValuePair<string, object> pair in eventData)
+                {
+                    line.Append(' ').Append(pair.Key).Append('=')
+                        .Append(Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+                }
+            }
+            Record(line.ToString());
+            return AnalyticsResult.Ok;
+        }
+
+        public static AnalyticsResult Transaction(string productId, decimal amount, string currency, string receipt,
+            string signature)
+        {
+            if (string.IsNullOrEmpty(productId))
+            {
+                return Reject("Transaction without a product id", AnalyticsResult.InvalidData);
+            }
+            Record(string.Format(CultureInfo.InvariantCulture,
+                "Transaction productId={0} amount={1} currency={2} receipt={3} signature={4}",
+                productId, amount, currency, receipt, signature));
+            return AnalyticsResult.Ok;
+        }
+
+        private static void Record(string line)
+        {
+            lock (RecordedEvents)
+            {
+                RecordedEvents.Add(line);
+            }
+            Console.WriteLine("[Analytics stand-in] " + line);
+        }
+
+        private static AnalyticsResult Reject(string reason, AnalyticsResult result)
+        {
+            Console.WriteLine("[Analytics stand-in] rejected (" + result + "): " + reason);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ScriptTests : EngineTest
+    {
+        [Fact]
+        public void OpenPopupsKeepTheEventSystemOnAndTheLastCloseTurnsItOff()
+        {
+            GameObject eventSystem = new GameObject("EventSystem");
+            UIController ui = UIController.Instance();
+
+            ui.checkEventSystem();
+            Assert.False(eventSystem.activeSelf);
+            ui.use();
+            ui.use();
+            ui.release();
+            Assert.True(eventSystem.activeSelf);
+            ui.release();
+            Assert.False(eventSystem.activeSelf);
+            ui.release();
+            ui.use();
+            Assert.True(eventSystem.activeSelf);
+            ui.release();
+        }
+
+        [Fact]
+        public void HeroBlinksTintedForItsTimesThenTurnsPlainAndOnlyOneBlinkRuns()
+        {
+            GameObject hero = new GameObject("HeroEntity");
+            HeroBehaviour blink = hero.AddComponent<HeroBehaviour>();
+            SpriteRenderer sprite = hero.GetComponent<SpriteRenderer>();
+
+            Assert.True(blink.Blink(2, 0.1f, 0.1f));
+            Assert.False(blink.Blink(1, 0.1f, 0.1f));
+            Assert.Equal(1f, sprite.color.a);
+            Assert.Equal(0.75f, sprite.color.r);
+            Frames(7);
+            Assert.Equal(0.6f, sprite.color.a);
+            Frames(6);
+            Assert.Equal(1f, sprite.color.a);
+            Assert.Equal(0.75f, sprite.color.r);
+            Frames(20);
+            Assert.Equal(Color.white, sprite.color);
+            Assert.True(blink.Blink(5, 0.1f, 0.1f));
+            blink.StopBlink();
+            Frames(7);
+            Assert.Equal(Color.white, sprite.color);
+        }
+
+        [Fact]
+        public void TitleHeroTurnsLeftEachTimeItIsShown()
+        {
+            GameObject title = GameObject.Find("/Title/RightSide");
+            Animator animator = title.GetComponent<Animator>();
+            title.AddComponent<TitleRightSideBehaviour>();
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("idleLeft"));
+
+            animator.Play("run");
+            title.SetActive(false);
+            title.SetActive(true);
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("idleLeft"));
+        }
+    }
+}
