@@ -2,7 +2,8 @@ using System;
 
 using UnityEngine;
 
-using logic.misc;
+using misc;
+using Math = System.Math;
 
 //----------------------------------------------------------
 //

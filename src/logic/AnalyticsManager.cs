@@ -7,7 +7,6 @@ using GameAnalyticsSDK;
 
 using misc;
 using logic;
-using template;
 
 namespace logic {
 
@@ -96,7 +95,7 @@ public static class AnalyticsManager {
     public static void init() {
         // GameAnalytics only applies a custom user ID that is set before the SDK initializes, so
         // this must run before initialization.
-        GameAnalytics.SetCustomId(template.PlayerData.getSRID());
+        GameAnalytics.SetCustomId(PlayerData.getSRID());
     }
     
     public static void setHeroType(BaseHero.HeroType heroType) {

@@ -3,7 +3,6 @@ using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 using misc;
-using template;
 
 namespace logic {
 /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using misc;
+using Math = System.Math;
 using logic;
 
 namespace logic {
@@ -998,7 +999,7 @@ public class BaseHero : Entity {
         }
         float currentY = Transform.position.y;
         float beforeY = _prevPos.y;
-        const float extraSpace = 1f / Common.discreteRatio + 0.1f / Common.discreteRatio;
+        float extraSpace = 1f / Common.discreteRatio + 0.1f / Common.discreteRatio;
         for (Floor i = Floor.ONE; (int)i <= _platform.LanesCount; i++) { // from down to up
             Lane lane = _platform.getLane(i);
             float laneY = lane.Transform.position.y + _radius;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using template;
 using misc;
 using logic;
 using phys;
@@ -98,7 +97,7 @@ public class Camera : Body {
         float heroY = _targetY;
         
         if (_platform is Stage) {
-            if (_hero.CurrentLane == Lane.campin) {
+            if (_hero.CurrentLane == Floor.campin) {
                 heroY = camera1stPosY;
             } else if ((int)_hero.CurrentLane == Common.lanesCount) {
                 heroY = camera5thPosY;

@@ -1,5 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using misc;
+using Math = System.Math;
 using logic.level;
 using System;
 using System.Collections.Generic;

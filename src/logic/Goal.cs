@@ -1,5 +1,6 @@
 using System;
 using misc;
+using Math = System.Math;
 using logic.level;
 using UnityEngine;
 

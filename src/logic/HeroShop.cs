@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common;
 namespace logic
 {
 /// <summary>
@@ -223,7 +222,7 @@ public class HeroShop : Platform
 	/// </summary>
 	public bool decideToUse( string name )
 	{
-		BaseHero.HeroType heroType = Common.misc.Helper.GetHeroType( name );
+		BaseHero.HeroType heroType = misc.Helper.GetHeroType( name );
 		if( heroType == BaseHero.HeroType.NONE )	return false;
 		PlayerData.setHero( (int)heroType );
 		return true;
@@ -263,7 +262,7 @@ public class HeroShop : Platform
 		else {
 			// Makes sure the current hero is always marked owned, even if the save lacks the flag.
 			BaseHero.HeroType curHero = (BaseHero.HeroType)PlayerData.getHero();
-			string name = Common.misc.Helper.GetHeroName( curHero );
+			string name = misc.Helper.GetHeroName( curHero );
 			PlayerData.setOwnedHero( name, true );
 		}
 	}

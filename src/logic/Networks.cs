@@ -107,7 +107,7 @@ namespace logic
             ManagerScript.This.StartCoroutine(crtPutDailyRankValue(stage, type, value, points, elapsedSeq, whenServerRespond));
         }
 
-        public void getDailyRank(string stage, int limit, Action<string> whenServerRespond)
+        public void getDailyRank(string stage, int limit = 10, Action<string> whenServerRespond = null)
         {
             ManagerScript.This.StartCoroutine(crtGetDailyRank(stage, limit, whenServerRespond));
         }
@@ -127,7 +127,7 @@ namespace logic
             ManagerScript.This.StartCoroutine(crtDCGetNext(whenServerRespond));
         }
 
-        public void DCGetRank(string gradeTS, int limit, Action whenServerRespond)
+        public void DCGetRank(string gradeTS, int limit = 10, Action whenServerRespond = null)
         {
             ManagerScript.This.StartCoroutine(crtDCGetRank(gradeTS, limit, whenServerRespond));
         }
@@ -714,12 +714,14 @@ namespace logic
         }
 
         /// <summary>
-        /// Null becomes "" so the body never holds a bare null. JsonMapper adds the surrounding
+        /// Null becomes "" so the body never holds a bare null. The writer adds the surrounding
         /// quotes and escapes, so a"b is written as "a\"b".
         /// </summary>
         private static string toJsonString(string value)
         {
-            return JsonMapper.ToJson(value ?? string.Empty);
+            JsonWriter writer = new JsonWriter { Validate = false };
+            writer.Write(value ?? string.Empty);
+            return writer.ToString();
         }
 
         /// <summary>

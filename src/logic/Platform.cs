@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using coin;
 
 namespace logic
 {
@@ -447,8 +446,8 @@ public class Platform
         
         int stock = i + PlayerData.getVillageCoins();
         PlayerData.setVillageCoins(stock);
-        // The new running total is passed to setMaxCoins, not the amount earned.
-        Statistics.setMaxCoins (stock);
+        // The new running total is passed to updateMaxCoins, not the amount earned.
+        PlayerData.updateMaxCoins (stock);
 
         VillageCoinsChange.call(stock);
 

@@ -311,7 +311,7 @@ namespace logic
             if (lane > 5)
                 lane = 1;
 
-            Equipment signpost = new Equipment();
+            level.Equipment signpost = new level.Equipment();
             signpost.name = "EndSignpost";
             signpost.lane = lane;
             signpost.pos = 0;

@@ -3,6 +3,7 @@ using logic;
 using misc;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 using Common = logic.Common;
 
 namespace view

@@ -148,7 +148,7 @@ namespace view
             PortalToGame.Stage stage = PortalToGame.CurrentStage;
             if (stage.chapter.gameType == PortalToGame.Chapter.GameType.Event &&
                 Notice.CurrentNotice != null &&
-                Notice.CurrentNotice.type == (int)Notice.Type.EVENT_STAGE)
+                Notice.CurrentNotice.type == (int)Notice.NoticeType.EVENT_STAGE)
             {
                 int grade = _stage.Game.Goal.getGrade();
                 if (grade <= 2)
@@ -568,7 +568,7 @@ namespace view
 
             if (stage.chapter.gameType == PortalToGame.Chapter.GameType.Event &&
                 Notice.CurrentNotice != null &&
-                Notice.CurrentNotice.type == (int)Notice.Type.EVENT_STAGE)
+                Notice.CurrentNotice.type == (int)Notice.NoticeType.EVENT_STAGE)
             {
                 long timestamp = Notice.CurrentNotice.timestamp;
 

@@ -2,6 +2,7 @@ using System;
 using logic;
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 using misc;
 
 namespace view

@@ -132,7 +132,7 @@ namespace view
 		private void setupPage()
 		{
 			// Last page index. Example: if NUM is 13, (13-1)/6 gives 2, so pages 0..2.
-			int pageMax = ((int)logic.BaseHero.HeroType.NUM - 1) / slotCount;
+			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 1) / slotCount;
 
 			Prev.SetActive(_currentSlotsPage > 0);
 			Next.SetActive(_currentSlotsPage < pageMax);
@@ -156,7 +156,7 @@ namespace view
 				logic.BaseHero.HeroType heroType = logic.BaseHero.HeroType.NONE;
 				// Slots past the last hero are filled with the "None" placeholder and are not
 				// added to _heroes.
-				if (heroPos < (int)logic.BaseHero.HeroType.NUM) {
+				if (heroPos < (int)logic.BaseHero.HeroType.COUNT) {
 					heroType = (logic.BaseHero.HeroType)heroPos;
 				}
 				setupEach(heroType, "/Slots/Slot" + i);
@@ -177,7 +177,7 @@ namespace view
 		private void nextPage()
 		{
 			SoundManager.Instance().play(SoundManager.Instance().soundClick);
-			int pageMax = ((int)logic.BaseHero.HeroType.NUM - 1) / slotCount;
+			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 1) / slotCount;
 			if (_currentSlotsPage >= pageMax) {
 				return;
 			}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 using phys;
 using logic;
 using System;
@@ -529,10 +530,10 @@ namespace view
             _shoutSprites[(int)BaseHero.HeroShout.START].Add(SpritesPool.loadSprite("stagedata/ddotty-start1"));
             _shoutSprites[(int)BaseHero.HeroShout.RESTART].Add(SpritesPool.loadSprite("stagedata/ddotty-restart1"));
             _shoutSprites[(int)BaseHero.HeroShout.DOUBLEJUMP].Add(SpritesPool.loadSprite("stagedata/ddotty-doublejump1"));
-            _shoutSprites[(int)BaseHero.HeroShout.FALLDIE].Add(SpritesPool.loadSprite("stagedata/ddotty-falldie1"));
-            _shoutSprites[(int)BaseHero.HeroShout.SPEED].Add(SpritesPool.loadSprite("stagedata/ddotty-speed1"));
+            _shoutSprites[(int)BaseHero.HeroShout.FALLDOWN].Add(SpritesPool.loadSprite("stagedata/ddotty-falldie1"));
+            _shoutSprites[(int)BaseHero.HeroShout.SPEEDUP].Add(SpritesPool.loadSprite("stagedata/ddotty-speed1"));
             _shoutSprites[(int)BaseHero.HeroShout.SUCCESS].Add(SpritesPool.loadSprite("stagedata/ddotty-success1"));
-            _shoutSprites[(int)BaseHero.HeroShout.SLIPPED].Add(SpritesPool.loadSprite("stagedata/ddotty-banana1"));
+            _shoutSprites[(int)BaseHero.HeroShout.BANANA].Add(SpritesPool.loadSprite("stagedata/ddotty-banana1"));
             _shoutSprites[(int)BaseHero.HeroShout.DIE1].Add(SpritesPool.loadSprite("stagedata/ddotty-die1"));
             _shoutSprites[(int)BaseHero.HeroShout.DIE2].Add(SpritesPool.loadSprite("stagedata/ddotty-die2"));
         }

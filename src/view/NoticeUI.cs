@@ -339,7 +339,7 @@ namespace view
 			UnityEngine.UI.Text rewardCount = Info.transform.Find("EventStage/Reward/Count").GetComponent<UnityEngine.UI.Text>();
 			UnityEngine.UI.Text limitText = Info.transform.Find("EventStage/Limit/Text").GetComponent<UnityEngine.UI.Text>();
 
-			if ((targetIcon.sprite = misc.ViewHelper.getEntityIcon(_detail.eventStageTargetType, _detail.eventStageTargetName)) != null)
+			if ((targetIcon.sprite = misc.ViewHelper.getEntityIcon(_detail.eventStageTargetType, _detail.eventStageTargetName, true)) != null)
 			{
 				targetIcon.SetNativeSize();
 			}
