@@ -12,11 +12,6 @@ namespace Recorder
         private static bool _isRecording;
         private static bool _hasRecording;
 
-        public static bool IsSupported
-        {
-            get { return true; }
-        }
-
         /// <summary>The metadata set on the current recording.</summary>
         public static IReadOnlyDictionary<string, int> Metadata
         {

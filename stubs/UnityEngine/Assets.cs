@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         readonly byte[] _bytes;
 
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
         public string text
@@ -31,7 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return _bytes; } }
         public override string ToString() { return text; }
     }
 
@@ -42,7 +40,7 @@ namespace UnityEngine
         public int width { get; private set; }
         public int height { get; private set; }
 
-        public Texture2D(int width, int height)
+        Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -75,13 +73,12 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; } = new Rect(0f, 0f, 100f, 100f);
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Texture2D texture { get; private set; }
 
         internal static Sprite Blank(string name) { return new Sprite { name = name }; }
 
         internal static Sprite FromTexture(string name, Texture2D texture)
         {
-            return new Sprite { name = name, texture = texture, rect = new Rect(0f, 0f, texture.width, texture.height) };
+            return new Sprite { name = name, rect = new Rect(0f, 0f, texture.width, texture.height) };
         }
     }
 
@@ -135,7 +132,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Loads the data file at this path (without extension) under the data folder: .json,
-        /// .txt and .bytes as a TextAsset, .png as a Texture2D; null when there is none.
+        /// .txt as a TextAsset, .png as a Texture2D; null when there is none.
         /// </summary>
         public static Object Load(string path)
         {
@@ -196,7 +193,7 @@ namespace UnityEngine
         static string FindFile(string path)
         {
             string basePath = Path.Combine(EngineHost.ResourcesPath, path);
-            foreach (string ext in new[] { ".json", ".txt", ".bytes", ".png" })
+            foreach (string ext in new[] { ".json", ".txt", ".png" })
             {
                 if (File.Exists(basePath + ext)) return basePath + ext;
             }
@@ -367,9 +364,7 @@ namespace UnityEngine
             try { _task.Wait(); } catch (AggregateException) { }
         }
 
-        public bool isDone { get { return _task.IsCompleted; } }
         public string error { get { WaitForCompletion(); return _error; } }
-        public byte[] bytes { get { WaitForCompletion(); return _bytes; } }
         public string text { get { WaitForCompletion(); return Encoding.UTF8.GetString(_bytes); } }
 
         public AssetBundle assetBundle

@@ -44,14 +44,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = Instantiate(original);
-            GameObject go = copy as GameObject ?? (copy as Component).gameObject;
-            go.transform.SetParent(parent, false);
-            return copy;
-        }
-
         public static Object Instantiate(Object original)
         {
             if (original is GameObject)
@@ -75,11 +67,6 @@ namespace UnityEngine
             if (!IsNull(obj)) EngineHost.ScheduleDestroy(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Destroy(obj);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             if (!IsNull(obj)) EngineHost.DestroyNow(obj);
@@ -91,8 +78,6 @@ namespace UnityEngine
         readonly List<Component> _components = new List<Component>();
         bool _activeSelf = true;
         internal bool isAsset;
-
-        public GameObject() : this("New Game Object") { }
 
         /// <summary>
         /// A new object is a root of the scene, like the engine's.
@@ -269,16 +254,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return EngineHost.StartCoroutine(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.Stop();
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopCoroutines(this);
         }
 
         internal override Component CloneComponent()

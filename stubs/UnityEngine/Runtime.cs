@@ -52,7 +52,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
+        internal static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
     }
 
     public static class PlayerPrefs
@@ -146,10 +146,8 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
 
         public static int touchCount { get { return _touches.Count; } }
-        public static Touch[] touches { get { return _touches.ToArray(); } }
         public static Touch GetTouch(int index) { return _touches[index]; }
         public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return _keysDown.Contains(key); }
 
         internal static void Press(Vector2 position)
         {
@@ -186,14 +184,5 @@ namespace UnityEngine
             _touches.Clear();
             _keysDown.Clear();
         }
-    }
-
-    /// <summary>
-    /// A landscape phone screen of 1280 x 720 pixels.
-    /// </summary>
-    public static class Screen
-    {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
     }
 }
