@@ -13,14 +13,16 @@ namespace logic
 
     /// <summary>
     /// The fixed body ids of the basic group; a lane's id is baseLane + its floor, a wall's
-    /// baseWall + its floor.
+    /// baseWall + its floor, another hero's baseOtherHero + its number.
     /// </summary>
     public static class ID
     {
         public static readonly phys.BodyId camera = (phys.BodyId)1;
         public static readonly phys.BodyId pet = (phys.BodyId)2;
+        public static readonly phys.BodyId hero = (phys.BodyId)3;
         public static readonly phys.BodyId baseLane = (phys.BodyId)10;
         public static readonly phys.BodyId baseWall = (phys.BodyId)20;
+        public static readonly phys.BodyId baseOtherHero = (phys.BodyId)40;
     }
 
     /// <summary>

@@ -167,7 +167,7 @@ namespace logic
         {
             // A non-hard first-launch setup adds the initial grant to whatever this returns,
             // including this default when nothing is stored yet.
-            return UnityEngine.PlayerPrefs.GetInt(PK_DIAMONDS, 99998888);
+            return UnityEngine.PlayerPrefs.GetInt(PK_DIAMONDS, 0);
         }
 
         public static void setVillageCoins(int coins)
@@ -176,7 +176,7 @@ namespace logic
         }
         public static int getVillageCoins()
         {
-            return UnityEngine.PlayerPrefs.GetInt(PK_VILLAGECOINS, 99998888);
+            return UnityEngine.PlayerPrefs.GetInt(PK_VILLAGECOINS, 0);
         }
 
         // 하트 3칸 짜리

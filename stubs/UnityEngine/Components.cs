@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's components: Animator (keeps its parameters and the state last
-// played; a blank controller starts in its "Idle" state), AudioSource (plays for the clip's
-// length), Renderer, SpriteRenderer, ParticleSystem and CanvasGroup.
+// played; a blank controller starts in its "Idle" state and stands in for the show/hide
+// animations of the scene's panels), AudioSource (plays for the clip's length), Renderer,
+// SpriteRenderer, ParticleSystem and CanvasGroup.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,7 +29,16 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { _parameters[StringToHash(name)] = true; }
         public void ResetTrigger(string name) { _parameters[StringToHash(name)] = false; }
-        public void SetBool(string name, bool value) { _parameters[StringToHash(name)] = value; }
+        /// <summary>
+        /// The panels' controllers show on the bool "show" and hide when it is cleared: the blank
+        /// controller goes at once to the state the show animation ends in ("Idle") or the hide
+        /// animation ends in ("Finish").
+        /// </summary>
+        public void SetBool(string name, bool value)
+        {
+            _parameters[StringToHash(name)] = value;
+            if (name == "show") _state = StringToHash(value ? "Idle" : "Finish");
+        }
         public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
         public void SetFloat(string name, float value) { _parameters[StringToHash(name)] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }

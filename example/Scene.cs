@@ -1,0 +1,44 @@
+// The start's stand-in for the game's one engine scene: the root objects with the game's
+// MonoBehaviours as the scene holds them. What the scripts find besides these is made blank by
+// GameObject.Find.
+using UnityEngine;
+
+namespace Example
+{
+    public static class Scene
+    {
+        /// <summary>
+        /// The holders come first, so that their Start (which indexes their lists) runs before the
+        /// manager's in the first frame.
+        /// </summary>
+        public static void build()
+        {
+            GameObject holders = new GameObject("Holders");
+            holders.AddComponent<PrefabsHolder>().Prefabs.AddRange(Assets.prefabs());
+            Assets.fill(holders.AddComponent<SpritesHolder>());
+            holders.AddComponent<MaterialsHolder>();
+            holders.AddComponent<AnimatorsHolder>().Controllers.AddRange(Assets.controllers());
+
+            GameObject bgm = new GameObject("BGM");
+            bgm.AddComponent<AudioSource>();
+            bgm.AddComponent<BGMScript>();
+
+            new GameObject("AudioSourcePool");
+            new GameObject("EventSystem");
+
+            GameObject scenes = new GameObject("Scenes");
+            GameObject cover = new GameObject("Cover");
+            cover.transform.SetParent(scenes.transform);
+            cover.AddComponent<Animator>();
+            new GameObject("Logo").transform.SetParent(scenes.transform);
+
+            new GameObject("Game");
+            new GameObject("Interface");
+            new GameObject("Background");
+            new GameObject("Effects");
+            new GameObject("Entities");
+
+            new GameObject("ManagerScript").AddComponent<ManagerScript>();
+        }
+    }
+}

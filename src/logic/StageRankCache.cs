@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using LitJson;
+
+namespace logic {
+/// <summary>
+/// Singleton that keeps the latest daily stage ranking per stage ("chapterId"+"stageId") from the
+/// server's /getdailyrank reply. Every reply taken raises the version of its list, which the rank
+/// views compare to know when to redraw.
+///
+/// Reply of POST /getdailyrank {stage, limit, srid} (and the format the server stand-in writes):
+///   {"stage": "W1S1",            the stage asked for
+///    "type": "coin",             the stage's goal type: time, coin, item or monster
+///    "enable": true,             false once today's ranking is closed
+///    "endTS": 1700000000000,     when today's ranking closes, in Unix milliseconds
+///    "month": 5, "day": 3,       the ranking's date
+///    "startH": 0, "endH": 24,    the ranking's hours on that date
+///    "items": [                  the best `limit` players, best first; best = lowest "value"
+///      {"rank": 1, "name": "Player", "hero": 1, "points": 30, "elapsedSeq": 1234}, ...]}
+///   "points" is the goal count and "elapsedSeq" the run time in fixed steps, as put by
+///   /putdailyrankvalue. A time stage shows the time as its score, the others the points.
+/// </summary>
+public class StageRankCache {
+	public class Item {
+		public int rank;
+		public string name;
+		public string score;
+		public int hero;
+	}
+
+	public class Items {
+		public int version;
+		public bool enable;
+		public long endTS;
+		public int month;
+		public int day;
+		public int startH;
+		public int endH;
+		public List<Item> items = new List<Item>();
+	}
+
+	public static StageRankCache _instance = null;
+
+	private Dictionary<string, Items> _ranks = new Dictionary<string, Items>();
+	private int _version = 0;
+
+	private StageRankCache() {
+	}
+
+	/// <summary>
+	/// A reply that cannot be parsed or names no stage leaves the lists as they were.
+	/// </summary>
+	public void setStageRank(string json) {
+		JsonData root;
+		try {
+			root = JsonMapper.ToObject(new JsonReader(json));
+		}
+		catch {
+			root = null;
+		}
+		if (root == null || !root.IsObject || !root.Keys.Contains("stage")) {
+			return;
+		}
+
+		string type = (string)root["type"];
+		Items items = new Items();
+		items.enable = (bool)root["enable"];
+		items.endTS = (long)root["endTS"];
+		items.month = (int)root["month"];
+		items.day = (int)root["day"];
+		items.startH = (int)root["startH"];
+		items.endH = (int)root["endH"];
+		JsonData list = root["items"];
+		for (int i = 0; i < list.Count; ++i) {
+			JsonData jd = list[i];
+			Item item = new Item();
+			item.rank = (int)jd["rank"];
+			item.name = (string)jd["name"];
+			item.hero = (int)jd["hero"];
+			item.score = toScore(type, (int)jd["points"], (int)jd["elapsedSeq"]);
+			items.items.Add(item);
+		}
+		items.version = ++_version;
+		_ranks[(string)root["stage"]] = items;
+	}
+
+	/// <summary>
+	/// The latest list of the stage, or null before any reply for it.
+	/// </summary>
+	public Items getStageRanks(string stage) {
+		Items items;
+		if (_ranks.TryGetValue(stage, out items)) {
+			return items;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The score text of a rank entry: the run time ("mm:ss.cc") for a time goal, else the points.
+	/// </summary>
+	public static string toScore(string type, int points, int elapsedSeq) {
+		if (type == "time") {
+			return misc.Helper.GetTimerTime((int)(elapsedSeq * Common.fixedDeltaTime * 100f));
+		}
+		return points.ToString();
+	}
+
+	public static StageRankCache Instance() {
+		if (_instance == null) {
+			_instance = new StageRankCache();
+		}
+		return _instance;
+	}
+}
+
+}
