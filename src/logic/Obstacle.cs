@@ -327,15 +327,18 @@ namespace logic
     }
 
     /// <summary>
-    /// Poop: a touch surprises the hero, who is knocked up without losing a life.
+    /// Poop: the first touch surprises the hero, who hops up in place without losing a life; it
+    /// acts only once, or the hero would land on it again and again.
     /// </summary>
     public class Poop : Obstacle
     {
+        bool _surprised;
         Action _funcSurprise;
 
         public override void reset(Platform platform, BodyId id, Floor floor, string name, UnitPos pos)
         {
             base.reset(platform, id, floor, name, pos);
+            _surprised = false;
             _funcSurprise = null;
         }
 
@@ -346,9 +349,10 @@ namespace logic
 
         protected override void touchHero(Hero hero, bool justTouched)
         {
-            if (!justTouched) {
+            if (_surprised || !hero.isVulnerable()) {
                 return;
             }
+            _surprised = true;
             if (_funcSurprise != null) {
                 _funcSurprise();
             }

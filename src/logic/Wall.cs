@@ -62,12 +62,8 @@ namespace logic
             {
                 _floor = value;
                 this.setPosX(0);
-                if (_floor == Floor.First)
-	                this.setPosY(_lowest +
-			                _interval * Common.lanesCount);
-                else
-                    this.setPosY(_lowest +
-                            _interval * (int)(_floor - 1));
+                this.setPosY(_lowest +
+                        _interval * (int)(_floor - 1));
             }
         }
 
