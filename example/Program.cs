@@ -41,16 +41,7 @@ namespace Example
                 ?? "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8080");
             string apiKey = Environment.GetEnvironmentVariable("GAME_API_KEY");
 
-            EngineHost.Configure(Path.Combine(AppContext.BaseDirectory, "Resources"), saveFolder);
-            logic.Common.basicAPIServer = server + "/prod";
-            logic.Common.cdnServer = server;
-            if (apiKey != null)
-            {
-                logic.Common.basicAPIKey = apiKey;
-            }
-
-            Scene.build();
-            frame();
+            start(saveFolder, server, apiKey);
 
             bool echo = Console.IsInputRedirected;
             string line;
@@ -74,7 +65,26 @@ namespace Example
             return 0;
         }
 
-        static void run(string line)
+        /// <summary>
+        /// The engine's part at start: data and save folders, the server's address, the scene.
+        /// </summary>
+        public static void start(string saveFolder, string server, string apiKey)
+        {
+            EngineHost.Configure(Path.Combine(AppContext.BaseDirectory, "Resources"), saveFolder);
+            logic.Common.basicAPIServer = server + "/prod";
+            logic.Common.cdnServer = server;
+            if (apiKey != null)
+            {
+                logic.Common.basicAPIKey = apiKey;
+            }
+            _scene = ManagerScript.Scene.NULL;
+            _paused = false;
+
+            Scene.build();
+            frame();
+        }
+
+        public static void run(string line)
         {
             string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             string arg = words.Length > 1 ? words[1] : null;
@@ -297,7 +307,7 @@ namespace Example
         /// name; without the leading slash the first name may also be found deeper), without
         /// making missing objects as GameObject.Find would.
         /// </summary>
-        static GameObject find(string path)
+        public static GameObject find(string path)
         {
             string[] names = path.Trim('/').Split('/');
             foreach (GameObject root in EngineHost.Roots)

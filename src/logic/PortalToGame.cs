@@ -118,6 +118,24 @@ public class PortalToGame
         NeedToShowLastChapterClear = false;
     }
 
+    /// <summary>
+    /// The stage after the current one in its Normal chapter, once the current one is cleared;
+    /// null otherwise.
+    /// </summary>
+    static public Stage getNextStage()
+    {
+        Stage stage = CurrentStage;
+        if (stage == null || stage.chapter.gameType != Chapter.GameType.Normal || stage.index + 1 >= stage.chapter.stages.Count)
+        {
+            return null;
+        }
+        if (PlayerData.getStageValue(stage.chapter.id, stage.id, "Dist") != Game.maxDistValue)
+        {
+            return null;
+        }
+        return stage.chapter.stages[stage.index + 1];
+    }
+
     private SelectStage _selectStage;
     private List<Chapter> _chapters = new List<Chapter>();
     private List<Chapter> _contestChapters = new List<Chapter>();

@@ -9,13 +9,13 @@ namespace view
     public static class SpritesPool
     {
         /// <summary>
-        /// Null when the key is absent or the holder has not started yet; callers fall back on
-        /// null.
+        /// Null when the key is absent (or null) or the holder has not started yet; callers fall
+        /// back on null.
         /// </summary>
         public static Sprite loadSprite(string path)
         {
             Dictionary<string, Sprite> sprites = SpritesHolder.GetSprites();
-            if (sprites == null)
+            if (sprites == null || path == null)
             {
                 return null;
             }

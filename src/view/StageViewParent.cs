@@ -1,4 +1,5 @@
 using logic;
+using UnityEngine;
 
 namespace view
 {
@@ -48,6 +49,25 @@ namespace view
             addPopup(new BuyDiamondsPopup(this, stage));
             addPopup(new ConfirmPopup(this, stage));
             addPopup(new ResourceConfirmPopup(this, stage));
+
+            // The complete screen's Next goes on to the chapter's next stage once this one is
+            // cleared, as a following stage that keeps the run's lives and coins.
+            GameObject next = misc.ViewHelper.setupButton("/Game/Complete/Next", () => goToNextStage(stage));
+            next.SetActive(false);
+            stage.StateController.pushFuncTransit(typeof(Stage.State), Stage.State.COMPLETE,
+                () => next.SetActive(PortalToGame.getNextStage() != null));
+        }
+
+        void goToNextStage(Stage stage)
+        {
+            PortalToGame.Stage nextStage = PortalToGame.getNextStage();
+            if (nextStage == null)
+            {
+                return;
+            }
+            PlayerData.setChapterValue(nextStage.chapter.id, "lastPlayedStage", nextStage.index);
+            PortalToGame.CurrentStage = nextStage;
+            stage.StateController.transit(Stage.State.GOTONEXTSTAGE);
         }
 
         /// <summary>

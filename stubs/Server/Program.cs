@@ -32,6 +32,15 @@ namespace Server
             string noticeFile = args.Length > 2 ? args[2] : (Environment.GetEnvironmentVariable("SERVER_NOTICE") ?? "notice.json");
             string dataPath = Environment.GetEnvironmentVariable("SERVER_DATA") ?? Path.Combine(AppContext.BaseDirectory, "data");
 
+            serve(port, apiKey, dataPath, noticeFile).Join();
+            return 0;
+        }
+
+        /// <summary>
+        /// Starts listening and answers on a background thread (which the returned thread is).
+        /// </summary>
+        public static System.Threading.Thread serve(int port, string apiKey, string dataPath, string noticeFile)
+        {
             Backend backend = new Backend(dataPath, noticeFile);
             ContentServer content = new ContentServer(dataPath);
 
@@ -41,12 +50,17 @@ namespace Server
             Console.WriteLine("Server stand-in listening on http://127.0.0.1:" + port + "/ (data: " + dataPath + ")");
 
             // One request at a time: the state needs no locks, and the game waits for each reply.
-            while (listener.IsListening)
+            System.Threading.Thread thread = new System.Threading.Thread(() =>
             {
-                HttpListenerContext context = listener.GetContext();
-                handle(context, apiKey, backend, content);
-            }
-            return 0;
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    handle(context, apiKey, backend, content);
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            return thread;
         }
 
         static void handle(HttpListenerContext context, string apiKey, Backend backend, ContentServer content)
