@@ -82,6 +82,8 @@ namespace Example
 
             Scene.build();
             frame();
+            // The engine's player tells the scripts that the app has the focus when it starts.
+            EngineHost.ApplicationFocus(true);
         }
 
         public static void run(string line)
@@ -283,11 +285,12 @@ namespace Example
 
         /// <summary>
         /// A panel that its animator has hidden: the engine stand-in's panels end their hide
-        /// animation in the state "Finish" (and are then off the screen).
+        /// animation in the state "Finish" (sliding panels in "Off"), and are then off the screen.
         /// </summary>
         static bool isHidden(Transform t)
         {
-            return t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Finish");
+            AnimatorStateInfo state = t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+            return state.IsName("Finish") || state.IsName("Off");
         }
 
         static Transform hiddenPanel(Transform t)

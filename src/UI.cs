@@ -20,10 +20,16 @@ public static class UI
     static readonly float SprSize = 160f;
     static readonly float SprMargin = 40f;
 
+    /// <summary>
+    /// Also applies the saved options at start: the hand, and the Sound and Music mutes (on only
+    /// when exactly 1, as the option screens read them).
+    /// </summary>
     public static void resetScreen()
     {
         GameObject.Find("/Interface").transform.localPosition = Vector3.zero;
         setUpDownBtnPosition(PlayerData.getOptionLeftHand() != 0);
+        SoundManager.Instance().setMute(PlayerData.getOptionSound() != 1);
+        GameObject.Find("BGM").GetComponent<BGMScript>().setMute(PlayerData.getOptionMusic() != 1);
     }
 
     /// <summary>

@@ -129,12 +129,19 @@ public class DailyContestCache {
 		JsonData r = root.Keys.Contains("result") ? root["result"] : null;
 		if (r != null) {
 			string gradeTS = (string)r["gradeTS"];
-			// Only the result of the entry still kept is shown; it is dropped once shown.
-			if (gradeTS == PlayerData.getDailyContest("gradeTS")) {
+			// Only the result of the entry still kept is taken, once; it is dropped once shown. Its
+			// reward points or tickets are added here: the stage select widget shows the points as
+			// it opens the result (the popup pays only the coin prizes).
+			if (gradeTS == PlayerData.getDailyContest("gradeTS") && !_needToShowResult) {
+				string rewardName = (string)r["rewardName"];
+				int rewardCount = (int)r["rewardCount"];
 				PlayerData.setDailyContestEachValue(gradeTS, "myRank", encodeRank((int)r["myRank"], (int)r["totalCount"]));
 				PlayerData.setDailyContestEachValue(gradeTS, "totalCount", (int)r["totalCount"]);
-				PlayerData.setDailyContest("rewardName", (string)r["rewardName"]);
-				PlayerData.setDailyContestInt("rewardCount", (int)r["rewardCount"]);
+				PlayerData.setDailyContest("rewardName", rewardName);
+				PlayerData.setDailyContestInt("rewardCount", rewardCount);
+				if (rewardCount > 0 && (rewardName == "contestPoint" || rewardName == "ticketGr02" || rewardName == "ticketGr03")) {
+					PlayerData.setDailyContestInt(rewardName, PlayerData.getDailyContestInt(rewardName) + rewardCount);
+				}
 				_needToShowResult = true;
 			}
 		}
@@ -301,20 +308,14 @@ public class DailyContestCache {
 	}
 
 	/// <summary>
-	/// Called once the result was shown: adds the reward points or tickets and drops the finished
-	/// entry, so that its result is not asked for and shown again.
+	/// Called once the result was shown: drops the finished entry, so that its result is not asked
+	/// for and shown again.
 	/// </summary>
 	public void confirmShowCurrentContestResult() {
 		if (!_needToShowResult) {
 			return;
 		}
 		_needToShowResult = false;
-
-		string rewardName = PlayerData.getDailyContest("rewardName");
-		int rewardCount = PlayerData.getDailyContestInt("rewardCount");
-		if (rewardCount > 0 && (rewardName == "contestPoint" || rewardName == "ticketGr02" || rewardName == "ticketGr03")) {
-			PlayerData.setDailyContestInt(rewardName, PlayerData.getDailyContestInt(rewardName) + rewardCount);
-		}
 		PlayerData.setDailyContest("gradeTS", "(null)");
 	}
 

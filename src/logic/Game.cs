@@ -96,17 +96,13 @@ namespace logic
         public void resetStage(StageConfig config)
         {
             _seq = 0;
-            // A following stage keeps score, coins, life and collections from the previous stage;
-            // only the per-round state below is rebuilt.
+            // A following stage keeps score and life from the previous stage; its coins, time,
+            // distance and collections were banked and saved when that stage completed, so they
+            // restart with the per-round state below.
             if (!_isFollowingStage)
             {
-                _timerSeq = 0;
                 _score = 0;
-                _coins = 0;
-                _gameCoins = 0;
-                _distance = 0;
                 _roundCount = 0;
-                _alreadySetAnalyticsEndStage = false;
                 _continueCount = 0;
                 _maxLife = Common.heroMaxLife;
                 // The run starts with the larger of the saved hearts and the start life, and the
@@ -115,9 +111,14 @@ namespace logic
                 // Resetting the save here means leaving the app mid-run can't keep the bonus
                 // hearts.
                 PlayerData.setHearts(Common.heroStartLife);
-                _collectedItems = new Dictionary<string, int>();
-                _collectedMonsters = new Dictionary<string, int>();
             }
+            _timerSeq = 0;
+            _coins = 0;
+            _gameCoins = 0;
+            _distance = 0;
+            _alreadySetAnalyticsEndStage = false;
+            _collectedItems = new Dictionary<string, int>();
+            _collectedMonsters = new Dictionary<string, int>();
             PortalToGame.Stage stage = PortalToGame.CurrentStage;
 
             Stage.CurrentRecorder.setInitialInfo(stage, config.hash);

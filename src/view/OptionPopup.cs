@@ -113,6 +113,7 @@ namespace view
             // Rebuilds the toggle from the platform state after sign-out, rather than assuming it
             // succeeded.
             setupGoogle();
+            SelectStagePopup.NeedGPGLoginCheck = true;
         }
         
         private void leftOnOff(bool isLeftHand)

@@ -51,7 +51,7 @@ namespace view
             addPopup(new ResourceConfirmPopup(this, stage));
 
             // The complete screen's Next goes on to the chapter's next stage once this one is
-            // cleared, as a following stage that keeps the run's lives and coins.
+            // cleared, as a following stage that keeps the run's lives.
             GameObject next = misc.ViewHelper.setupButton("/Game/Complete/Next", () => goToNextStage(stage));
             next.SetActive(false);
             stage.StateController.pushFuncTransit(typeof(Stage.State), Stage.State.COMPLETE,

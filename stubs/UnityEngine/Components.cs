@@ -30,14 +30,15 @@ namespace UnityEngine
         public void SetTrigger(string name) { _parameters[StringToHash(name)] = true; }
         public void ResetTrigger(string name) { _parameters[StringToHash(name)] = false; }
         /// <summary>
-        /// The panels' controllers show on the bool "show" and hide when it is cleared: the blank
-        /// controller goes at once to the state the show animation ends in ("Idle") or the hide
-        /// animation ends in ("Finish").
+        /// The panels' controllers show on the bool "show" (or "on") and hide when it is cleared:
+        /// the blank controller goes at once to the state the show animation ends in ("Idle") or
+        /// the hide animation ends in ("Finish", or "Off" for the sliding panels).
         /// </summary>
         public void SetBool(string name, bool value)
         {
             _parameters[StringToHash(name)] = value;
             if (name == "show") _state = StringToHash(value ? "Idle" : "Finish");
+            if (name == "on") _state = StringToHash(value ? "Idle" : "Off");
         }
         public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
         public void SetFloat(string name, float value) { _parameters[StringToHash(name)] = value; }
@@ -103,7 +104,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_playing || _paused || clip == null) return false;
+                if (!_playing || _paused || clip == null || Time.frameCount < _startFrame) return false;
                 if (loop || Time.frameCount == _startFrame) return true;
                 return Time.time - _startTime < clip.length;
             }

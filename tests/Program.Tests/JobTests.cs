@@ -4,18 +4,6 @@ namespace Program.Tests
 {
     public class JobTests : PlayTest
     {
-        const string FirstRun = @"wait 3
-touch 640 360
-release
-wait 2
-click /Game/Intro/Inside/Skip
-wait 2
-click /Game/HeroShop/Inside/Slots/Slot1
-wait 1
-click /Game/HeroShop/Inside/Selected/Status/Decide
-wait 1
-click /Game/BuyHeroConfirm/Inside/Buy/Ok
-wait 3";
 
         [Fact]
         public void FirstRunGoesFromTheOpeningThroughTheIntroAndTheFreeHeroPickToTheFirstStage()

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Program.Tests
@@ -16,15 +17,53 @@ namespace Program.Tests
     /// </summary>
     public abstract class PlayTest : IDisposable
     {
-        static readonly Lazy<string> _server = new Lazy<string>(() =>
+        static readonly Lazy<string> _server = new Lazy<string>(() => StartServer(null, "notice.json"));
+
+        /// <summary>
+        /// Starts a server stand-in in this process on a free port, on a data folder (default the
+        /// server's own) and notice file, and gives its address.
+        /// </summary>
+        protected static string StartServer(string dataPath, string noticeFile)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Server.Program.serve(port, "YOUR_API_KEY", Path.Combine(AppContext.BaseDirectory, "data"), "notice.json");
+            Server.Program.serve(port, "YOUR_API_KEY", dataPath ?? Path.Combine(AppContext.BaseDirectory, "data"), noticeFile);
             return "http://127.0.0.1:" + port;
-        });
+        }
+
+        /// <summary>
+        /// A first run: the opening, the intro skipped, the first hero picked; stage select then
+        /// starts the first stage, whose Ready screen is up.
+        /// </summary>
+        protected const string FirstRun = "wait 3\ntouch 640 360\nrelease\nwait 2\nclick /Game/Intro/Inside/Skip\nwait 2\n"
+            + "click /Game/HeroShop/Inside/Slots/Slot1\nwait 1\nclick /Game/HeroShop/Inside/Selected/Status/Decide\nwait 1\n"
+            + "click /Game/BuyHeroConfirm/Inside/Buy/Ok\nwait 3\n";
+
+        /// <summary>
+        /// A later launch: the opening and the intro again, then stage select (or the first
+        /// stage's Ready screen while that stage is not cleared).
+        /// </summary>
+        protected const string Launch = "wait 3\ntouch 640 360\nrelease\nwait 2\nclick /Game/Intro/Inside/Skip\nwait 3\n";
+
+        /// <summary>
+        /// In a run, three jumps up (the right half of the screen is the up button).
+        /// </summary>
+        protected const string ThreeJumps = "touch 960 280\nwait 0.3\nrelease\nwait 0.5\ntouch 960 280\nwait 0.3\nrelease\nwait 0.5\n"
+            + "touch 960 280\nwait 0.3\nrelease\n";
+
+        /// <summary>
+        /// From the first stage's Ready screen: run it to the end, then back to stage select.
+        /// </summary>
+        protected const string RunFirstStage = "click /Game/Ready/Inside/Start/Go\nwait 1\n" + ThreeJumps
+            + "wait 20\nclick /Game/DailyStageRank/Inside/Close\nwait 1\nclick /Game/Complete/Back\nwait 3\n";
+
+        /// <summary>
+        /// From a Ready screen back to stage select, closing the popups of the day's first visit.
+        /// </summary>
+        protected const string BackToStageSelect = "click /Game/Ready/Inside/BackBtn\nwait 3\nclick /Game/ResourceConfirm/Inside\nwait 1\n"
+            + "click /Game/AttendanceBook/Inside/Confirm\nwait 1\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
 
         protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "program-play-" + Guid.NewGuid().ToString("N"));
         protected readonly Dictionary<string, string> Env = new Dictionary<string, string>();
@@ -72,6 +111,22 @@ namespace Program.Tests
                 if (doc.RootElement.GetProperty("strings").TryGetProperty(key, out value)) return value.GetString();
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Puts values in the save between two plays (ints, or strings), as if the player had got
+        /// that far.
+        /// </summary>
+        protected void Store(params (string key, object value)[] values)
+        {
+            string file = Path.Combine(SaveDir, "PlayerPrefs.json");
+            JsonNode save = JsonNode.Parse(File.ReadAllText(file));
+            foreach (var (key, value) in values)
+            {
+                if (value is string text) save["strings"][key] = text;
+                else save["ints"][key] = (int)value;
+            }
+            File.WriteAllText(file, save.ToJsonString());
         }
 
         /// <summary>

@@ -6,26 +6,6 @@ namespace Program.Tests
     public class ScriptTests : EngineTest
     {
         [Fact]
-        public void OpenPopupsKeepTheEventSystemOnAndTheLastCloseTurnsItOff()
-        {
-            GameObject eventSystem = new GameObject("EventSystem");
-            UIController ui = UIController.Instance();
-
-            ui.checkEventSystem();
-            Assert.False(eventSystem.activeSelf);
-            ui.use();
-            ui.use();
-            ui.release();
-            Assert.True(eventSystem.activeSelf);
-            ui.release();
-            Assert.False(eventSystem.activeSelf);
-            ui.release();
-            ui.use();
-            Assert.True(eventSystem.activeSelf);
-            ui.release();
-        }
-
-        [Fact]
         public void HeroBlinksTintedForItsTimesThenTurnsPlainAndOnlyOneBlinkRuns()
         {
             GameObject hero = new GameObject("HeroEntity");

@@ -1,0 +1,316 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The hero shop (job 3), the options (job 10) and the currency shops (job 11).
+    /// </summary>
+    public class ShopTests : PlayTest
+    {
+
+
+
+        const string ToHeroShop = @"
+click /Game/SelectStage/Inside/Bottom/HeroShopBtn
+wait 2";
+
+        const string ToDiamondStore = @"
+click /Game/SelectStage/Inside/Bottom/ShopBtn
+wait 2";
+
+        const string Content = "/Game/BuyDiamonds/Inside/Scroll/Viewport/Content";
+
+        [Fact]
+        public void HeroShopPagesSellsAHeroForCoinsAfterTheConfirmAndUsesTheHeroDecided()
+        {
+            Play((FirstRun + BackToStageSelect));
+            Store(("1.3/Player/VillageCoins", 20000));
+            string output = Play((Launch + BackToStageSelect) + ToHeroShop + @"
+click /Game/HeroShop/Inside/Next
+wait 1
+click /Game/HeroShop/Inside/Slots/Slot1
+wait 1
+show /Game/HeroShop/Inside/Selected/Name
+click /Game/HeroShop/Inside/Prev
+wait 1
+click /Game/HeroShop/Inside/Slots/Slot2
+wait 1
+click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByCoins
+wait 1
+show /Game/BuyHeroConfirm/Inside/Buy
+click /Game/BuyHeroConfirm/Inside/Buy/BuyByCoins
+wait 1
+show /Game/Confirm/Inside/Desc
+click /Game/Confirm/Inside/Ok
+wait 1
+click /Game/HeroShop/Inside/Slots/Slot1
+wait 1
+click /Game/HeroShop/Inside/Selected/Status/Decide
+wait 1
+show /Game/HeroShop/Inside/Selected/Status
+click /Game/HeroShop/Inside/BackBtn
+wait 3");
+            Assert.Contains(Shown(logic.Text.heroNames[7]), Screen(output, "/Game/HeroShop/Inside/Selected/Name"));
+            Assert.Contains("Count \"20,000\"", Screen(output, "/Game/BuyHeroConfirm/Inside/Buy"));
+            Assert.Contains(Shown(string.Format(logic.Text.successToBuyHero, logic.Text.heroNames[2])), Screen(output, "/Game/Confirm/Inside/Desc"));
+            Assert.Contains("Decided", Screen(output, "/Game/HeroShop/Inside/Selected/Status"));
+            Assert.Contains("[scene] SELECTSTAGE", After(output, "click /Game/HeroShop/Inside/BackBtn"));
+            Assert.Equal("1", Saved("1.3/Player/OwnedHero/SG"));
+            Assert.Equal("0", Saved("1.3/Player/VillageCoins"));
+            Assert.Equal("1", Saved("1.3/Player/Hero"));
+        }
+
+        [Fact]
+        public void ShortOfCoinsOpensBuyCoinsForTheShortfallAndTheCoinsBoughtWithDiamondsReopenTheConfirm()
+        {
+            string output = Play((FirstRun + BackToStageSelect) + ToHeroShop + @"
+click /Game/HeroShop/Inside/Slots/Slot2
+wait 1
+click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByCoins
+wait 1
+show /Game/BuyCoins
+click /Game/BuyCoins/Inside/Buy
+wait 1
+show /Game/LackOfDiamondsConfirm");
+            Assert.Contains(Shown(string.Format(logic.Text.buyCoinsDesc, "18,500")), Screen(output, "/Game/BuyCoins"));
+            Assert.Contains("Cnt \"185\"", Screen(output, "/Game/BuyCoins"));
+            Assert.Contains("Shop", Screen(output, "/Game/LackOfDiamondsConfirm"));
+            Assert.Equal("1500", Saved("1.3/Player/VillageCoins"));
+
+            Store(("1.3/Player/VillageCoins", 19050));
+            output = Play((Launch + BackToStageSelect) + ToHeroShop + @"
+click /Game/HeroShop/Inside/Slots/Slot2
+wait 1
+click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByCoins
+wait 1
+show /Game/BuyCoins
+click /Game/BuyCoins/Inside/Buy
+wait 1
+show /Game/BuyHeroConfirm/Inside/Buy
+click /Game/BuyHeroConfirm/Inside/Buy/BuyByCoins
+wait 1");
+            Assert.Contains("Cnt \"10\"", Screen(output, "/Game/BuyCoins"));
+            Assert.Contains("BuyByCoins", Screen(output, "/Game/BuyHeroConfirm/Inside/Buy"));
+            Assert.Equal("5", Saved("1.3/Player/Diamonds"));
+            Assert.Equal("50", Saved("1.3/Player/VillageCoins"));
+            Assert.Equal("2", Saved("1.3/Player/Hero"));
+        }
+
+        [Fact]
+        public void ShortOfDiamondsOpensTheLackOfDiamondsPopupWhoseShopLeavesOutTheCoupon()
+        {
+            string output = Play((FirstRun + BackToStageSelect) + ToHeroShop + @"
+click /Game/HeroShop/Inside/Slots/Slot2
+wait 1
+click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByDias
+wait 1
+show /Game/BuyHeroConfirm
+click /Game/LackOfDiamondsConfirm/Inside/Shop
+wait 1
+show /Game/BuyDiamonds");
+            Assert.DoesNotContain("Inside", Screen(output, "/Game/BuyHeroConfirm"));
+            string store = Screen(output, "/Game/BuyDiamonds");
+            Assert.Contains("ItemFree", store);
+            Assert.DoesNotContain("ItemCoupon", store);
+
+            Store(("1.3/Player/Diamonds", 180));
+            Play((Launch + BackToStageSelect) + ToHeroShop + @"
+click /Game/HeroShop/Inside/Slots/Slot2
+wait 1
+click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByDias
+wait 1
+click /Game/BuyHeroConfirm/Inside/Buy/BuyByDias
+wait 1");
+            Assert.Equal("0", Saved("1.3/Player/Diamonds"));
+            Assert.Equal("1", Saved("1.3/Player/OwnedHero/SG"));
+        }
+
+        [Fact]
+        public void AFreeHeroIsClaimedWithoutPayingWhileItsFreeTimeLasts()
+        {
+            string output = Play((FirstRun + BackToStageSelect) + ToHeroShop + @"
+click /Game/HeroShop/Inside/Next
+wait 1
+click /Game/HeroShop/Inside/Slots/Slot5
+wait 1
+show /Game/HeroShop/Inside/Selected/Status
+click /Game/HeroShop/Inside/Selected/Status/BuyFree
+wait 1");
+            string status = Screen(output, "/Game/HeroShop/Inside/Selected/Status");
+            Assert.Contains("BuyFree", status);
+            Assert.DoesNotContain("BuyByCoins", status);
+            Assert.Equal("1", Saved("1.3/Player/OwnedHero/QT"));
+            Assert.Equal("11", Saved("1.3/Player/Hero"));
+            Assert.Equal("1500", Saved("1.3/Player/VillageCoins"));
+        }
+
+        [Fact]
+        public void BackInTheFirstPickAsksWhetherToQuitTheGame()
+        {
+            string output = Play(@"wait 3
+touch 640 360
+release
+wait 2
+click /Game/Intro/Inside/Skip
+wait 2
+show /Game/HeroShop/Inside/BackBtn
+back
+wait 1
+show /Game/YesNo
+click /Game/YesNo/Inside/No
+wait 1
+back
+wait 1
+click /Game/YesNo/Inside/Yes
+wait 1
+show /Game/HeroShop");
+            Assert.DoesNotContain("BackBtn", Screen(output, "/Game/HeroShop/Inside/BackBtn"));
+            Assert.Contains(Shown(logic.Text.yesnoPopup[8]), Screen(output, "/Game/YesNo"));
+            Assert.Contains("> click /Game/YesNo/Inside/Yes\n", output);
+            Assert.DoesNotContain("> show /Game/HeroShop\n", output);
+        }
+
+        [Fact]
+        public void OptionsSaveTheSoundMusicAndLeftHandTogglesAndSignInAndOut()
+        {
+            string output = Play((FirstRun + BackToStageSelect) + @"
+click /Game/SelectStage/Inside/Bottom/GPGLoginBtn
+wait 1
+show /Game/SelectStage/Inside/Bottom/UserName
+click /Game/SelectStage/Inside/ChapterInfo/OptionBtn
+wait 1
+click /Game/Option/Inside/Sound/On
+click /Game/Option/Inside/Music/On
+click /Game/Option/Inside/Left/Off
+click /Game/Option/Inside/Google/On
+wait 1
+show /Game/Option
+click /Game/Option/Inside/Close
+wait 1
+show /Game/SelectStage/Inside/Bottom");
+            Assert.Contains("UserName \"Player\"", Screen(output, "/Game/SelectStage/Inside/Bottom/UserName"));
+            Assert.Equal("Player", Saved("1.3/Player/GoogleUserName"));
+            string options = Screen(output, "/Game/Option");
+            Assert.Contains("Sound\n      Off", options);
+            Assert.Contains("Music\n      Off", options);
+            Assert.Contains("Left\n      On", options);
+            Assert.Contains("Google\n      Off", options);
+            Assert.Contains("GPGLoginBtn", Screen(output, "/Game/SelectStage/Inside/Bottom"));
+            Assert.Equal("0", Saved("1.3/Option/Sound"));
+            Assert.Equal("0", Saved("1.3/Option/Music"));
+            Assert.Equal("1", Saved("1.3/Option/LeftHand"));
+        }
+
+        [Fact]
+        public void DiamondStoreTellsThereIsNoAdWaitsForTheOfferWallAndRedeemsACoupon()
+        {
+            string output = Play((FirstRun + BackToStageSelect) + ToDiamondStore + @"
+click " + Content + @"/ItemFree/GetFree
+wait 1
+show /Game/Confirm
+click /Game/Confirm/Inside/Ok
+wait 1
+show " + Content + @"/ItemOffer
+type " + Content + @"/ItemCoupon/Back/InputField WELCOME
+click " + Content + @"/ItemCoupon/Use
+wait 1
+show /Game/ResourceConfirm
+click /Game/ResourceConfirm/Inside
+wait 1
+click /Game/BuyDiamonds/Inside/Close
+wait 1
+show /Game/SelectStage/Inside/Bottom/Currency");
+            Assert.Contains(Shown(logic.Text.confirmPopup[4]), Screen(output, "/Game/Confirm"));
+            Assert.Contains("Text \"" + logic.Text.offerWallWaiting, Screen(output, Content + "/ItemOffer"));
+            Assert.Contains(Shown(string.Format(logic.Text.successToGetRedeem, string.Format(logic.Text.diamond, 50))), Screen(output, "/Game/ResourceConfirm"));
+            Assert.Contains("Diamonds \"65\"", Screen(output, "/Game/SelectStage/Inside/Bottom/Currency"));
+            Assert.Equal("65", Saved("1.3/Player/Diamonds"));
+        }
+
+        [Fact]
+        public void PaidPacksFailUnpaidAndTheStoreSaysItCannotSell()
+        {
+            string output = Play((FirstRun + BackToStageSelect) + ToDiamondStore + @"
+click " + Content + @"/Item1/BuyByCash
+wait 1
+show /Game/Confirm
+click /Game/Confirm/Inside/Ok
+wait 1
+show /Game/BuyDiamonds/Inside/Desc");
+            Assert.Contains(Shown(logic.Text.confirmPopup[5]), Screen(output, "/Game/Confirm"));
+            Assert.Contains("Desc", Screen(output, "/Game/BuyDiamonds/Inside/Desc"));
+            Assert.Equal("15", Saved("1.3/Player/Diamonds"));
+        }
+
+        [Fact]
+        public void CouponRefusalsSayWhyAndACoinCouponPaysCoins()
+        {
+            const string Redeem = @"
+type " + Content + @"/ItemCoupon/Back/InputField {0}
+click " + Content + @"/ItemCoupon/Use
+wait 1
+show /Game/{1}
+click /Game/{1}/Inside/Ok
+click /Game/{1}/Inside
+wait 1";
+            using (ShopTests other = new ShopTests())
+            {
+                other.Play((FirstRun + BackToStageSelect) + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
+            }
+            string output = Play((FirstRun + BackToStageSelect) + ToDiamondStore
+                + string.Format(Redeem, "NOSUCHCODE", "Confirm")
+                + string.Format(Redeem, "OLD2016", "Confirm")
+                + string.Format(Redeem, "FIRSTONLY", "Confirm")
+                + string.Format(Redeem, "COINS5000", "ResourceConfirm")
+                + string.Format(Redeem, "COINS5000", "Confirm"));
+            string[] shown = output.Split("> show ");
+            Assert.Contains(Shown(logic.Text.failToGetRedeem_no), shown[1]);
+            Assert.Contains(Shown(logic.Text.failToGetRedeem_no), shown[2]);
+            Assert.Contains(Shown(logic.Text.failToGetRedeem_limit), shown[3]);
+            Assert.Contains(Shown(string.Format(logic.Text.successToGetRedeem, string.Format(logic.Text.coin, "5,000"))), shown[4]);
+            Assert.Contains(Shown(logic.Text.failToGetRedeem_already), shown[5]);
+            Assert.Equal("6500", Saved("1.3/Player/VillageCoins"));
+            Assert.Equal("15", Saved("1.3/Player/Diamonds"));
+        }
+
+        [Fact]
+        public void FreeDiamondsWaitOutTheCoolDownAfterAnAd()
+        {
+            const string TryFree = ToDiamondStore + @"
+show " + Content + @"/ItemFree/Timer
+click " + Content + @"/ItemFree/GetFree
+wait 1";
+            Play((FirstRun + BackToStageSelect));
+            long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
+            Store(("1.3/System/Time/AFDlastWatched", now.ToString()));
+            string output = Play((Launch + BackToStageSelect) + TryFree);
+            Assert.Matches("Text \"[0-9]+분 [0-9]+초\"", Screen(output, Content + "/ItemFree/Timer"));
+            Assert.Contains("GetFree is not interactable", output);
+
+            Store(("1.3/System/Time/AFDlastWatched", (now - 700).ToString()));
+            Store(("1.3/System/Time/AFDcoolEnd", (now + 3 * 3600 + 1800).ToString()));
+            output = Play((Launch + BackToStageSelect) + TryFree);
+            Assert.Matches("Text \"1시간 [0-9]+분\"", Screen(output, Content + "/ItemFree/Timer"));
+            Assert.Contains("GetFree is not interactable", output);
+        }
+
+        /// <summary>
+        /// What the last "show PATH" printed.
+        /// </summary>
+        static string Screen(string output, string path)
+        {
+            string screen = After(output, "show " + path);
+            int end = screen.StartsWith("> ") ? 0 : screen.IndexOf("\n> ");
+            return end < 0 ? screen : screen.Substring(0, end);
+        }
+
+        static string Shown(string text)
+        {
+            return "\"" + text.Replace("\n", "\\n") + "\"";
+        }
+
+    }
+}
