@@ -42,11 +42,7 @@ namespace logic
         public override void recordPoint(int currentPoints)
         {
             _points = currentPoints;
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.addPoint(_recordSeq, currentPoints);
-            }
+            getRecorder()?.addPoint(_recordSeq, currentPoints);
         }
 
         protected override void transitStageState(int stageState)
@@ -158,65 +154,37 @@ namespace logic
 
         protected override void pauseRecord()
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.pause(_recordSeq);
-            }
+            getRecorder()?.pause(_recordSeq);
         }
 
         protected override void resumeRecord()
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.resume(_recordSeq);
-            }
+            getRecorder()?.resume(_recordSeq);
         }
 
         protected override void recordCancelInput()
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.addCancelInput(_recordSeq);
-            }
+            getRecorder()?.addCancelInput(_recordSeq);
         }
 
         protected override void recordInput(bool isJump, TwoWaysControllerAct.State state, TwoWaysControllerAct.Dir dir)
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.addInput(_recordSeq, isJump, state, dir);
-            }
+            getRecorder()?.addInput(_recordSeq, isJump, state, dir);
         }
 
         protected override void recordAct(ActState act, int param, Vector3 velocity)
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.addAct(_recordSeq, act, param, velocity);
-            }
+            getRecorder()?.addAct(_recordSeq, act, param, velocity);
         }
 
         protected override void recordEffect(string name, Vector3 diff, float lifetime, bool follow)
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.addEffect(_recordSeq, name, diff, lifetime, follow);
-            }
+            getRecorder()?.addEffect(_recordSeq, name, diff, lifetime, follow);
         }
 
         protected override void recordAccX(float addSpeedX)
         {
-            HeroRecorder recorder = getRecorder();
-            if (recorder != null)
-            {
-                recorder.addAccX(_recordSeq, addSpeedX);
-            }
+            getRecorder()?.addAccX(_recordSeq, addSpeedX);
         }
 
         /// <summary>

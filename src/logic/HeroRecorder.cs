@@ -183,71 +183,47 @@ namespace logic
             writer.WriteObjectStart();
             writer.WritePropertyName("metaInfo");
             writer.WriteObjectStart();
-            writer.WritePropertyName("stageIndex");
-            writer.Write(metaInfo.stageIndex);
-            writer.WritePropertyName("type");
-            writer.Write(metaInfo.type);
-            writer.WritePropertyName("worldIndex");
-            writer.Write(metaInfo.worldIndex);
-            writer.WritePropertyName("eventTitle");
-            writer.Write(metaInfo.eventTitle);
-            writer.WritePropertyName("complete");
-            writer.Write(metaInfo.complete);
-            writer.WritePropertyName("elapsedSeq");
-            writer.Write(metaInfo.elapsedSeq);
-            writer.WritePropertyName("points");
-            writer.Write(metaInfo.points);
-            writer.WritePropertyName("hash");
-            writer.Write(metaInfo.hash);
+            write(writer, "stageIndex", metaInfo.stageIndex);
+            write(writer, "type", metaInfo.type);
+            write(writer, "worldIndex", metaInfo.worldIndex);
+            write(writer, "eventTitle", metaInfo.eventTitle);
+            write(writer, "complete", metaInfo.complete);
+            write(writer, "elapsedSeq", metaInfo.elapsedSeq);
+            write(writer, "points", metaInfo.points);
+            write(writer, "hash", metaInfo.hash);
             writer.WriteObjectEnd();
             writer.WritePropertyName("data");
             writer.WriteArrayStart();
             foreach (Data data in _data)
             {
                 writer.WriteObjectStart();
-                writer.WritePropertyName("seq");
-                writer.Write((long)data.seq);
-                writer.WritePropertyName("kind");
-                writer.Write(data.kind.ToString());
+                write(writer, "seq", (long)data.seq);
+                write(writer, "kind", data.kind.ToString());
                 switch (data.kind)
                 {
                 case Kind.input:
-                    writer.WritePropertyName("jump");
-                    writer.Write(data.isJump);
-                    writer.WritePropertyName("state");
-                    writer.Write(data.state.ToString());
-                    writer.WritePropertyName("dir");
-                    writer.Write(data.dir.ToString());
+                    write(writer, "jump", data.isJump);
+                    write(writer, "state", data.state.ToString());
+                    write(writer, "dir", data.dir.ToString());
                     break;
                 case Kind.act:
-                    writer.WritePropertyName("act");
-                    writer.Write(data.act.ToString());
-                    writer.WritePropertyName("param");
-                    writer.Write(data.param);
-                    writer.WritePropertyName("vx");
-                    writer.Write((double)data.velocity.x);
-                    writer.WritePropertyName("vy");
-                    writer.Write((double)data.velocity.y);
+                    write(writer, "act", data.act.ToString());
+                    write(writer, "param", data.param);
+                    write(writer, "vx", (double)data.velocity.x);
+                    write(writer, "vy", (double)data.velocity.y);
                     break;
                 case Kind.effect:
-                    writer.WritePropertyName("name");
-                    writer.Write(data.name);
-                    writer.WritePropertyName("dx");
-                    writer.Write((double)data.diff.x);
-                    writer.WritePropertyName("dy");
-                    writer.Write((double)data.diff.y);
-                    writer.WritePropertyName("lifetime");
-                    writer.Write((double)data.lifetime);
-                    writer.WritePropertyName("follow");
-                    writer.Write(data.follow);
+                    write(writer, "name", data.name);
+                    write(writer, "dx", (double)data.diff.x);
+                    write(writer, "dy", (double)data.diff.y);
+                    write(writer, "lifetime", (double)data.lifetime);
+                    write(writer, "follow", data.follow);
                     break;
                 case Kind.accX:
-                    writer.WritePropertyName("value");
-                    writer.Write((double)data.value);
+                    write(writer, "value", (double)data.value);
                     break;
                 case Kind.point:
-                    writer.WritePropertyName("points");
-                    writer.Write(data.points);
+                    write(writer, "points", data.points);
                     break;
                 }
                 writer.WriteObjectEnd();
@@ -320,6 +296,30 @@ namespace logic
             data.kind = kind;
             _data.Add(data);
             return data;
+        }
+
+        private static void write(JsonWriter writer, string name, string value)
+        {
+            writer.WritePropertyName(name);
+            writer.Write(value);
+        }
+
+        private static void write(JsonWriter writer, string name, long value)
+        {
+            writer.WritePropertyName(name);
+            writer.Write(value);
+        }
+
+        private static void write(JsonWriter writer, string name, double value)
+        {
+            writer.WritePropertyName(name);
+            writer.Write(value);
+        }
+
+        private static void write(JsonWriter writer, string name, bool value)
+        {
+            writer.WritePropertyName(name);
+            writer.Write(value);
         }
 
         private static bool has(JsonData obj, string key)

@@ -167,35 +167,46 @@ namespace logic
     }
 
     /// <summary>
-    /// Spikes or a saw: it protrudes once when the hero comes within protrudeDistanceUnitLength
-    /// units, and hits him on touch.
+    /// An obstacle that acts once (and tells its view through the function set for it).
     /// </summary>
-    public class Trap : Obstacle
+    public abstract class OnceObstacle : Obstacle
     {
-        static readonly int protrudeDistanceUnitLength = 2;
-
-        bool _protruded;
-        Action _funcActProtrude;
+        protected bool _acted;
+        protected Action _funcAct;
 
         public override void reset(Platform platform, BodyId id, Floor floor, string name, UnitPos pos)
         {
             base.reset(platform, id, floor, name, pos);
-            _protruded = false;
-            _funcActProtrude = null;
+            _acted = false;
+            _funcAct = null;
         }
+
+        protected void actOnce()
+        {
+            _acted = true;
+            if (_funcAct != null) {
+                _funcAct();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Spikes or a saw: it protrudes once when the hero comes within protrudeDistanceUnitLength
+    /// units, and hits him on touch.
+    /// </summary>
+    public class Trap : OnceObstacle
+    {
+        static readonly int protrudeDistanceUnitLength = 2;
 
         public void setFuncActProtrude(Action func)
         {
-            _funcActProtrude = func;
+            _funcAct = func;
         }
 
         protected override bool act(uint seq)
         {
-            if (!_protruded && (int)_platform.Hero.CurrentUnitPos + protrudeDistanceUnitLength >= (int)CurrentUnitPos) {
-                _protruded = true;
-                if (_funcActProtrude != null) {
-                    _funcActProtrude();
-                }
+            if (!_acted && (int)_platform.Hero.CurrentUnitPos + protrudeDistanceUnitLength >= (int)CurrentUnitPos) {
+                actOnce();
             }
             return true;
         }
@@ -287,7 +298,7 @@ namespace logic
     /// spent. The coefficients are read by BaseHero: PeelCoef times the jump speed upward,
     /// SpeedRate times the running speed forward.
     /// </summary>
-    public class BananaPeel : Obstacle
+    public class BananaPeel : OnceObstacle
     {
         public static float basicBananaPeelCoef = 0.5f;
         public static float basicBananaSpeedRate = 1.5f;
@@ -296,32 +307,18 @@ namespace logic
         public static float redBananaPeelCoef = 0.9f;
         public static float redBananaSpeedRate = 2.5f;
 
-        bool _peeled;
-        Action _funcActPeel;
-
-        public override void reset(Platform platform, BodyId id, Floor floor, string name, UnitPos pos)
-        {
-            base.reset(platform, id, floor, name, pos);
-            _peeled = false;
-            _funcActPeel = null;
-        }
-
         public void setFuncActPeel(Action func)
         {
-            _funcActPeel = func;
+            _funcAct = func;
         }
 
         protected override void touchHero(Hero hero, bool justTouched)
         {
-            if (_peeled || !justTouched) {
+            if (_acted || !justTouched) {
                 return;
             }
-            if (!hero.pushedByObstacle(Name)) {
-                return;
-            }
-            _peeled = true;
-            if (_funcActPeel != null) {
-                _funcActPeel();
+            if (hero.pushedByObstacle(Name)) {
+                actOnce();
             }
         }
     }
@@ -330,32 +327,19 @@ namespace logic
     /// Poop: the first touch surprises the hero, who hops up in place without losing a life; it
     /// acts only once, or the hero would land on it again and again.
     /// </summary>
-    public class Poop : Obstacle
+    public class Poop : OnceObstacle
     {
-        bool _surprised;
-        Action _funcSurprise;
-
-        public override void reset(Platform platform, BodyId id, Floor floor, string name, UnitPos pos)
-        {
-            base.reset(platform, id, floor, name, pos);
-            _surprised = false;
-            _funcSurprise = null;
-        }
-
         public void setFuncSurprise(Action func)
         {
-            _funcSurprise = func;
+            _funcAct = func;
         }
 
         protected override void touchHero(Hero hero, bool justTouched)
         {
-            if (_surprised || !hero.isVulnerable()) {
+            if (_acted || !hero.isVulnerable()) {
                 return;
             }
-            _surprised = true;
-            if (_funcSurprise != null) {
-                _funcSurprise();
-            }
+            actOnce();
             hero.hitByObstacle(Name);
         }
     }

@@ -56,20 +56,22 @@ namespace view
                 return equipmentView;
             }
 
+            SpriteEntityView view = new SpriteEntityView();
             Item item = body as Item;
             if(item != null)
             {
-                ItemView itemView = new ItemView();
-                itemView.reset(_parent, item);
-                return itemView;
+                string spriteFile = "stagedata/items/" + item.getItemType().name;
+                // Items drawn with frames have only numbered sprites, as ViewHelper.getEntityIcon
+                // also assumes.
+                view.reset(_parent, SpritesPool.loadSprite(spriteFile) == null ? spriteFile + "_0" : spriteFile);
+                return view;
             }
 
             Monster monster = body as Monster;
             if(monster != null)
             {
-                MonsterView monsterView = new MonsterView();
-                monsterView.reset(_parent, monster);
-                return monsterView;
+                view.reset(_parent, "stagedata/entities/" + monster.Name);
+                return view;
             }
 
             return null;

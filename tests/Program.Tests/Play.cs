@@ -34,11 +34,15 @@ namespace Program.Tests
         }
 
         /// <summary>
+        /// A first launch up to the hero shop's first pick: the opening tapped, the intro skipped.
+        /// </summary>
+        protected const string ToFirstPick = "wait 3\ntouch 640 360\nrelease\nwait 2\nclick /Game/Intro/Inside/Skip\nwait 2\n";
+
+        /// <summary>
         /// A first run: the opening, the intro skipped, the first hero picked; stage select then
         /// starts the first stage, whose Ready screen is up.
         /// </summary>
-        protected const string FirstRun = "wait 3\ntouch 640 360\nrelease\nwait 2\nclick /Game/Intro/Inside/Skip\nwait 2\n"
-            + "click /Game/HeroShop/Inside/Slots/Slot1\nwait 1\nclick /Game/HeroShop/Inside/Selected/Status/Decide\nwait 1\n"
+        protected const string FirstRun = ToFirstPick + "click /Game/HeroShop/Inside/Slots/Slot1\nwait 1\nclick /Game/HeroShop/Inside/Selected/Status/Decide\nwait 1\n"
             + "click /Game/BuyHeroConfirm/Inside/Buy/Ok\nwait 3\n";
 
         /// <summary>

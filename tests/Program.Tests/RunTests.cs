@@ -74,7 +74,8 @@ namespace Program.Tests
             string output = Play(Launch + "wait 3" + "\nshow /Game/Ready/Inside/Refill" + Go
                 + "\nclick /Game/Ready/Inside/Refill/FreeHeart\nwait 1\nshow /Game/Confirm/Inside/Desc\nclick /Game/Confirm/Inside/Ok\nwait 1"
                 + "\nclick /Game/Ready/Inside/Refill/Buy\nwait 1\nshow /Game/Ready/Inside/Start");
-            Assert.Contains("DisabledGo\n    Text \"120초 후 +5\"", Shown(output, "show /Game/Ready/Inside/Refill"));
+            // The countdown runs on the wall clock, which may pass a second while the game plays.
+            Assert.Matches("DisabledGo\n    Text \"(120|119)초 후 \\+5\"", Shown(output, "show /Game/Ready/Inside/Refill"));
             Assert.Contains("click: /Game/Ready/Inside/Start/Go is not interactable", output);
             Assert.Contains("광고 출력에 문제가 있습니다", Shown(output, "show /Game/Confirm/Inside/Desc"));
             Assert.Contains("HeartCountText \"남은 하트 : 7\"", Shown(output, "show /Game/Ready/Inside/Start"));

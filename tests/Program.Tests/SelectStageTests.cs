@@ -54,12 +54,7 @@ wait 2");
         [Fact]
         public void FirstPickOffersEveryHeroFreeWithNoWayBackAndKeepsOnlyTheConfirmedHero()
         {
-            string output = Play(@"wait 3
-touch 640 360
-release
-wait 2
-click /Game/Intro/Inside/Skip
-wait 2
+            string output = Play(ToFirstPick + @"
 show /Game/HeroShop/Inside/BackBtn
 click /Game/HeroShop/Inside/Slots/Slot3
 show /Game/HeroShop/Inside/Selected/Status

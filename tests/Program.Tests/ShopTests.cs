@@ -10,12 +10,24 @@ namespace Program.Tests
     /// </summary>
     public class ShopTests : PlayTest
     {
-
-
-
         const string ToHeroShop = @"
 click /Game/SelectStage/Inside/Bottom/HeroShopBtn
 wait 2";
+
+        /// <summary>
+        /// A first run, then back to stage select with the day's popups closed: 1,500 coins
+        /// (attendance) and 15 diamonds.
+        /// </summary>
+        const string ToStageSelect = FirstRun + BackToStageSelect;
+        /// <summary>
+        /// A restart of a player who has a hero but has not cleared the first stage.
+        /// </summary>
+        const string Restart = Launch + BackToStageSelect;
+        /// <summary>
+        /// In the hero shop, SG (second slot of the first page) to buy for coins or diamonds.
+        /// </summary>
+        const string ToBuySGByCoins = ToHeroShop + "\nclick /Game/HeroShop/Inside/Slots/Slot2\nwait 1\nclick /Game/HeroShop/Inside/Selected/Status/Buy/BuyByCoins\nwait 1";
+        const string ToBuySGByDias = ToHeroShop + "\nclick /Game/HeroShop/Inside/Slots/Slot2\nwait 1\nclick /Game/HeroShop/Inside/Selected/Status/Buy/BuyByDias\nwait 1";
 
         const string ToDiamondStore = @"
 click /Game/SelectStage/Inside/Bottom/ShopBtn
@@ -26,9 +38,9 @@ wait 2";
         [Fact]
         public void HeroShopPagesSellsAHeroForCoinsAfterTheConfirmAndUsesTheHeroDecided()
         {
-            Play((FirstRun + BackToStageSelect));
+            Play(ToStageSelect);
             Store(("1.3/Player/VillageCoins", 20000));
-            string output = Play((Launch + BackToStageSelect) + ToHeroShop + @"
+            string output = Play(Restart + ToHeroShop + @"
 click /Game/HeroShop/Inside/Next
 wait 1
 click /Game/HeroShop/Inside/Slots/Slot1
@@ -66,11 +78,7 @@ wait 3");
         [Fact]
         public void ShortOfCoinsOpensBuyCoinsForTheShortfallAndTheCoinsBoughtWithDiamondsReopenTheConfirm()
         {
-            string output = Play((FirstRun + BackToStageSelect) + ToHeroShop + @"
-click /Game/HeroShop/Inside/Slots/Slot2
-wait 1
-click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByCoins
-wait 1
+            string output = Play(ToStageSelect + ToBuySGByCoins + @"
 show /Game/BuyCoins
 click /Game/BuyCoins/Inside/Buy
 wait 1
@@ -81,11 +89,7 @@ show /Game/LackOfDiamondsConfirm");
             Assert.Equal("1500", Saved("1.3/Player/VillageCoins"));
 
             Store(("1.3/Player/VillageCoins", 19050));
-            output = Play((Launch + BackToStageSelect) + ToHeroShop + @"
-click /Game/HeroShop/Inside/Slots/Slot2
-wait 1
-click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByCoins
-wait 1
+            output = Play(Restart + ToBuySGByCoins + @"
 show /Game/BuyCoins
 click /Game/BuyCoins/Inside/Buy
 wait 1
@@ -102,11 +106,7 @@ wait 1");
         [Fact]
         public void ShortOfDiamondsOpensTheLackOfDiamondsPopupWhoseShopLeavesOutTheCoupon()
         {
-            string output = Play((FirstRun + BackToStageSelect) + ToHeroShop + @"
-click /Game/HeroShop/Inside/Slots/Slot2
-wait 1
-click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByDias
-wait 1
+            string output = Play(ToStageSelect + ToBuySGByDias + @"
 show /Game/BuyHeroConfirm
 click /Game/LackOfDiamondsConfirm/Inside/Shop
 wait 1
@@ -117,11 +117,7 @@ show /Game/BuyDiamonds");
             Assert.DoesNotContain("ItemCoupon", store);
 
             Store(("1.3/Player/Diamonds", 180));
-            Play((Launch + BackToStageSelect) + ToHeroShop + @"
-click /Game/HeroShop/Inside/Slots/Slot2
-wait 1
-click /Game/HeroShop/Inside/Selected/Status/Buy/BuyByDias
-wait 1
+            Play(Restart + ToBuySGByDias + @"
 click /Game/BuyHeroConfirm/Inside/Buy/BuyByDias
 wait 1");
             Assert.Equal("0", Saved("1.3/Player/Diamonds"));
@@ -131,7 +127,7 @@ wait 1");
         [Fact]
         public void AFreeHeroIsClaimedWithoutPayingWhileItsFreeTimeLasts()
         {
-            string output = Play((FirstRun + BackToStageSelect) + ToHeroShop + @"
+            string output = Play(ToStageSelect + ToHeroShop + @"
 click /Game/HeroShop/Inside/Next
 wait 1
 click /Game/HeroShop/Inside/Slots/Slot5
@@ -150,12 +146,7 @@ wait 1");
         [Fact]
         public void BackInTheFirstPickAsksWhetherToQuitTheGame()
         {
-            string output = Play(@"wait 3
-touch 640 360
-release
-wait 2
-click /Game/Intro/Inside/Skip
-wait 2
+            string output = Play(ToFirstPick + @"
 show /Game/HeroShop/Inside/BackBtn
 back
 wait 1
@@ -176,7 +167,7 @@ show /Game/HeroShop");
         [Fact]
         public void OptionsSaveTheSoundMusicAndLeftHandTogglesAndSignInAndOut()
         {
-            string output = Play((FirstRun + BackToStageSelect) + @"
+            string output = Play(ToStageSelect + @"
 click /Game/SelectStage/Inside/Bottom/GPGLoginBtn
 wait 1
 show /Game/SelectStage/Inside/Bottom/UserName
@@ -207,7 +198,7 @@ show /Game/SelectStage/Inside/Bottom");
         [Fact]
         public void DiamondStoreTellsThereIsNoAdWaitsForTheOfferWallAndRedeemsACoupon()
         {
-            string output = Play((FirstRun + BackToStageSelect) + ToDiamondStore + @"
+            string output = Play(ToStageSelect + ToDiamondStore + @"
 click " + Content + @"/ItemFree/GetFree
 wait 1
 show /Game/Confirm
@@ -233,7 +224,7 @@ show /Game/SelectStage/Inside/Bottom/Currency");
         [Fact]
         public void PaidPacksFailUnpaidAndTheStoreSaysItCannotSell()
         {
-            string output = Play((FirstRun + BackToStageSelect) + ToDiamondStore + @"
+            string output = Play(ToStageSelect + ToDiamondStore + @"
 click " + Content + @"/Item1/BuyByCash
 wait 1
 show /Game/Confirm
@@ -258,9 +249,9 @@ click /Game/{1}/Inside
 wait 1";
             using (ShopTests other = new ShopTests())
             {
-                other.Play((FirstRun + BackToStageSelect) + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
+                other.Play(ToStageSelect + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
             }
-            string output = Play((FirstRun + BackToStageSelect) + ToDiamondStore
+            string output = Play(ToStageSelect + ToDiamondStore
                 + string.Format(Redeem, "NOSUCHCODE", "Confirm")
                 + string.Format(Redeem, "OLD2016", "Confirm")
                 + string.Format(Redeem, "FIRSTONLY", "Confirm")
@@ -283,16 +274,16 @@ wait 1";
 show " + Content + @"/ItemFree/Timer
 click " + Content + @"/ItemFree/GetFree
 wait 1";
-            Play((FirstRun + BackToStageSelect));
+            Play(ToStageSelect);
             long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
             Store(("1.3/System/Time/AFDlastWatched", now.ToString()));
-            string output = Play((Launch + BackToStageSelect) + TryFree);
+            string output = Play(Restart + TryFree);
             Assert.Matches("Text \"[0-9]+분 [0-9]+초\"", Screen(output, Content + "/ItemFree/Timer"));
             Assert.Contains("GetFree is not interactable", output);
 
             Store(("1.3/System/Time/AFDlastWatched", (now - 700).ToString()));
             Store(("1.3/System/Time/AFDcoolEnd", (now + 3 * 3600 + 1800).ToString()));
-            output = Play((Launch + BackToStageSelect) + TryFree);
+            output = Play(Restart + TryFree);
             Assert.Matches("Text \"1시간 [0-9]+분\"", Screen(output, Content + "/ItemFree/Timer"));
             Assert.Contains("GetFree is not interactable", output);
         }

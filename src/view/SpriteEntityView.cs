@@ -1,29 +1,18 @@
-using logic;
 using misc;
 using UnityEngine;
 
 namespace view
 {
     /// <summary>
-    /// An item drawn by its sprite on a pooled "BasicEntity" object.
+    /// An item or a monster, drawn by its sprite on a pooled "BasicEntity" object.
     /// </summary>
-    public class ItemView : EntityView
+    public class SpriteEntityView : EntityView
     {
         private static ObjectPool<GameObject> _gameObjectPool = null;
 
-        public ItemView()
+        public void reset(ViewParent viewParent, string spriteFile)
         {
-        }
-
-        public void reset(ViewParent viewParent, Item body)
-        {
-            _spriteFile = "stagedata/items/" + body.getItemType().name;
-            // Items drawn with frames have only numbered sprites, as ViewHelper.getEntityIcon
-            // also assumes.
-            if(SpritesPool.loadSprite(_spriteFile) == null)
-            {
-                _spriteFile += "_0";
-            }
+            _spriteFile = spriteFile;
             loadGameObjects();
 
             base.reset(_gameObjectPool.getObject(), viewParent);
@@ -46,13 +35,13 @@ namespace view
                 () =>
                 {
                     GameObject obj = UnityEngine.Object.Instantiate(PrefabsHolder.GetPrefabs()["BasicEntity"]);
-                    obj.name = "Item";
+                    obj.name = "Entity";
                     obj.SetActive(false);
                     obj.transform.SetParent(GameObject.Find("/Entities").transform);
 
                     return obj;
                 });
-            _gameObjectPool.reserve(30);
+            _gameObjectPool.reserve(40);
         }
     }
 }
