@@ -42,7 +42,7 @@ namespace logic
         public override void recordPoint(int currentPoints)
         {
             _points = currentPoints;
-            getRecorder()?.addPoint(_recordSeq, currentPoints);
+            Stage.CurrentRecorder.addPoint(_recordSeq, currentPoints);
         }
 
         protected override void transitStageState(int stageState)
@@ -154,49 +154,37 @@ namespace logic
 
         protected override void pauseRecord()
         {
-            getRecorder()?.pause(_recordSeq);
+            Stage.CurrentRecorder.pause(_recordSeq);
         }
 
         protected override void resumeRecord()
         {
-            getRecorder()?.resume(_recordSeq);
+            Stage.CurrentRecorder.resume(_recordSeq);
         }
 
         protected override void recordCancelInput()
         {
-            getRecorder()?.addCancelInput(_recordSeq);
+            Stage.CurrentRecorder.addCancelInput(_recordSeq);
         }
 
         protected override void recordInput(bool isJump, TwoWaysControllerAct.State state, TwoWaysControllerAct.Dir dir)
         {
-            getRecorder()?.addInput(_recordSeq, isJump, state, dir);
+            Stage.CurrentRecorder.addInput(_recordSeq, isJump, state, dir);
         }
 
         protected override void recordAct(ActState act, int param, Vector3 velocity)
         {
-            getRecorder()?.addAct(_recordSeq, act, param, velocity);
+            Stage.CurrentRecorder.addAct(_recordSeq, act, param, velocity);
         }
 
         protected override void recordEffect(string name, Vector3 diff, float lifetime, bool follow)
         {
-            getRecorder()?.addEffect(_recordSeq, name, diff, lifetime, follow);
+            Stage.CurrentRecorder.addEffect(_recordSeq, name, diff, lifetime, follow);
         }
 
         protected override void recordAccX(float addSpeedX)
         {
-            getRecorder()?.addAccX(_recordSeq, addSpeedX);
-        }
-
-        /// <summary>
-        /// Only a hero on a stage records.
-        /// </summary>
-        private HeroRecorder getRecorder()
-        {
-            if (_stage == null)
-            {
-                return null;
-            }
-            return Stage.CurrentRecorder;
+            Stage.CurrentRecorder.addAccX(_recordSeq, addSpeedX);
         }
     }
 }
