@@ -281,15 +281,12 @@ namespace UnityEngine
         AssetBundle _bundle;
         readonly string _cacheFile;
 
-        public string url { get; private set; }
-
         public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null) request.Content = new ByteArrayContent(postData);
             if (headers != null)
@@ -311,7 +308,6 @@ namespace UnityEngine
 
         WWW(string url, string cacheFile)
         {
-            this.url = url;
             _cacheFile = cacheFile;
             if (File.Exists(cacheFile))
             {

@@ -41,7 +41,6 @@ namespace UnityEngine
             if (name == "on") _state = StringToHash(value ? "Idle" : "Off");
         }
         public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
-        public void SetFloat(string name, float value) { _parameters[StringToHash(name)] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
 
         T Get<T>(string name)
@@ -51,9 +50,7 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { Play(StringToHash(stateName)); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName)); }
         public void Play(int stateNameHash) { _state = stateNameHash; }
-        public void Play(int stateNameHash, int layer) { _state = stateNameHash; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -93,8 +90,6 @@ namespace UnityEngine
         public bool bypassListenerEffects { get; set; }
         public bool bypassReverbZones { get; set; }
         public float dopplerLevel { get; set; } = 1f;
-
-        public float time { get { return _playing ? Time.time - _startTime : 0f; } }
 
         /// <summary>
         /// True from Play until the clip's length has passed (a looping source until Stop); a
@@ -163,7 +158,6 @@ namespace UnityEngine
         public void Play() { isPlaying = true; isPaused = false; }
         public void Pause() { isPaused = true; isPlaying = false; }
         public void Stop() { isPlaying = false; isPaused = false; }
-        public void Clear() { }
     }
 
     public class CanvasGroup : Component

@@ -215,7 +215,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
 
         internal virtual Component CloneComponent()
         {
@@ -289,11 +288,7 @@ namespace UnityEngine
         /// </summary>
         public Quaternion rotation { get; set; } = Quaternion.identity;
 
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value); }
-        }
+        public Transform parent { get { return _parent; } }
 
         public int childCount { get { return _children.Count; } }
 

@@ -86,8 +86,6 @@ namespace UnityEngine
         /// </summary>
         internal static void Unload() { _store = null; }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-
         public static int GetInt(string key, int defaultValue)
         {
             int value;
