@@ -1,5 +1,5 @@
 // Stand-in for the game's backend, the REST API under /prod that logic.Networks calls: it keeps
-// the players, attendance, notice confirmations, daily stage ranks, daily contests and coupon uses
+// the attendance, notice confirmations, daily stage ranks, daily contests and coupon uses
 // in memory and computes each reply from the requests it got. The reply formats that the game's
 // code does not fix are the ones its parsers read: StageRankCache (/getdailyrank), DailyContestCache
 // (/dc/*) and Shop (/askredeem, /getuserreward), as written at the top of those files.
@@ -26,16 +26,12 @@ namespace Server
 
         class User
         {
-            public JsonNode login;
-            public string gamerID = string.Empty;
-            public long focusTimeMS;
             public SortedSet<DateTime> attendedDays = new SortedSet<DateTime>();
         }
 
         string _dataPath;
         string _noticeFile;
         Dictionary<string, User> _users = new Dictionary<string, User>();
-        List<JsonNode> _purchases = new List<JsonNode>();
         Dictionary<long, HashSet<string>> _noticeConfirms = new Dictionary<long, HashSet<string>>();
 
         public Backend(string dataPath, string noticeFile)
@@ -50,15 +46,18 @@ namespace Server
             JsonNode request = body.Length > 0 ? JsonNode.Parse(body) : new JsonObject();
             switch (path)
             {
-            case "/login": return login(request);
-            case "/logpurchase": return logPurchase(request);
+            // The login, purchases, sign-in and focus time are only taken: the game reads nothing
+            // of them back, and clears its focus-time remainder only on the exact reply "ok".
+            case "/login":
+            case "/logpurchase":
+            case "/google":
+                return done();
+            case "/addfocustime": return Reply.ok("\"ok\"");
             case "/getlatestnotice": return getLatestNotice(_noticeFile);
             case "/testgetlatestnotice": return getLatestNotice("testnotice.json");
-            case "/google": return setGoogle(request);
             case "/confirmnotice": return confirmNotice(request);
             case "/getuserinfo": return getUserInfo(request);
             case "/getconfirmcount": return getConfirmCount(request);
-            case "/addfocustime": return addFocusTime(request);
             case "/askredeem": return askRedeem(request);
             case "/getuserreward": return getUserReward(request);
             case "/putdailyrankvalue": return putDailyRankValue(request);
@@ -144,26 +143,6 @@ namespace Server
 
         // ------------------------------------------------------------------ players
 
-        Reply login(JsonNode request)
-        {
-            JsonNode item = request["Item"];
-            user(str(item, "srid")).login = item.DeepClone();
-            return done();
-        }
-
-        Reply logPurchase(JsonNode request)
-        {
-            user(str(request, "srid"));
-            _purchases.Add(request.DeepClone());
-            return done();
-        }
-
-        Reply setGoogle(JsonNode request)
-        {
-            user(str(request, "srid")).gamerID = str(request, "gamerID");
-            return done();
-        }
-
         /// <summary>
         /// The player's role, as a JSON string: "SuperTester" or "Tester" for the srids listed in
         /// data/testers.json, "User" for everyone else.
@@ -171,19 +150,8 @@ namespace Server
         Reply getUserInfo(JsonNode request)
         {
             string srid = str(request, "srid");
-            user(srid);
             JsonNode role = readData("testers.json")[srid];
             return Reply.ok(JsonSerializer.Serialize(role == null ? "User" : role.GetValue<string>()));
-        }
-
-        /// <summary>
-        /// Adds the focus time (ms) to the player's total; the game clears its remainder only on
-        /// the exact reply "ok" (with the quotes).
-        /// </summary>
-        Reply addFocusTime(JsonNode request)
-        {
-            user(str(request, "srid")).focusTimeMS += num(request, "ft");
-            return Reply.ok("\"ok\"");
         }
 
         // ------------------------------------------------------------------ notices
