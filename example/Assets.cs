@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using logic;
@@ -111,10 +112,19 @@ namespace Example
         }
 
         /// <summary>
-        /// The fixed names, a face per hero, and the names the game's data uses: the chapters'
-        /// backgrounds, and in every stage under level/ its background layers, lane and wall
-        /// tiles, shop-boost icons and placed entities (the event stages that the server serves
-        /// use the same art).
+        /// The sprite folder of the names that the game's data gives under each key: the
+        /// backgrounds of chapters and stages, the lane and wall tiles, the shop boosts' icons and
+        /// images, and the first entry of each placed element.
+        /// </summary>
+        static readonly Dictionary<string, string> _folders = new Dictionary<string, string> {
+            { "BGs", "backgrounddata/" }, { "laneUnits", "stagedata/lanes/" }, { "wallUnits", "stagedata/walls/" },
+            { "icon", "interfacedata/" }, { "image", "interfacedata/" }, { "items", "stagedata/items/" },
+            { "equipments", "stagedata/equipments/" }, { "obstacles", "stagedata/entities/" }, { "monsters", "stagedata/entities/" },
+        };
+
+        /// <summary>
+        /// The fixed names, a face per hero, and the names in the game's data (the chapter list and
+        /// the stages; the event stages that the server serves use the same art).
         /// </summary>
         static SortedSet<string> sprites()
         {
@@ -123,110 +133,37 @@ namespace Example
             {
                 keys.Add("interfacedata/face_" + misc.Helper.GetHeroName(hero));
             }
-
-            string chapters = Path.Combine(EngineHost.ResourcesPath, "chapters.json");
-            if (File.Exists(chapters))
+            foreach (string file in Directory.GetFiles(EngineHost.ResourcesPath, "*.json", SearchOption.AllDirectories))
             {
-                foreach (JsonNode chapter in JsonNode.Parse(File.ReadAllText(chapters))["chapters"].AsArray())
-                {
-                    foreach (JsonNode bg in chapter["BGs"].AsArray())
-                    {
-                        keys.Add("backgrounddata/" + (string)bg);
-                    }
-                }
-            }
-
-            foreach (string folder in Directory.GetDirectories(Path.Combine(EngineHost.ResourcesPath, "level")))
-            {
-                foreach (string file in Directory.GetFiles(folder, "*.json"))
-                {
-                    addStageSprites(JsonNode.Parse(File.ReadAllText(file)), keys);
-                }
+                addNames(JsonNode.Parse(File.ReadAllText(file)), null, keys);
             }
             return keys;
         }
 
-        static void addStageSprites(JsonNode root, SortedSet<string> keys)
-        {
-            JsonNode config = root["config"];
-            if (config != null && config["BGs"] != null)
-            {
-                foreach (JsonNode bg in config["BGs"].AsArray())
-                {
-                    foreach (JsonNode layer in bg["layers"].AsArray())
-                    {
-                        keys.Add("backgrounddata/" + (string)layer["sprite"]);
-                    }
-                }
-                foreach (KeyValuePair<string, JsonNode> unit in config["laneUnits"].AsObject())
-                {
-                    addFiles(unit.Value["images"], "stagedata/lanes/", keys);
-                }
-                foreach (KeyValuePair<string, JsonNode> unit in config["wallUnits"].AsObject())
-                {
-                    foreach (KeyValuePair<string, JsonNode> type in unit.Value.AsObject())
-                    {
-                        addFiles(type.Value, "stagedata/walls/", keys);
-                    }
-                }
-                if (config["shopBoosts"] != null)
-                {
-                    foreach (JsonNode boost in config["shopBoosts"].AsArray())
-                    {
-                        keys.Add("interfacedata/" + (string)boost["icon"]);
-                        keys.Add("interfacedata/" + (string)boost["image"]);
-                    }
-                }
-            }
-            addElements(root, keys);
-        }
-
-        static void addFiles(JsonNode files, string prefix, SortedSet<string> keys)
-        {
-            foreach (JsonNode file in files.AsArray())
-            {
-                if (file is JsonArray)
-                {
-                    addFiles(file, prefix, keys);
-                }
-                else
-                {
-                    keys.Add(prefix + (string)file);
-                }
-            }
-        }
-
         /// <summary>
-        /// The names of the items, obstacles, monsters and equipments placed anywhere in a module.
+        /// Adds every string under a key of _folders in that key's folder (a placed element's one
+        /// string is its name).
         /// </summary>
-        static void addElements(JsonNode node, SortedSet<string> keys)
+        static void addNames(JsonNode node, string folder, SortedSet<string> keys)
         {
             if (node is JsonObject)
             {
                 foreach (KeyValuePair<string, JsonNode> pair in node.AsObject())
                 {
-                    string prefix = pair.Key == "items" ? "stagedata/items/"
-                        : pair.Key == "equipments" ? "stagedata/equipments/"
-                        : (pair.Key == "obstacles" || pair.Key == "monsters") ? "stagedata/entities/" : null;
-                    if (prefix != null && pair.Value is JsonArray)
-                    {
-                        foreach (JsonNode element in pair.Value.AsArray())
-                        {
-                            keys.Add(prefix + (string)element[0]);
-                        }
-                    }
-                    else
-                    {
-                        addElements(pair.Value, keys);
-                    }
+                    string inner;
+                    addNames(pair.Value, _folders.TryGetValue(pair.Key, out inner) ? inner : folder, keys);
                 }
             }
             else if (node is JsonArray)
             {
                 foreach (JsonNode child in node.AsArray())
                 {
-                    addElements(child, keys);
+                    addNames(child, folder, keys);
                 }
+            }
+            else if (folder != null && node.GetValueKind() == JsonValueKind.String)
+            {
+                keys.Add(folder + (string)node);
             }
         }
     }

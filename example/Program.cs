@@ -4,7 +4,7 @@
 //   wait SECONDS    run the game for that long (60 frames a second; none while paused)
 //   click PATH      tap the button at PATH: its onClick runs when the object is active and not on
 //                   a hidden panel, the button is enabled and interactable, and /EventSystem is
-//                   active
+//                   active; what its handler throws is logged (one line) and the game goes on
 //   touch X Y       put a finger down at screen pixel (X, Y) (1280 x 720, origin bottom-left)
 //   release         lift it
 //   back            the Android back key (Escape)
@@ -178,8 +178,8 @@ namespace Example
         /// </summary>
         static GameObject target(string path, string command)
         {
-            GameObject obj = find(path);
-            GameObject eventSystem = find("/EventSystem");
+            GameObject obj = EngineHost.Find(path);
+            GameObject eventSystem = EngineHost.Find("/EventSystem");
             Transform panel = obj == null ? null : hiddenPanel(obj.transform);
             string refused = obj == null ? "no object " + path
                 : !obj.activeInHierarchy ? path + " is not active"
@@ -207,7 +207,15 @@ namespace Example
                 Console.WriteLine("click: " + path + " is not interactable");
                 return;
             }
-            button.onClick.Invoke();
+            // The engine's event system logs what a click's handler throws, and the game goes on.
+            try
+            {
+                button.onClick.Invoke();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("click: " + path + ": its handler threw " + e.GetType().Name + " (" + e.Message + ")");
+            }
             frame();
         }
 
@@ -234,7 +242,7 @@ namespace Example
                 }
                 return;
             }
-            GameObject obj = find(path);
+            GameObject obj = EngineHost.Find(path);
             if (obj == null)
             {
                 Console.WriteLine("show: no object " + path);
@@ -253,7 +261,8 @@ namespace Example
             {
                 return;
             }
-            string text = t.GetComponent<Text>().text;
+            Text component;
+            string text = t.gameObject.TryGetComponent(out component) ? component.text : null;
             Console.WriteLine(new string(' ', depth * 2) + t.name + place(t)
                 + (string.IsNullOrEmpty(text) ? string.Empty : " \"" + text.Replace("\n", "\\n") + "\""));
             foreach (Transform child in t)
@@ -289,7 +298,12 @@ namespace Example
         /// </summary>
         static bool isHidden(Transform t)
         {
-            AnimatorStateInfo state = t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+            Animator animator;
+            if (!t.gameObject.TryGetComponent(out animator))
+            {
+                return false;
+            }
+            AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
             return state.IsName("Finish") || state.IsName("Off");
         }
 
@@ -300,76 +314,6 @@ namespace Example
                 if (isHidden(t))
                 {
                     return t;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// The object at this path ("/Root/Child/...", "Child[2]" for the second child of that
-        /// name; without the leading slash the first name may also be found deeper), without
-        /// making missing objects as GameObject.Find would.
-        /// </summary>
-        public static GameObject find(string path)
-        {
-            string[] names = path.Trim('/').Split('/');
-            foreach (GameObject root in EngineHost.Roots)
-            {
-                Transform t = root.name == names[0] ? under(root.transform, names) : null;
-                if (t == null && !path.StartsWith("/"))
-                {
-                    t = deep(root.transform, names);
-                }
-                if (t != null)
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
-
-        static Transform under(Transform t, string[] names)
-        {
-            for (int i = 1; i < names.Length && t != null; ++i)
-            {
-                t = child(t, names[i]);
-            }
-            return t;
-        }
-
-        /// <summary>
-        /// The child of that name, or for "name[n]" the n-th child of that name.
-        /// </summary>
-        static Transform child(Transform t, string name)
-        {
-            int n = 1;
-            int bracket = name.LastIndexOf('[');
-            if (name.EndsWith("]") && bracket > 0 && int.TryParse(name.Substring(bracket + 1, name.Length - bracket - 2), out n))
-            {
-                name = name.Substring(0, bracket);
-            }
-            foreach (Transform c in t)
-            {
-                if (c.name == name && --n == 0)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        static Transform deep(Transform t, string[] names)
-        {
-            foreach (Transform c in t)
-            {
-                Transform found = c.name == names[0] ? under(c, names) : null;
-                if (found == null)
-                {
-                    found = deep(c, names);
-                }
-                if (found != null)
-                {
-                    return found;
                 }
             }
             return null;

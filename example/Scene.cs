@@ -19,25 +19,7 @@ namespace Example
             holders.AddComponent<MaterialsHolder>();
             holders.AddComponent<AnimatorsHolder>().Controllers.AddRange(Assets.controllers());
 
-            GameObject bgm = new GameObject("BGM");
-            bgm.AddComponent<AudioSource>();
-            bgm.AddComponent<BGMScript>();
-
-            new GameObject("AudioSourcePool");
-            new GameObject("EventSystem");
-
-            GameObject scenes = new GameObject("Scenes");
-            GameObject cover = new GameObject("Cover");
-            cover.transform.SetParent(scenes.transform);
-            cover.AddComponent<Animator>();
-            new GameObject("Logo").transform.SetParent(scenes.transform);
-
-            new GameObject("Game");
-            new GameObject("Interface");
-            new GameObject("Background");
-            new GameObject("Effects");
-            new GameObject("Entities");
-
+            new GameObject("BGM").AddComponent<BGMScript>();
             new GameObject("ManagerScript").AddComponent<ManagerScript>();
         }
     }

@@ -122,6 +122,23 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// The object's component of this type, if it has one; nothing is added.
+        /// </summary>
+        public bool TryGetComponent<T>(out T component)
+        {
+            foreach (Component c in _components)
+            {
+                if (c is T)
+                {
+                    component = (T)(object)c;
+                    return true;
+                }
+            }
+            component = default(T);
+            return false;
+        }
+
+        /// <summary>
         /// Gives the object's component of this type; the scene would hold it, so a blank one is
         /// added when it is absent (a blank renderer is a sprite renderer).
         /// </summary>
@@ -370,7 +387,8 @@ namespace UnityEngine
         public Transform FindChild(string path) { return Find(path); }
 
         /// <summary>
-        /// Finds an existing descendant by relative path without making anything.
+        /// Finds an existing descendant by relative path without making anything; "name[n]" is
+        /// the n-th child of that name (the host's way to tell like-named children apart).
         /// </summary>
         internal Transform FindExisting(string path)
         {
@@ -378,10 +396,15 @@ namespace UnityEngine
             foreach (string part in path.Split('/'))
             {
                 if (part.Length == 0) continue;
+                string name = part;
+                int n;
+                int bracket = part.LastIndexOf('[');
+                if (bracket > 0 && part.EndsWith("]") && int.TryParse(part.Substring(bracket + 1, part.Length - bracket - 2), out n)) name = part.Substring(0, bracket);
+                else n = 1;
                 Transform next = null;
                 foreach (Transform c in t._children)
                 {
-                    if (c.name == part && !c.destroyed) { next = c; break; }
+                    if (c.name == name && !c.destroyed && --n == 0) { next = c; break; }
                 }
                 if (next == null) return null;
                 t = next;

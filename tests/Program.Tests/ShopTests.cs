@@ -179,6 +179,7 @@ click /Game/Option/Inside/Left/Off
 click /Game/Option/Inside/Google/On
 wait 1
 show /Game/Option
+click /Game/Option/Inside/Google/Off
 click /Game/Option/Inside/Close
 wait 1
 show /Game/SelectStage/Inside/Bottom");
@@ -189,6 +190,8 @@ show /Game/SelectStage/Inside/Bottom");
             Assert.Contains("Music\n      Off", options);
             Assert.Contains("Left\n      On", options);
             Assert.Contains("Google\n      Off", options);
+            // Signed out, Google/Off has no handler: the tap is logged and the game goes on.
+            Assert.StartsWith("click: /Game/Option/Inside/Google/Off: its handler threw NullReferenceException", After(output, "click /Game/Option/Inside/Google/Off"));
             Assert.Contains("GPGLoginBtn", Screen(output, "/Game/SelectStage/Inside/Bottom"));
             Assert.Equal("0", Saved("1.3/Option/Sound"));
             Assert.Equal("0", Saved("1.3/Option/Music"));
