@@ -114,7 +114,7 @@ namespace Example
         /// <summary>
         /// The sprite folder of the names that the game's data gives under each key: the
         /// backgrounds of chapters and stages, the lane and wall tiles, the shop boosts' icons and
-        /// images, and the first entry of each placed element.
+        /// images, and the names of the placed elements.
         /// </summary>
         static readonly Dictionary<string, string> _folders = new Dictionary<string, string> {
             { "BGs", "backgrounddata/" }, { "laneUnits", "stagedata/lanes/" }, { "wallUnits", "stagedata/walls/" },
