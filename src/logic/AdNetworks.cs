@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine.Advertisements;
 using misc;
 
@@ -6,9 +8,8 @@ namespace logic
     /// <summary>
     /// Ads wrapper over two networks, "ua" (UnityEngine.Advertisements) and "vg" (Vungle). Each
     /// request picks a network by the weights in PlayerData's AdNetworkPortion (set from the
-    /// settings) and counts the request in AdNetworksCount. Neither SDK stand-in has an ad to play:
-    /// Advertisement is never ready and Vungle offers no ad call, so every request ends unplayed and
-    /// a rewarded request reports failure.
+    /// settings) and counts the request in AdNetworksCount. An ad is shown through the network
+    /// drawn; when that network has none ready, the request fails.
     /// </summary>
     public class AdNetworks
     {
@@ -17,12 +18,20 @@ namespace logic
         static AdNetworks _instance = null;
 
         /// <summary>
-        /// Set while a rewarded request is under way, so that a second tap is dropped.
+        /// Set from the request until the network tells that the ad ended, so that a second tap
+        /// is dropped.
         /// </summary>
         bool _isAdShowing = false;
 
+        /// <summary>
+        /// What to do when the ad last shown ends: Finished gives its reward, Failed its failure,
+        /// Skipped neither.
+        /// </summary>
+        Action<ShowResult> _onAdEnd = null;
+
         private AdNetworks()
         {
+            Vungle.onAdFinishedEvent += onVungleAdFinished;
         }
 
         public static AdNetworks Instance()
@@ -59,12 +68,7 @@ namespace logic
             {
                 return;
             }
-            string network = pickNetwork();
-            PlayerData.AddOneToAdNetworksCount(network, "interstitial");
-            if (!isReady(network))
-            {
-                PlayerData.AddOneToAdNetworksCount(network, "interstitialFail");
-            }
+            show("interstitial", null, null, null);
         }
 
         /// <summary>
@@ -73,6 +77,15 @@ namespace logic
         /// </summary>
         public void showIncentivized(VoidFunc onDone, VoidFunc onFail, string alertText)
         {
+            show("incentivized", onDone, onFail, alertText);
+        }
+
+        /// <summary>
+        /// Shows an ad of the kind ("interstitial", or "incentivized" with its alertText) through
+        /// a drawn network, counting the request under kind and an ad not shown under kind + "Fail".
+        /// </summary>
+        void show(string kind, VoidFunc onDone, VoidFunc onFail, string alertText)
+        {
             if (_isAdShowing)
             {
                 return;
@@ -80,28 +93,57 @@ namespace logic
             _isAdShowing = true;
 
             string network = pickNetwork();
-            PlayerData.AddOneToAdNetworksCount(network, "incentivized");
-            if (!isReady(network))
+            PlayerData.AddOneToAdNetworksCount(network, kind);
+            _onAdEnd = (ShowResult result) =>
             {
-                PlayerData.AddOneToAdNetworksCount(network, "incentivizedFail");
-            }
+                _isAdShowing = false;
+                if (result == ShowResult.Finished && onDone != null)
+                {
+                    onDone();
+                }
+                if (result == ShowResult.Failed)
+                {
+                    PlayerData.AddOneToAdNetworksCount(network, kind + "Fail");
+                    if (onFail != null)
+                    {
+                        onFail();
+                    }
+                }
+            };
 
-            // Even a ready network has no play call in its stand-in, so the request ends here
-            // unwatched.
-            _isAdShowing = false;
-            if (onFail != null)
-            {
-                onFail();
-            }
-        }
-
-        bool isReady(string network)
-        {
+            bool incentivized = alertText != null;
             if (network == "ua")
             {
-                return Advertisement.IsReady();
+                string placement = incentivized ? "rewardedVideo" : "video";
+                if (Advertisement.IsReady(placement))
+                {
+                    Advertisement.Show(placement, new ShowOptions { resultCallback = _onAdEnd });
+                    return;
+                }
             }
-            return false;
+            else if (Vungle.isAdvertAvailable())
+            {
+                Dictionary<string, object> options = new Dictionary<string, object>();
+                options["incentivized"] = incentivized;
+                if (incentivized)
+                {
+                    options["alertTitle"] = Text.vungle_alertTitle;
+                    options["alertText"] = alertText;
+                    options["closeText"] = Text.vungle_closeText;
+                    options["continueText"] = Text.vungle_continueText;
+                }
+                Vungle.playAdWithOptions(options);
+                return;
+            }
+            _onAdEnd(ShowResult.Failed);
+        }
+
+        /// <summary>
+        /// A Vungle ad left before its end counts as skipped.
+        /// </summary>
+        void onVungleAdFinished(AdFinishedEventArgs args)
+        {
+            _onAdEnd(args.IsCompletedView ? ShowResult.Finished : ShowResult.Skipped);
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 // Stand-in for the GameAnalytics SDK (GameAnalyticsSDK): only the members the game's scripts
-// call. Nothing is sent anywhere: each call is recorded in memory (RecordedEvents) and logged as
-// one line to the console.
+// call. Nothing is sent anywhere: each call is logged as one line to the console.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace GameAnalyticsSDK
@@ -22,9 +20,6 @@ namespace GameAnalyticsSDK
 
     public static class GameAnalytics
     {
-        /// <summary>One line per call received, oldest first. Lock on the list to read it while calls may arrive.</summary>
-        public static readonly List<string> RecordedEvents = new List<string>();
-
         public static void SetCustomId(string customId)
         {
             Record("SetCustomId " + customId);
@@ -92,10 +87,6 @@ namespace GameAnalyticsSDK
 
         private static void Record(string line)
         {
-            lock (RecordedEvents)
-            {
-                RecordedEvents.Add(line);
-            }
             Console.WriteLine("[GameAnalytics stand-in] " + line);
         }
     }

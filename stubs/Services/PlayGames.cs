@@ -8,13 +8,8 @@ namespace GooglePlayGames.BasicApi
 {
     public enum CommonStatusCodes
     {
-        Success,
         SignInRequired,
-        NetworkError,
-        InternalError,
-        Error,
-        Timeout,
-        Canceled
+        Error
     }
 }
 

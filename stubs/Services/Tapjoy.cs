@@ -1,6 +1,6 @@
 // Stand-in for the offer-wall SDK (TapjoyUnity): only the members the game's scripts call.
-// Connecting is local (no network); the offer wall never has content, so the game stays in its
-// "waiting" state for the offer-wall button.
+// Connecting is local (no network); a placement has content once requested, and showing it shows
+// a blank offer wall (a log line) that uses the content up.
 using System;
 
 namespace TapjoyUnity
@@ -11,8 +11,6 @@ namespace TapjoyUnity
 
         /// <summary>Raised by Connect once the local connection is made.</summary>
         public static event OnConnectSuccessHandler OnConnectSuccess;
-
-        private static string _userId;
 
         public static bool IsConnected { get; private set; }
 
@@ -35,15 +33,15 @@ namespace TapjoyUnity
 
         public static void SetUserID(string userId)
         {
-            _userId = userId;
-            Console.WriteLine("[Tapjoy stand-in] SetUserID: " + _userId);
+            Console.WriteLine("[Tapjoy stand-in] SetUserID: " + userId);
         }
     }
 
-    /// <summary>An offer-wall placement. The stand-in never has content for it.</summary>
+    /// <summary>An offer-wall placement.</summary>
     public class TJPlacement
     {
         private readonly string _name;
+        private bool _isContentReady;
 
         private TJPlacement(string name)
         {
@@ -55,20 +53,23 @@ namespace TapjoyUnity
             return new TJPlacement(name);
         }
 
-        /// <summary>Always false: there is no offer-wall content in the stand-in.</summary>
+        /// <summary>True from RequestContent until ShowContent.</summary>
         public bool IsContentReady()
         {
-            return false;
+            return _isContentReady;
         }
 
         public void RequestContent()
         {
-            Console.WriteLine("[Tapjoy stand-in] RequestContent(" + _name + "): no offer-wall content available");
+            _isContentReady = true;
+            Console.WriteLine("[Tapjoy stand-in] RequestContent(" + _name + "): content ready");
         }
 
+        /// <summary>Shows the blank offer wall and uses the content up.</summary>
         public void ShowContent()
         {
-            Console.WriteLine("[Tapjoy stand-in] ShowContent(" + _name + "): nothing to show");
+            _isContentReady = false;
+            Console.WriteLine("[Tapjoy stand-in] ShowContent(" + _name + "): a blank offer wall");
         }
     }
 }

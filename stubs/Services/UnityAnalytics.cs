@@ -1,6 +1,5 @@
 // Stand-in for the Unity Analytics API (UnityEngine.Analytics): only the members the game's
-// scripts call. Nothing is sent anywhere: each accepted call is recorded in memory
-// (RecordedEvents) and logged as one line to the console.
+// scripts call. Nothing is sent anywhere: each accepted call is logged as one line to the console.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,9 +18,6 @@ namespace UnityEngine.Analytics
     {
         /// <summary>The most parameters one custom event may carry; the game's events use exactly this many.</summary>
         public const int MaxCustomEventParameters = 10;
-
-        /// <summary>One line per accepted call, oldest first. Lock on the list to read it while calls may arrive.</summary>
-        public static readonly List<string> RecordedEvents = new List<string>();
 
         /// <summary>
         /// Records the event. An empty name gives InvalidData, more than MaxCustomEventParameters
@@ -67,10 +63,6 @@ namespace UnityEngine.Analytics
 
         private static void Record(string line)
         {
-            lock (RecordedEvents)
-            {
-                RecordedEvents.Add(line);
-            }
             Console.WriteLine("[Analytics stand-in] " + line);
         }
 

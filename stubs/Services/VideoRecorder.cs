@@ -1,24 +1,16 @@
 // Stand-in for the gameplay-video recording SDK, for the game's EveryplayManager to call. It keeps
-// the recording state and metadata in memory; nothing is captured, and there is no video service,
-// so showing and sharing only log.
+// the recording state in memory; nothing is captured, and there is no video service, so the
+// metadata is dropped and showing and sharing only log.
 using System;
-using System.Collections.Generic;
 
 namespace Recorder
 {
     public static class VideoRecorder
     {
-        private static readonly Dictionary<string, int> _metadata = new Dictionary<string, int>();
         private static bool _isRecording;
         private static bool _hasRecording;
 
-        /// <summary>The metadata set on the current recording.</summary>
-        public static IReadOnlyDictionary<string, int> Metadata
-        {
-            get { return _metadata; }
-        }
-
-        /// <summary>Starts a new recording, dropping the previous one and its metadata.</summary>
+        /// <summary>Starts a new recording, dropping the previous one.</summary>
         public static void StartRecording()
         {
             if (_isRecording)
@@ -27,7 +19,6 @@ namespace Recorder
             }
             _isRecording = true;
             _hasRecording = false;
-            _metadata.Clear();
             Console.WriteLine("[VideoRecorder stand-in] recording started");
         }
 
@@ -55,11 +46,6 @@ namespace Recorder
 
         public static void SetMetadata(string key, int value)
         {
-            if (key == null)
-            {
-                return;
-            }
-            _metadata[key] = value;
         }
 
         public static void ShowSharing()
@@ -73,12 +59,11 @@ namespace Recorder
             Console.WriteLine("[VideoRecorder stand-in] Show: no video service");
         }
 
-        /// <summary>Stops any recording and drops the recording and its metadata.</summary>
+        /// <summary>Stops any recording and drops the recording.</summary>
         public static void Reset()
         {
             _isRecording = false;
             _hasRecording = false;
-            _metadata.Clear();
         }
     }
 }

@@ -67,20 +67,23 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void OutOfPlayHeartsGoIsOffAndHeartsComeByDiamondsOrByWaitingButNotByTheMissingAd()
+        public void OutOfPlayHeartsGoIsOffAndHeartsComeByDiamondsByAnAdOrByWaiting()
         {
             Play(FirstRun);
             Store(("1.3/System/PlayHeartsCount", 0));
             string output = Play(Launch + "wait 3" + "\nshow /Game/Ready/Inside/Refill" + Go
-                + "\nclick /Game/Ready/Inside/Refill/FreeHeart\nwait 1\nshow /Game/Confirm/Inside/Desc\nclick /Game/Confirm/Inside/Ok\nwait 1"
                 + "\nclick /Game/Ready/Inside/Refill/Buy\nwait 1\nshow /Game/Ready/Inside/Start");
             // The countdown runs on the wall clock, which may pass a second while the game plays.
             Assert.Matches("DisabledGo\n    Text \"(120|119)초 후 \\+5\"", Shown(output, "show /Game/Ready/Inside/Refill"));
             Assert.Contains("click: /Game/Ready/Inside/Start/Go is not interactable", output);
-            Assert.Contains("광고 출력에 문제가 있습니다", Shown(output, "show /Game/Confirm/Inside/Desc"));
             Assert.Contains("HeartCountText \"남은 하트 : 7\"", Shown(output, "show /Game/Ready/Inside/Start"));
             Assert.Equal("7", Saved("1.3/System/PlayHeartsCount"));
             Assert.Equal("5", Saved("1.3/Player/Diamonds"));
+
+            // An ad watched to the end gives its 7 hearts.
+            Store(("1.3/System/PlayHeartsCount", 0));
+            Play(Launch + "wait 3" + "\nclick /Game/Ready/Inside/Refill/FreeHeart\nwait 1");
+            Assert.Equal("7", Saved("1.3/System/PlayHeartsCount"));
 
             // The refill timer started 121 s ago has run out by the next visit: 5 hearts.
             long started = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - 121;
@@ -128,14 +131,16 @@ namespace Program.Tests
         [Fact]
         public void ReachingTheEndGradesTheStageBanksItsCoinsAndSavesDistanceAndCollections()
         {
-            string output = Play(FirstRun + ClearW1S1 + "\nshow /Game/Complete");
+            string output = Play(FirstRun + ClearW1S1 + "\nshow /Game/Complete\nclick /Game/Complete/CompleteInfo/AdDoubleBtn\nwait 1\nshow /Game/Complete/CompleteInfo/Coin");
             string complete = Shown(output, "show /Game/Complete");
             Assert.Contains("Result \"24/32\"", complete);
             Assert.Contains("Count \"120\"", complete);
             Assert.Contains("\n  Next\n", complete);
+            // The ad watched to the end doubles the stage's coins.
+            Assert.Contains("Count \"240\"", Shown(output, "show /Game/Complete/CompleteInfo/Coin"));
             Assert.Equal("2", Saved("1.3/Player/Chapter/W1/S1/BestGrade"));
             Assert.Equal("10000", Saved("1.3/Player/Chapter/W1/S1/Dist"));
-            Assert.Equal("120", Saved("1.3/Player/VillageCoins"));
+            Assert.Equal("240", Saved("1.3/Player/VillageCoins"));
             Assert.Equal("24", Saved("1.3/CLTD/I/coin"));
         }
 

@@ -196,15 +196,12 @@ show /Game/SelectStage/Inside/Bottom");
         }
 
         [Fact]
-        public void DiamondStoreTellsThereIsNoAdWaitsForTheOfferWallAndRedeemsACoupon()
+        public void DiamondStoreOpensTheOfferWallAndRedeemsACoupon()
         {
             string output = Play(ToStageSelect + ToDiamondStore + @"
-click " + Content + @"/ItemFree/GetFree
-wait 1
-show /Game/Confirm
-click /Game/Confirm/Inside/Ok
-wait 1
 show " + Content + @"/ItemOffer
+click " + Content + @"/ItemOffer/OfferWall
+wait 1
 type " + Content + @"/ItemCoupon/Back/InputField WELCOME
 click " + Content + @"/ItemCoupon/Use
 wait 1
@@ -214,8 +211,8 @@ wait 1
 click /Game/BuyDiamonds/Inside/Close
 wait 1
 show /Game/SelectStage/Inside/Bottom/Currency");
-            Assert.Contains(Shown(logic.Text.confirmPopup[4]), Screen(output, "/Game/Confirm"));
-            Assert.Contains("Text \"" + logic.Text.offerWallWaiting, Screen(output, Content + "/ItemOffer"));
+            Assert.Contains("Text \"" + logic.Text.offerWallReady + "\"", Screen(output, Content + "/ItemOffer"));
+            Assert.Contains("ShowContent(DiamondOfferWall)", After(output, "click " + Content + "/ItemOffer/OfferWall"));
             Assert.Contains(Shown(string.Format(logic.Text.successToGetRedeem, string.Format(logic.Text.diamond, 50))), Screen(output, "/Game/ResourceConfirm"));
             Assert.Contains("Diamonds \"65\"", Screen(output, "/Game/SelectStage/Inside/Bottom/Currency"));
             Assert.Equal("65", Saved("1.3/Player/Diamonds"));
@@ -274,13 +271,21 @@ wait 1";
 show " + Content + @"/ItemFree/Timer
 click " + Content + @"/ItemFree/GetFree
 wait 1";
-            Play(ToStageSelect);
-            long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
-            Store(("1.3/System/Time/AFDlastWatched", now.ToString()));
-            string output = Play(Restart + TryFree);
+            // The ad, watched to the end, gives the settings' 2 diamonds and starts the cool-down.
+            string output = Play(ToStageSelect + ToDiamondStore + @"
+click " + Content + @"/ItemFree/GetFree
+wait 1
+click /Game/Confirm/Inside/Ok
+wait 1
+show " + Content + @"/ItemFree/Timer
+click " + Content + @"/ItemFree/GetFree
+wait 1");
+            Assert.Equal("17", Saved("1.3/Player/Diamonds"));
+            Assert.Equal(3600, long.Parse(Saved("1.3/System/Time/AFDcoolEnd")) - long.Parse(Saved("1.3/System/Time/AFDlastWatched")));
             Assert.Matches("Text \"[0-9]+분 [0-9]+초\"", Screen(output, Content + "/ItemFree/Timer"));
             Assert.Contains("GetFree is not interactable", output);
 
+            long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
             Store(("1.3/System/Time/AFDlastWatched", (now - 700).ToString()));
             Store(("1.3/System/Time/AFDcoolEnd", (now + 3 * 3600 + 1800).ToString()));
             output = Play(Restart + TryFree);
