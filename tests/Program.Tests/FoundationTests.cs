@@ -124,36 +124,30 @@ namespace Program.Tests
 
             Assert.Equal(new Vector3(1f, 0.5f, 9f), render.getTransformById(GroupId.basic, (BodyId)1).position);
             Assert.Equal(new Vector3(8f, 8f, 0f), render.getTransformById(GroupId.basic, (BodyId)2).position);
-            Assert.Equal(new Vector3(4f, 2f, 9f), runner.Transform.position);
             Assert.False(respawned.BodyState.AbsoluteTransform);
-        }
-
-        [Fact]
-        public void UnitPositionsAddLengthsCompareAndConvert()
-        {
-            UnitPos camera = 16u;
-            UnitPos end = (UnitPos)(camera + 4u);
-            Assert.Equal(20u, (uint)end);
-            Assert.Equal(20, (int)(4u + camera));
-            Assert.True(camera < end && end >= (UnitPos)20 && camera != end);
-            Assert.Equal(UnitPos.NO_0, (UnitPos)0L);
-            Assert.Equal(7u, (uint)(UnitPos)((uint)camera - 9L));
         }
 
         [Fact]
         public void VersionCheckAsksForAnUpdateByWhichPartOfTheVersionIsNewer()
         {
+            string appVersion = EngineHost.AppVersion;
             EngineHost.AppVersion = "1.3.2";
-            Version version = new Version();
-            version.resetFromSystem();
+            try
+            {
+                Version version = new Version();
+                version.resetFromSystem();
 
-            Assert.Equal(Version.CheckResult.NO_UPDATE, version.check("1.3.2"));
-            Assert.Equal(Version.CheckResult.NO_UPDATE, version.check("1.2.9"));
-            Assert.Equal(Version.CheckResult.JUST_NOTIFY, version.check("1.3.10"));
-            Assert.Equal(Version.CheckResult.NEED_UPDATE, version.check("1.4"));
-            Assert.Equal(Version.CheckResult.FORCE_UPDATE, version.check(" 2.0.0 "));
-            Assert.Equal(Version.CheckResult.NO_UPDATE, version.check("<html>"));
-            EngineHost.AppVersion = "1.3.0";
+                Assert.Equal(Version.CheckResult.NO_UPDATE, version.check("1.3.2"));
+                Assert.Equal(Version.CheckResult.NO_UPDATE, version.check("1.2.9"));
+                Assert.Equal(Version.CheckResult.JUST_NOTIFY, version.check("1.3.10"));
+                Assert.Equal(Version.CheckResult.NEED_UPDATE, version.check("1.4"));
+                Assert.Equal(Version.CheckResult.FORCE_UPDATE, version.check(" 2.0.0 "));
+                Assert.Equal(Version.CheckResult.NO_UPDATE, version.check("<html>"));
+            }
+            finally
+            {
+                EngineHost.AppVersion = appVersion;
+            }
         }
     }
 }

@@ -143,6 +143,35 @@ namespace Program.Tests
             return output.Substring(at + command.Length + 3);
         }
 
+        /// <summary>
+        /// What a show command printed, up to the next command: of the last one given, or of
+        /// the n-th (from 1).
+        /// </summary>
+        protected static string Shown(string output, string command, int n = 0)
+        {
+            string[] runs = output.Split("\n> " + command + "\n");
+            Assert.True(runs.Length > Math.Max(n, 1), "no command " + command);
+            string after = "\n" + runs[n > 0 ? n : runs.Length - 1];
+            int next = after.IndexOf("\n> ", StringComparison.Ordinal);
+            return (next < 0 ? after : after.Substring(0, next + 1)).Substring(1);
+        }
+
+        /// <summary>
+        /// What "show PATH" printed (as Shown), without its last line break.
+        /// </summary>
+        protected static string Screen(string output, string path, int n = 0)
+        {
+            return Shown(output, "show " + path, n).TrimEnd('\n');
+        }
+
+        /// <summary>
+        /// A text as show prints it: quoted, line breaks as \n.
+        /// </summary>
+        protected static string Shown(string text)
+        {
+            return "\"" + text.Replace("\n", "\\n") + "\"";
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);

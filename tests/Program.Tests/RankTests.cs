@@ -125,7 +125,7 @@ show /Game/Ready/Inside/ContestInfo/Start/BlueHearts");
         public void ContestRefusesALeagueWithoutItsTicketAndTheRunnersLeagueShortOfCoins()
         {
             Play(FirstRun + BackToStageSelect);
-            SetSaved("1.3/Player/VillageCoins", 100);
+            Store(("1.3/Player/VillageCoins", 100));
 
             string output = Play(Restart + @"click /Game/SelectStage/Inside/ChapterInfo/Contest/InfoOpen/Btn
 wait 1
@@ -142,46 +142,18 @@ show /Game/BuyCoins");
 
             Assert.Equal("Bottom\n  EnterDisable\n    Text \"루키티켓 필요\"\n  Rank\n", Shown(output, "show " + Lobby + "/Gr02/Bottom"));
             Assert.Contains("is not active", After(output, "click " + Lobby + "/Gr02/Bottom/Enter"));
-            Assert.Contains("200", Shown(output, "show /Game/BuyCoins"));
+            Assert.Contains("Desc \"200 코인이 부족합니다", Shown(output, "show /Game/BuyCoins"));
             Assert.DoesNotContain("[scene] GAME", After(output, "click " + Lobby + "/Gr01/Bottom/Enter"));
             Assert.Null(Saved(GradeTS));
             Assert.Equal("100", Saved("1.3/Player/VillageCoins"));
         }
 
         [Fact]
-        public void EndedContestGivesItsTicketOnceAndTheTicketJoinsTheNextLeague()
-        {
-            Play(FirstRun + BackToStageSelect);
-            EndedEntry("Gr01" + EndedContest);
-
-            string output = Play(Restart + @"show /Game/DailyContest/Inside/ContestResult/Desc
-click /Game/DailyContestRank/Inside/Close
-wait 1
-click /Game/DailyContest/Inside/ContestResult
-wait 1
-click /Game/SelectStage/Inside/ChapterInfo/Contest/InfoOpen/Btn
-wait 1
-click " + Lobby + @"/Gr02/Bottom/Enter
-wait 3
-show /Game/Ready/Inside/ContestInfo/Title");
-
-            Assert.Contains("RewardText \"루키티켓 1개 획득\"", Shown(output, "show /Game/DailyContest/Inside/ContestResult/Desc"));
-            Assert.Contains("\"루키리그 대회\"", Shown(output, "show /Game/Ready/Inside/ContestInfo/Title"));
-            Assert.StartsWith("Gr02", Saved(GradeTS));
-            Assert.Equal("0", Saved("1.3/System/DailyContest/Int/ticketGr02"));
-            Assert.Equal("1500", Saved("1.3/Player/VillageCoins"));
-
-            output = Play(Restart + "show /Game/DailyContest");
-            Assert.DoesNotContain("ContestResult", Shown(output, "show /Game/DailyContest"));
-            Assert.Equal("0", Saved("1.3/System/DailyContest/Int/ticketGr02"));
-        }
-
-        [Fact]
-        public void FirstInTheProLeagueGetsTenTrophiesAndTheFirstPrizeOnce()
+        public void FirstInTheProLeagueGetsTenTrophiesAndTheFirstPrizeOnceAndATicketJoinsItsLeague()
         {
             Play(FirstRun + BackToStageSelect);
             EndedEntry("Gr03" + EndedContest);
-            SetSaved("1.3/System/DailyContest/Int/crw1", 3000);
+            Store(("1.3/System/DailyContest/Int/crw1", 3000), ("1.3/System/DailyContest/Int/ticketGr02", 1));
 
             string output = Play(Restart + @"show /Game/DailyContest/Inside/ContestResult/Desc
 show /Game/ResourceConfirm/Inside/Desc
@@ -190,13 +162,20 @@ click /Game/DailyContestRank/Inside/Close
 wait 1
 click /Game/DailyContest/Inside/ContestResult
 wait 1
-show /Game/SelectStage/Inside/ChapterInfo/Contest/Count");
+show /Game/SelectStage/Inside/ChapterInfo/Contest/Count
+click /Game/SelectStage/Inside/ChapterInfo/Contest/InfoOpen/Btn
+wait 1
+click " + Lobby + @"/Gr02/Bottom/Enter
+wait 3
+show /Game/Ready/Inside/ContestInfo/Title");
 
             Assert.Equal("Desc\n  RankText \"최종 순위 1위\"\n  RewardText \"트로피 10개 획득\"\n  RewardCoinText \"코인 3,000 획득\"\n",
                 Shown(output, "show /Game/DailyContest/Inside/ContestResult/Desc"));
             Assert.Contains("코인 3,000", Shown(output, "show /Game/ResourceConfirm/Inside/Desc"));
             Assert.Equal("Count \"10\"\n", Shown(output, "show /Game/SelectStage/Inside/ChapterInfo/Contest/Count"));
-            Assert.Equal("(null)", Saved(GradeTS));
+            Assert.Contains("\"루키리그 대회\"", Shown(output, "show /Game/Ready/Inside/ContestInfo/Title"));
+            Assert.StartsWith("Gr02", Saved(GradeTS));
+            Assert.Equal("0", Saved("1.3/System/DailyContest/Int/ticketGr02"));
             Assert.Equal("4500", Saved("1.3/Player/VillageCoins"));
 
             output = Play(Restart + "show /Game/DailyContest\nshow /Game/SelectStage/Inside/ChapterInfo/Contest/Count");
@@ -220,16 +199,6 @@ show /Game/SelectStage/Inside/ChapterInfo/Contest/Count");
         }
 
         /// <summary>
-        /// What a show command printed: its lines up to the next command.
-        /// </summary>
-        static string Shown(string output, string command)
-        {
-            string after = "\n" + After(output, command);
-            int end = after.IndexOf("\n> ", StringComparison.Ordinal);
-            return end < 0 ? after.Substring(1) : after.Substring(1, end);
-        }
-
-        /// <summary>
         /// Makes the save's joined contest entry gradeTS, an entry of a contest that has ended, in
         /// which this player put the only (so the first) value.
         /// </summary>
@@ -245,25 +214,7 @@ show /Game/SelectStage/Inside/ChapterInfo/Contest/Count");
                 client.DefaultRequestHeaders.Add("x-api-key", "YOUR_API_KEY");
                 client.PostAsync(_server + "/prod/dc/putvalue", new StringContent(put.ToJsonString(), Encoding.UTF8)).Result.EnsureSuccessStatusCode();
             }
-            SetSaved(GradeTS, gradeTS);
-        }
-
-        /// <summary>
-        /// Changes the save between runs (an int or a string PlayerPrefs key).
-        /// </summary>
-        void SetSaved(string key, object value)
-        {
-            string file = Path.Combine(SaveDir, "PlayerPrefs.json");
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
-            if (value is int)
-            {
-                prefs["ints"][key] = (int)value;
-            }
-            else
-            {
-                prefs["strings"][key] = (string)value;
-            }
-            File.WriteAllText(file, prefs.ToJsonString());
+            Store((GradeTS, gradeTS));
         }
     }
 }

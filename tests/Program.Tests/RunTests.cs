@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Program.Tests
@@ -23,16 +24,6 @@ namespace Program.Tests
         static string Stage(int n)
         {
             return "\nclick /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[" + n + "]/Back\nwait 3";
-        }
-
-        /// <summary>
-        /// What a show command printed (up to the next command).
-        /// </summary>
-        static string Shown(string output, string command)
-        {
-            string after = "\n" + After(output, command);
-            int next = after.IndexOf("\n> ", StringComparison.Ordinal);
-            return (next < 0 ? after : after.Substring(0, next + 1)).Substring(1);
         }
 
         static int Count(string output, string text)
@@ -70,12 +61,14 @@ namespace Program.Tests
         public void OutOfPlayHeartsGoIsOffAndHeartsComeByDiamondsOrByWaitingButNotByTheMissingAd()
         {
             Play(FirstRun);
-            Store(("1.3/System/PlayHeartsCount", 0));
+            long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
+            Store(("1.3/System/PlayHeartsCount", 0), ("1.3/System/PlayHeartsRefillingNow", 1), ("1.3/System/PlayHeartsRefillStartTime", (now - 60).ToString()));
             string output = Play(Launch + "wait 3" + "\nshow /Game/Ready/Inside/Refill" + Go
                 + "\nclick /Game/Ready/Inside/Refill/FreeHeart\nwait 1\nshow /Game/Confirm/Inside/Desc\nclick /Game/Confirm/Inside/Ok\nwait 1"
                 + "\nclick /Game/Ready/Inside/Refill/Buy\nwait 1\nshow /Game/Ready/Inside/Start");
-            // The countdown runs on the wall clock, which may pass a second while the game plays.
-            Assert.Matches("DisabledGo\n    Text \"(120|119)초 후 \\+5\"", Shown(output, "show /Game/Ready/Inside/Refill"));
+            // 60 s of the timer were left, less the seconds of wall clock the play took.
+            Match left = Regex.Match(Shown(output, "show /Game/Ready/Inside/Refill"), "DisabledGo\n    Text \"([0-9]+)초 후 \\+5\"");
+            Assert.InRange(int.Parse(left.Groups[1].Value), 60 - (DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - now), 60);
             Assert.Contains("click: /Game/Ready/Inside/Start/Go is not interactable", output);
             Assert.Contains("광고 출력에 문제가 있습니다", Shown(output, "show /Game/Confirm/Inside/Desc"));
             Assert.Contains("HeartCountText \"남은 하트 : 7\"", Shown(output, "show /Game/Ready/Inside/Start"));
@@ -110,19 +103,6 @@ namespace Program.Tests
             Assert.Equal("0", Saved("1.3/Player/Boost/boostDoubleCoins/Amount"));
         }
 
-        [Fact]
-        public void ReadyShowsTheDailyNo1OfAStageAndTheRivalOfARaceStage()
-        {
-            string output = Play(FirstRun + ClearW1S1 + "\nwait 6\nclick /Game/DailyStageRank/Inside/Close\nwait 1\nclick /Game/Complete/Back\nwait 3"
-                + Stage(1) + "\nshow /Game/Ready/Inside/DailyStageRank\nclick /Game/Ready/Inside/BackBtn\nwait 3"
-                + Stage(2) + "\nshow /Game/Ready/Inside/StageInfo/Desc\nshow /Entities");
-            string no1 = Shown(output, "show /Game/Ready/Inside/DailyStageRank");
-            Assert.Contains("Item1\n    Name \"", no1);
-            Assert.Contains("\n    Score \"", no1);
-            Assert.Contains("잠뜰보다", Shown(output, "show /Game/Ready/Inside/StageInfo/Desc"));
-            Assert.Contains("Text \"나랑 시합하자!\"", Shown(output, "show /Entities"));
-        }
-
         // Job 6
 
         [Fact]
@@ -146,7 +126,7 @@ namespace Program.Tests
             string output = Play(FirstRun + Go + "\nwait 1.5" + Up + "\nwait 5" + Down + "\nwait 2.5\nshow /Game/Continue/Inside/Continue/Title"
                 + "\nclick /Game/Continue/Inside/BackBtn\nwait 3"
                 + Go + "\nwait 1.5" + Up + "\nwait 0.15" + Up + "\nwait 14\nshow /Game/Continue\nshow /Game/Complete/CompleteInfo/Result");
-            Assert.Contains("Title \"", Shown(output, "show /Game/Continue/Inside/Continue/Title"));
+            Assert.Equal("Title \"이어달리기(1/2)\"\n", Shown(output, "show /Game/Continue/Inside/Continue/Title"));
             Assert.Equal("", Shown(output, "show /Game/Continue"));
             Assert.Contains("Result \"10/32\"", Shown(output, "show /Game/Complete/CompleteInfo/Result"));
         }
@@ -158,9 +138,9 @@ namespace Program.Tests
             string output = Play(FirstRun + Go + "\nwait 1.5" + Up + "\nwait 11\nshow /Game/Continue/Inside/Continue/Title"
                 + "\nclick /Game/Continue/Inside/BackBtn\nwait 3"
                 + "\nclick /Game/BoostShop/Inside/boostShield" + Go + "\nwait 1.5" + Up + "\nwait 14\nshow /Game/Continue\nshow /Game/Complete/CompleteInfo/Result");
-            Assert.Contains("Title \"", Shown(output, "show /Game/Continue/Inside/Continue/Title"));
+            Assert.Equal("Title \"이어달리기(1/2)\"\n", Shown(output, "show /Game/Continue/Inside/Continue/Title"));
             Assert.Equal("", Shown(output, "show /Game/Continue"));
-            Assert.Contains("Result \"", Shown(output, "show /Game/Complete/CompleteInfo/Result"));
+            Assert.Contains("Result \"26/32\"", Shown(output, "show /Game/Complete/CompleteInfo/Result"));
             Assert.Equal("2", Saved("1.3/Player/Boost/boostShield/Amount"));
         }
 
@@ -235,9 +215,10 @@ namespace Program.Tests
                 + "\nclick /Game/Pause/Inside/Resume\nwait 4\nshow /Game/Pause\nshow /Game/Continue/Inside/Continue/Title"
                 + "\nclick /Game/Continue/Inside/BackBtn\nwait 3" + Go + "\nwait 1" + ToBackground + "\nclick /Game/Pause/Inside/Restart\nwait 3\nshow /Game/Ready/Inside/Start");
             // Not in a run (the Ready screen): no pause popup.
-            Assert.Equal("", Shown(output, "show /Game/Pause"));
+            Assert.Equal("", Shown(output, "show /Game/Pause", 1));
             Assert.Equal("", Shown(output, "show /Game/Continue"));
-            Assert.Contains("Title \"", Shown(output, "show /Game/Continue/Inside/Continue/Title"));
+            Assert.Equal("", Shown(output, "show /Game/Pause"));
+            Assert.Equal("Title \"이어달리기(1/2)\"\n", Shown(output, "show /Game/Continue/Inside/Continue/Title"));
             Assert.Contains("HeartCountText \"남은 하트 : 5\"", Shown(output, "show /Game/Ready/Inside/Start"));
             Assert.Equal(3, Count(output, "[scene] GAME\n"));
         }

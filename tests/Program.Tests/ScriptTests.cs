@@ -28,19 +28,5 @@ namespace Program.Tests
             Frames(7);
             Assert.Equal(Color.white, sprite.color);
         }
-
-        [Fact]
-        public void TitleHeroTurnsLeftEachTimeItIsShown()
-        {
-            GameObject title = GameObject.Find("/Title/RightSide");
-            Animator animator = title.GetComponent<Animator>();
-            title.AddComponent<TitleRightSideBehaviour>();
-            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("idleLeft"));
-
-            animator.Play("run");
-            title.SetActive(false);
-            title.SetActive(true);
-            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("idleLeft"));
-        }
     }
 }

@@ -36,9 +36,9 @@ click /Game/Intro/Inside
 show /Game/Intro/Inside
 click /Game/Intro/Inside
 wait 2");
-            Assert.Contains("Skip", Shown(output, "/Game/Intro/Inside", 1));
-            Assert.Contains("Skip", Shown(output, "/Game/Intro/Inside", 2));
-            Assert.DoesNotContain("Skip", Shown(output, "/Game/Intro/Inside", 3));
+            Assert.Contains("Skip", Screen(output, "/Game/Intro/Inside", 1));
+            Assert.Contains("Skip", Screen(output, "/Game/Intro/Inside", 2));
+            Assert.DoesNotContain("Skip", Screen(output, "/Game/Intro/Inside", 3));
             Assert.DoesNotContain("[scene] HEROSHOP", output.Substring(0, output.LastIndexOf("> click /Game/Intro/Inside\n")));
             Assert.Contains("[scene] HEROSHOP\n", After(output, "click /Game/Intro/Inside"));
 
@@ -73,10 +73,10 @@ wait 1
 show /Game/BuyHeroConfirm/Inside/Buy
 click /Game/BuyHeroConfirm/Inside/Buy/Ok
 wait 3");
-            Assert.Equal("", Shown(output, "/Game/HeroShop/Inside/BackBtn"));
-            Assert.Equal("Status\n  Decide\n", Shown(output, "/Game/HeroShop/Inside/Selected/Status"));
-            Assert.Contains(Q(logic.Text.yesnoPopup[8]), Shown(output, "/Game/YesNo/Inside/Desc"));
-            Assert.Equal("Buy\n  Ok\n", Shown(output, "/Game/BuyHeroConfirm/Inside/Buy"));
+            Assert.Equal("", Screen(output, "/Game/HeroShop/Inside/BackBtn"));
+            Assert.Equal("Status\n  Decide", Screen(output, "/Game/HeroShop/Inside/Selected/Status"));
+            Assert.Contains(Shown(logic.Text.yesnoPopup[8]), Screen(output, "/Game/YesNo/Inside/Desc"));
+            Assert.Equal("Buy\n  Ok", Screen(output, "/Game/BuyHeroConfirm/Inside/Buy"));
             Assert.Contains("[scene] SELECTSTAGE\n", After(output, "click /Game/BuyHeroConfirm/Inside/Buy/Ok"));
             Assert.Equal("2", Saved("1.3/Player/Hero"));
             Assert.Equal("1", Saved("1.3/Player/OwnedHero/SG"));
@@ -111,19 +111,19 @@ show /Game/SelectStage/Inside/Scroll/Viewport/Content/Page2/StageItemGoToChapter
 click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[2]/Back
 wait 3
 show /Game/Ready/Inside/StageTitle");
-            string chapters = Shown(output, Inside + "/SelectChapter/Back/Scroll/Viewport/Content");
+            string chapters = Screen(output, Inside + "/SelectChapter/Back/Scroll/Viewport/Content");
             Assert.Contains("Number \"World 1\"\n", chapters);
             Assert.Contains("Title \"The Forest\"\n", chapters);
             Assert.Contains("Number \"World 2\"\n", chapters);
             Assert.Contains("Title \"The Cave\"\n", chapters);
-            Assert.Contains("StarCount \"0/8\"", Shown(output, Inside + "/ChapterInfo/StarStatus"));
-            Assert.Equal("Dist\n", Shown(output, Stages + "[1]/Stars/Dist"));
-            Assert.Contains("Dist \"0%\"", Shown(output, Stages + "[2]"));
-            Assert.DoesNotContain("Locked", Shown(output, Stages + "[2]"));
-            Assert.Equal("Locked\n", Shown(output, Stages + "[3]/Locked"));
-            Assert.Contains("\"X8\"", Shown(output, Inside + "/Scroll/Viewport/Content/Page2/StageItemGoToChapter(Clone)/Locked/Lock2Text"));
+            Assert.Contains("StarCount \"0/8\"", Screen(output, Inside + "/ChapterInfo/StarStatus"));
+            Assert.Equal("Dist", Screen(output, Stages + "[1]/Stars/Dist"));
+            Assert.Contains("Dist \"0%\"", Screen(output, Stages + "[2]"));
+            Assert.DoesNotContain("Locked", Screen(output, Stages + "[2]"));
+            Assert.Equal("Locked", Screen(output, Stages + "[3]/Locked"));
+            Assert.Contains("\"X8\"", Screen(output, Inside + "/Scroll/Viewport/Content/Page2/StageItemGoToChapter(Clone)/Locked/Lock2Text"));
             Assert.Contains("[scene] GAME\n", After(output, "click " + Stages + "[2]/Back"));
-            Assert.Contains("Stage \"Stage 2\"", Shown(output, "/Game/Ready/Inside/StageTitle"));
+            Assert.Contains("Stage \"Stage 2\"", Screen(output, "/Game/Ready/Inside/StageTitle"));
             Assert.Equal("1", Saved("1.3/Player/Chapter/W1/lastPlayedStage"));
         }
 
@@ -140,8 +140,8 @@ show /Game/SelectStage/Inside/ChapterInfo/ChapterTitle
 show /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[1]/Locked
 click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[1]/Back
 wait 3");
-            Assert.Contains("\"World 2\"", Shown(output, Inside + "/ChapterInfo/ChapterTitle"));
-            Assert.Equal("Locked\n", Shown(output, Stages + "[1]/Locked"));
+            Assert.Contains("\"World 2\"", Screen(output, Inside + "/ChapterInfo/ChapterTitle"));
+            Assert.Equal("Locked", Screen(output, Stages + "[1]/Locked"));
             Assert.DoesNotContain("[scene]", After(output, "click " + Stages + "[3]/Back"));
             Assert.Equal("0", Saved("1.3/Player/Chapter/W1/lastPlayedStage"));
             Assert.Null(Saved("1.3/Player/Chapter/W2/lastPlayedStage"));
@@ -179,11 +179,11 @@ click /Game/SelectStage/Inside/SelectChapter/Back/Scroll/Viewport/Content/Page1/
 wait 1
 click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[1]/Back
 wait 3");
-            Assert.Contains("Cnt \"30\"", Shown(output, Inside + "/ChapterInfo/BuyUnlock"));
-            Assert.Contains("Shop", Shown(output, "/Game/LackOfDiamondsConfirm"));
-            Assert.Contains(Q(logic.Text.yesnoPopup[7]), Shown(output, "/Game/YesNo/Inside/Desc"));
-            Assert.Contains("Diamonds \"45\"", Shown(output, Inside + "/Bottom/Currency/Diamond"));
-            string info = Shown(output, Inside + "/ChapterInfo");
+            Assert.Contains("Cnt \"30\"", Screen(output, Inside + "/ChapterInfo/BuyUnlock"));
+            Assert.Contains("Shop", Screen(output, "/Game/LackOfDiamondsConfirm"));
+            Assert.Contains(Shown(logic.Text.yesnoPopup[7]), Screen(output, "/Game/YesNo/Inside/Desc"));
+            Assert.Contains("Diamonds \"45\"", Screen(output, Inside + "/Bottom/Currency/Diamond"));
+            string info = Screen(output, Inside + "/ChapterInfo");
             Assert.Contains("StarCount \"3/8\"", info);
             Assert.DoesNotContain("BuyUnlock", info);
             Assert.Equal("15", Saved("1.3/Player/Diamonds"));
@@ -214,12 +214,12 @@ click /Game/Ready/Inside/BackBtn
 wait 3
 show /Game/SelectStage/Inside/ChapterInfo/ChapterTitle
 show /Game/Confirm");
-            Assert.Contains(Q(logic.Text.confirmPopup[8]), Shown(output, "/Game/Confirm/Inside/Desc"));
-            Assert.Contains("Diamonds \"25\"", Shown(output, Inside + "/Bottom/Currency/Diamond"));
-            Assert.Contains("\"World 2\"", Shown(output, Inside + "/ChapterInfo/ChapterTitle", 1));
+            Assert.Contains(Shown(logic.Text.confirmPopup[8]), Screen(output, "/Game/Confirm/Inside/Desc"));
+            Assert.Contains("Diamonds \"25\"", Screen(output, Inside + "/Bottom/Currency/Diamond"));
+            Assert.Contains("\"World 2\"", Screen(output, Inside + "/ChapterInfo/ChapterTitle", 1));
             Assert.Contains("[scene] SELECTSTAGE\n", After(output, "click /Game/Ready/Inside/BackBtn"));
-            Assert.Contains("\"World 1\"", Shown(output, Inside + "/ChapterInfo/ChapterTitle", 2));
-            Assert.Equal("", Shown(output, "/Game/Confirm"));
+            Assert.Contains("\"World 1\"", Screen(output, Inside + "/ChapterInfo/ChapterTitle", 2));
+            Assert.Equal("", Screen(output, "/Game/Confirm"));
             Assert.Equal("25", Saved("1.3/Player/Diamonds"));
         }
 
@@ -235,26 +235,26 @@ wait 3
 click /Game/Ready/Inside/BackBtn
 wait 3
 show /Game/NewFeatureNotice");
-            Assert.Contains("Go", Shown(output, "/Game/NewFeatureNotice", 1));
+            Assert.Contains("Go", Screen(output, "/Game/NewFeatureNotice", 1));
             Assert.Contains("[scene] SELECTSTAGE\n", After(output, "click /Game/Ready/Inside/BackBtn"));
-            Assert.Equal("", Shown(output, "/Game/NewFeatureNotice", 2));
+            Assert.Equal("", Screen(output, "/Game/NewFeatureNotice", 2));
 
             output = Play(Launch + @"
 click /Game/NewFeatureNotice/Inside/Go
 wait 2
 show /Game/HeroShop/Inside/Prev");
             Assert.Contains("[scene] HEROSHOP\n", After(output, "click /Game/NewFeatureNotice/Inside/Go"));
-            Assert.Equal("Prev\n", Shown(output, "/Game/HeroShop/Inside/Prev"));
+            Assert.Equal("Prev", Screen(output, "/Game/HeroShop/Inside/Prev"));
 
             output = Play(Launch + "\nshow /Game/NewFeatureNotice");
-            Assert.Contains("Go", Shown(output, "/Game/NewFeatureNotice"));
+            Assert.Contains("Go", Screen(output, "/Game/NewFeatureNotice"));
             output = Play(Launch + "\nshow /Game/NewFeatureNotice");
-            Assert.Equal("", Shown(output, "/Game/NewFeatureNotice"));
+            Assert.Equal("", Screen(output, "/Game/NewFeatureNotice"));
             Assert.Equal("3", Saved("1.3/System/Notice/NFN201705Free/shown"));
         }
 
         [Fact]
-        public void TheLatestNoticeOpensInTheDrawerAndConfirmingGrantsItsReward()
+        public void TheLatestNoticeOpensInTheDrawerAndItsRewardIsGrantedOnlyOnceAlsoAfterARestart()
         {
             string output = Play(FirstRun + "\n" + RunFirstStage + @"
 show /Game/SelectStage/Inside/ChapterInfo/Notice
@@ -262,35 +262,26 @@ show /Game/SelectStage/Inside/ChapterInfo/NoticeBtn
 click /Game/SelectStage/Inside/ChapterInfo/Notice/Confirms/ConfirmDia
 wait 1
 show /Game/ResourceConfirm/Inside/Desc
-show /Game/SelectStage/Inside/Bottom/Currency/Diamond");
-            string notice = Shown(output, Notice);
-            Assert.Contains("ConfirmDia", notice);
-            Assert.Contains("<color=aqua>30</color>", notice);
-            Assert.Contains("Noti", Shown(output, Inside + "/ChapterInfo/NoticeBtn"));
-            Assert.Contains(Q(string.Format(logic.Text.earnResourceDiamond, 30)), Shown(output, "/Game/ResourceConfirm/Inside/Desc"));
-            Assert.Contains("Diamonds \"45\"", Shown(output, Inside + "/Bottom/Currency/Diamond"));
-        }
-
-        [Fact]
-        public void ANoticeRewardIsGrantedOnlyOnceAlsoAfterARestart()
-        {
-            Play(FirstRun + "\n" + RunFirstStage + @"
-click /Game/SelectStage/Inside/ChapterInfo/Notice/Confirms/ConfirmDia
-wait 1
 click /Game/ResourceConfirm/Inside
 wait 1
-show /Game/SelectStage/Inside/ChapterInfo/NoticeBtn
 click /Game/SelectStage/Inside/ChapterInfo/Notice/Confirms/ConfirmDia
-wait 1");
+wait 1
+show /Game/SelectStage/Inside/Bottom/Currency/Diamond");
+            string notice = Screen(output, Notice);
+            Assert.Contains("ConfirmDia", notice);
+            Assert.Contains("<color=aqua>30</color>", notice);
+            Assert.Equal("NoticeBtn\n  Noti", Screen(output, Inside + "/ChapterInfo/NoticeBtn"));
+            Assert.Contains(Shown(string.Format(logic.Text.earnResourceDiamond, 30)), Screen(output, "/Game/ResourceConfirm/Inside/Desc"));
+            Assert.Contains("Diamonds \"45\"", Screen(output, Inside + "/Bottom/Currency/Diamond"));
             Assert.Equal("45", Saved("1.3/Player/Diamonds"));
 
-            string output = Play(Launch + @"
+            output = Play(Launch + @"
 show /Game/SelectStage/Inside/ChapterInfo/NoticeBtn
 click /Game/SelectStage/Inside/ChapterInfo/NoticeBtn
 wait 1
 click /Game/SelectStage/Inside/ChapterInfo/Notice/Confirms/ConfirmDia
 wait 1");
-            Assert.Equal("NoticeBtn\n", Shown(output, Inside + "/ChapterInfo/NoticeBtn"));
+            Assert.Equal("NoticeBtn", Screen(output, Inside + "/ChapterInfo/NoticeBtn"));
             Assert.Contains("is not interactable", After(output, "click " + Notice + "/Confirms/ConfirmDia"));
             Assert.Equal("45", Saved("1.3/Player/Diamonds"));
         }
@@ -304,37 +295,31 @@ show /Game/SelectStage/Inside/ChapterInfo/Notice/Info/EventStage/Limit
 click /Game/SelectStage/Inside/ChapterInfo/Notice/Confirms/ConfirmEventStage
 wait 3
 show /Game/Ready/Inside/StageTitle");
-            Assert.Contains(Q(string.Format(logic.Text.eventStageLimit, 0, 100)), Shown(output, Notice + "/Info/EventStage/Limit"));
+            Assert.Contains(Shown(string.Format(logic.Text.eventStageLimit, 0, 100)), Screen(output, Notice + "/Info/EventStage/Limit"));
             Assert.Contains("[scene] GAME\n", After(output, "click " + Notice + "/Confirms/ConfirmEventStage"));
-            Assert.Contains("Event", Shown(output, "/Game/Ready/Inside/StageTitle"));
-        }
-
-        [Fact]
-        public void TheFirstVisitOfTheDayOpensTheAttendanceBookAndPaysTheDaysReward()
-        {
-            string output = Play(FirstRun + "\n" + RunFirstStage + @"
-show /Game/AttendanceBook/Inside/Cycle
-show /Game/AttendanceBook/Inside/Days/Day1
-show /Game/ResourceConfirm/Inside/Desc
-show /Game/SelectStage/Inside/Bottom/Currency/Coin");
-            Assert.Contains(Q(string.Format(logic.Text.attendanceBookCycleDesc, 1)), Shown(output, "/Game/AttendanceBook/Inside/Cycle"));
-            Assert.Contains("Count \"1,500\"", Shown(output, "/Game/AttendanceBook/Inside/Days/Day1"));
-            Assert.Contains(Q(string.Format(logic.Text.earnResourceCoin, "1,500")), Shown(output, "/Game/ResourceConfirm/Inside/Desc"));
-            Assert.Contains("Coins \"1,520\"", Shown(output, Inside + "/Bottom/Currency/Coin"));
+            Assert.Contains("  Event\n    Title \"이벤트 스테이지\"\n", Screen(output, "/Game/Ready/Inside/StageTitle"));
         }
 
         [Fact]
         public void TheAttendanceRewardIsKeptUntilTheBookIsShownAndPaidOnlyOnceADay()
         {
             Play(FirstRun);
-            Play(Launch + "\n" + RunFirstStage + @"
+            string output = Play(Launch + "\n" + RunFirstStage + @"
+show /Game/AttendanceBook/Inside/Cycle
+show /Game/AttendanceBook/Inside/Days/Day1
+show /Game/ResourceConfirm/Inside/Desc
+show /Game/SelectStage/Inside/Bottom/Currency/Coin
 click /Game/ResourceConfirm/Inside
 wait 1
 click /Game/AttendanceBook/Inside/Confirm
 wait 1");
+            Assert.Contains(Shown(string.Format(logic.Text.attendanceBookCycleDesc, 1)), Screen(output, "/Game/AttendanceBook/Inside/Cycle"));
+            Assert.Contains("Count \"1,500\"", Screen(output, "/Game/AttendanceBook/Inside/Days/Day1"));
+            Assert.Contains(Shown(string.Format(logic.Text.earnResourceCoin, "1,500")), Screen(output, "/Game/ResourceConfirm/Inside/Desc"));
+            Assert.Contains("Coins \"1,520\"", Screen(output, Inside + "/Bottom/Currency/Coin"));
             Assert.Equal("1520", Saved("1.3/Player/VillageCoins"));
 
-            string output = Play(Launch + @"
+            output = Play(Launch + @"
 show /Game/AttendanceBook
 click /Game/SelectStage/Inside/ChapterInfo/AttendBtn
 wait 3
@@ -342,35 +327,10 @@ show /Game/AttendanceBook/Inside/Cycle
 click /Game/AttendanceBook/Inside/Confirm
 wait 1
 show /Game/AttendanceBook");
-            Assert.Equal("", Shown(output, "/Game/AttendanceBook", 1));
-            Assert.Contains("Cycle", Shown(output, "/Game/AttendanceBook/Inside/Cycle"));
-            Assert.Equal("", Shown(output, "/Game/AttendanceBook", 2));
+            Assert.Equal("", Screen(output, "/Game/AttendanceBook", 1));
+            Assert.Contains("Cycle", Screen(output, "/Game/AttendanceBook/Inside/Cycle"));
+            Assert.Equal("", Screen(output, "/Game/AttendanceBook", 2));
             Assert.Equal("1520", Saved("1.3/Player/VillageCoins"));
-        }
-
-        /// <summary>
-        /// What the n-th "show PATH" printed (up to the next command).
-        /// </summary>
-        static string Shown(string output, string path, int n = 1)
-        {
-            string echo = "> show " + path + "\n";
-            int at = -1;
-            for (int i = 0; i < n; ++i)
-            {
-                at = output.IndexOf(echo, at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no command show " + path);
-            }
-            at += echo.Length;
-            int end = output.IndexOf("\n> ", at - 1, StringComparison.Ordinal);
-            return end < 0 ? output.Substring(at) : output.Substring(at, end + 1 - at);
-        }
-
-        /// <summary>
-        /// A text as show prints it: quoted, line breaks as \n.
-        /// </summary>
-        static string Q(string text)
-        {
-            return "\"" + text.Replace("\n", "\\n") + "\"";
         }
 
     }

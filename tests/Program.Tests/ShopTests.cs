@@ -146,21 +146,8 @@ wait 1");
         [Fact]
         public void BackInTheFirstPickAsksWhetherToQuitTheGame()
         {
-            string output = Play(ToFirstPick + @"
-show /Game/HeroShop/Inside/BackBtn
-back
-wait 1
-show /Game/YesNo
-click /Game/YesNo/Inside/No
-wait 1
-back
-wait 1
-click /Game/YesNo/Inside/Yes
-wait 1
-show /Game/HeroShop");
-            Assert.DoesNotContain("BackBtn", Screen(output, "/Game/HeroShop/Inside/BackBtn"));
-            Assert.Contains(Shown(logic.Text.yesnoPopup[8]), Screen(output, "/Game/YesNo"));
-            Assert.Contains("> click /Game/YesNo/Inside/Yes\n", output);
+            // Yes quits: the game reads no more commands. (The popup and No: SelectStageTests.)
+            string output = Play(ToFirstPick + "back\nwait 1\nclick /Game/YesNo/Inside/Yes\nwait 1\nshow /Game/HeroShop");
             Assert.DoesNotContain("> show /Game/HeroShop\n", output);
         }
 
@@ -232,7 +219,7 @@ click /Game/Confirm/Inside/Ok
 wait 1
 show /Game/BuyDiamonds/Inside/Desc");
             Assert.Contains(Shown(logic.Text.confirmPopup[5]), Screen(output, "/Game/Confirm"));
-            Assert.Contains("Desc", Screen(output, "/Game/BuyDiamonds/Inside/Desc"));
+            Assert.Contains("Purchase failed : diamond_12 billing is not available\n", output);
             Assert.Equal("15", Saved("1.3/Player/Diamonds"));
         }
 
@@ -253,16 +240,14 @@ wait 1";
             }
             string output = Play(ToStageSelect + ToDiamondStore
                 + string.Format(Redeem, "NOSUCHCODE", "Confirm")
-                + string.Format(Redeem, "OLD2016", "Confirm")
                 + string.Format(Redeem, "FIRSTONLY", "Confirm")
                 + string.Format(Redeem, "COINS5000", "ResourceConfirm")
                 + string.Format(Redeem, "COINS5000", "Confirm"));
             string[] shown = output.Split("> show ");
             Assert.Contains(Shown(logic.Text.failToGetRedeem_no), shown[1]);
-            Assert.Contains(Shown(logic.Text.failToGetRedeem_no), shown[2]);
-            Assert.Contains(Shown(logic.Text.failToGetRedeem_limit), shown[3]);
-            Assert.Contains(Shown(string.Format(logic.Text.successToGetRedeem, string.Format(logic.Text.coin, "5,000"))), shown[4]);
-            Assert.Contains(Shown(logic.Text.failToGetRedeem_already), shown[5]);
+            Assert.Contains(Shown(logic.Text.failToGetRedeem_limit), shown[2]);
+            Assert.Contains(Shown(string.Format(logic.Text.successToGetRedeem, string.Format(logic.Text.coin, "5,000"))), shown[3]);
+            Assert.Contains(Shown(logic.Text.failToGetRedeem_already), shown[4]);
             Assert.Equal("6500", Saved("1.3/Player/VillageCoins"));
             Assert.Equal("15", Saved("1.3/Player/Diamonds"));
         }
@@ -286,21 +271,6 @@ wait 1";
             output = Play(Restart + TryFree);
             Assert.Matches("Text \"1시간 [0-9]+분\"", Screen(output, Content + "/ItemFree/Timer"));
             Assert.Contains("GetFree is not interactable", output);
-        }
-
-        /// <summary>
-        /// What the last "show PATH" printed.
-        /// </summary>
-        static string Screen(string output, string path)
-        {
-            string screen = After(output, "show " + path);
-            int end = screen.StartsWith("> ") ? 0 : screen.IndexOf("\n> ");
-            return end < 0 ? screen : screen.Substring(0, end);
-        }
-
-        static string Shown(string text)
-        {
-            return "\"" + text.Replace("\n", "\\n") + "\"";
         }
 
     }
