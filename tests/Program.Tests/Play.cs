@@ -74,9 +74,10 @@ namespace Program.Tests
 
         /// <summary>
         /// Runs the game on this test's save folder through the commands (one per line; quit is
-        /// added) and gives what it printed.
+        /// added) and gives what it printed. A button handler that throws fails the play unless
+        /// the test expects it.
         /// </summary>
-        protected string Play(string commands)
+        protected string Play(string commands, bool handlerMayThrow = false)
         {
             ProcessStartInfo info = new ProcessStartInfo("dotnet")
             {
@@ -97,6 +98,7 @@ namespace Program.Tests
                 string output = game.StandardOutput.ReadToEnd();
                 Assert.True(game.WaitForExit(120000), "the game did not quit");
                 Assert.DoesNotContain("Exception:", output);
+                if (!handlerMayThrow) Assert.DoesNotContain("its handler threw", output);
                 Assert.Equal("", error.Result);
                 return output;
             }

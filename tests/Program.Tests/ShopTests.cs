@@ -169,7 +169,7 @@ show /Game/Option
 click /Game/Option/Inside/Google/Off
 click /Game/Option/Inside/Close
 wait 1
-show /Game/SelectStage/Inside/Bottom");
+show /Game/SelectStage/Inside/Bottom", true);
             Assert.Contains("UserName \"Player\"", Screen(output, "/Game/SelectStage/Inside/Bottom/UserName"));
             Assert.Equal("Player", Saved("1.3/Player/GoogleUserName"));
             string options = Screen(output, "/Game/Option");
