@@ -95,6 +95,8 @@ show /Game/Ready/Inside/DailyStageRank");
         [Fact]
         public void ContestIsJoinedForCoinsPlayedOnBlueHeartsAndRanked()
         {
+            // Three jumps up and one down before the goal: 6 coins, and after the goal the hero
+            // stands on the third lane, within reach of a flier that follows him there.
             string output = Play(FirstRun + BackToStageSelect + @"click /Game/SelectStage/Inside/ChapterInfo/Contest/InfoOpen/Btn
 wait 1
 show " + Lobby + @"/CoinReward
@@ -102,7 +104,13 @@ click " + Lobby + @"/Gr01/Bottom/Enter
 wait 3
 show /Game/Ready/Inside/ContestInfo/Start/BlueHearts
 click /Game/Ready/Inside/ContestInfo/Start/Go
-" + RunHigh + @"show /Game/DailyContestRank/Inside/Scroll/Viewport/Content
+wait 1
+" + ThreeJumps + @"wait 8.3
+touch 320 280
+wait 0.3
+release
+wait 25
+show /Game/DailyContestRank/Inside/Scroll/Viewport/Content
 show /Game/Complete/ContestInfo/Rank
 click /Game/DailyContestRank/Inside/Close
 wait 1
@@ -115,6 +123,7 @@ show /Game/Ready/Inside/ContestInfo/Start/BlueHearts");
             Assert.Contains("Item1\n    Rank \"<color=#ff6102>1</color>\"\n    Name \"(무명러너)\"\n    Score \"6\"",
                 Shown(output, "show /Game/DailyContestRank/Inside/Scroll/Viewport/Content"));
             Assert.Contains("Ordinal \"1위\"", Shown(output, "show /Game/Complete/ContestInfo/Rank"));
+            Assert.Single(Shown(output, "wait 25").Split('\n'), line => line.Contains("itemType=earncoin"));
             Assert.Equal("BlueHearts\n  1\n  2\n", Shown(output, "show /Game/Ready/Inside/ContestInfo/Start/BlueHearts"));
             Assert.StartsWith("Gr01", Saved(GradeTS));
             Assert.Equal("2", Saved("1.3/System/BlueHeart/Count"));
