@@ -33,7 +33,7 @@ wait 1
 click /Game/NewFeatureNotice/Inside/Close
 wait 1
 ";
-        /// <summary>Three jumps up: W1S1 ends with 4 coins, C1S1 with 6, W1S2 in its rival's 832 ticks.</summary>
+        /// <summary>Three jumps up: W1S1 ends with 4 coins, W1S2 in its rival's 832 ticks.</summary>
         const string RunHigh = "wait 1\n" + ThreeJumps + "wait 25\n";
         /// <summary>One jump after a second: W1S1 ends with 8 coins.</summary>
         const string RunJumpAt1 = "wait 1\ntouch 960 280\nwait 0.3\nrelease\nwait 25\n";
