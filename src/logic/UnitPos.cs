@@ -1,11 +1,9 @@
-using System;
-
 namespace logic
 {
     /// <summary>
     /// A position along the stage in lane units (Common.worldUnitWidth each), counted from 0.
     /// </summary>
-    public struct UnitPos : IEquatable<UnitPos>
+    public struct UnitPos
     {
         public static readonly UnitPos NO_0 = 0u;
 
@@ -32,9 +30,8 @@ namespace logic
         public static bool operator <=(UnitPos a, UnitPos b) { return a._value <= b._value; }
         public static bool operator >=(UnitPos a, UnitPos b) { return a._value >= b._value; }
 
-        public bool Equals(UnitPos other) { return _value == other._value; }
-        public override bool Equals(object obj) { return obj is UnitPos && Equals((UnitPos)obj); }
+        // The compiler asks for these two beside ==, which Obstacle compares positions with.
+        public override bool Equals(object obj) { return obj is UnitPos && ((UnitPos)obj)._value == _value; }
         public override int GetHashCode() { return (int)_value; }
-        public override string ToString() { return _value.ToString(); }
     }
 }
