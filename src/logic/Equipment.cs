@@ -16,14 +16,13 @@ namespace logic
     /// </summary>
     public class Equipment : Entity
     {
-        static Dictionary<Type, ObjectPool<Equipment>> _pools = new Dictionary<Type, ObjectPool<Equipment>> {
-            { typeof(Equipment), new ObjectPool<Equipment>(() => new Equipment()) },
-            { typeof(Portal), new ObjectPool<Equipment>(() => new Portal()) },
-            { typeof(HeartTree), new ObjectPool<Equipment>(() => new HeartTree()) },
-            { typeof(Chest), new ObjectPool<Equipment>(() => new Chest()) },
-            { typeof(HelpSignpost), new ObjectPool<Equipment>(() => new HelpSignpost()) },
-            { typeof(PanelReady), new ObjectPool<Equipment>(() => new PanelReady()) },
-        };
+        static KindPools<Equipment> _pools = new KindPools<Equipment>()
+            .add<Portal>(name => name.StartsWith("Portal"))
+            .add<HeartTree>(name => name == "HeartTree")
+            .add<Chest>(name => name.EndsWith("Chest"))
+            .add<HelpSignpost>(name => name.StartsWith("HelpSignpost"))
+            .add<PanelReady>(name => name == "PanelReady")
+            .add<Equipment>(name => true);
 
         string _name;
 
@@ -31,36 +30,14 @@ namespace logic
 
         public static void Reserve()
         {
-            foreach (ObjectPool<Equipment> pool in _pools.Values) {
-                pool.reserve(Common.reserveCountEachEquipment);
-            }
+            _pools.reserve(Common.reserveCountEachEquipment);
         }
 
         public static Equipment Create(Platform platform, BodyId id, Floor floor, int sub, string name, UnitPos pos, string[] args)
         {
-            Equipment equipment = _pools[kindOf(name)].getObject();
+            Equipment equipment = _pools.getObject(name);
             equipment.reset(platform, id, floor, sub, name, pos, args);
             return equipment;
-        }
-
-        static Type kindOf(string name)
-        {
-            if (name.StartsWith("Portal")) {
-                return typeof(Portal);
-            }
-            if (name == "HeartTree") {
-                return typeof(HeartTree);
-            }
-            if (name.EndsWith("Chest")) {
-                return typeof(Chest);
-            }
-            if (name.StartsWith("HelpSignpost")) {
-                return typeof(HelpSignpost);
-            }
-            if (name == "PanelReady") {
-                return typeof(PanelReady);
-            }
-            return typeof(Equipment);
         }
 
         /// <summary>
@@ -77,7 +54,7 @@ namespace logic
 
         public override void release()
         {
-            _pools[GetType()].releaseObject(this);
+            _pools.releaseObject(this);
         }
 
         public override void update(uint seq)

@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
-using misc;
 using phys;
 
 namespace logic
@@ -15,12 +12,11 @@ namespace logic
     /// </summary>
     public abstract class Monster : Entity
     {
-        static Dictionary<Type, ObjectPool<Monster>> _pools = new Dictionary<Type, ObjectPool<Monster>> {
-            { typeof(BoxMonster), new ObjectPool<Monster>(() => new BoxMonster()) },
-            { typeof(FourStatesMonster), new ObjectPool<Monster>(() => new FourStatesMonster()) },
-            { typeof(FlyingMonster), new ObjectPool<Monster>(() => new FlyingMonster()) },
-            { typeof(GroundMonster), new ObjectPool<Monster>(() => new GroundMonster()) },
-        };
+        static KindPools<Monster> _pools = new KindPools<Monster>()
+            .add<BoxMonster>(name => name.EndsWith("Box"))
+            .add<FourStatesMonster>(name => name == "SktSword")
+            .add<FlyingMonster>(name => name == "Bee" || name == "FireFly" || name == "Bat")
+            .add<GroundMonster>(name => true);
 
         protected int _hp;
         protected bool _canHitHero;
@@ -39,36 +35,18 @@ namespace logic
         /// <summary>
         /// Hit points left, read by EntityManager to count the expected drops.
         /// </summary>
-        internal int HP { get { return _hp; } }
+        public int HP { get { return _hp; } }
 
         public static void Reserve()
         {
-            foreach (ObjectPool<Monster> pool in _pools.Values) {
-                pool.reserve(Common.reserveCountEachMonster);
-            }
+            _pools.reserve(Common.reserveCountEachMonster);
         }
 
         public static Monster Create(Platform platform, BodyId id, Floor floor, string name, UnitPos pos, string itemsHit, string itemsDead)
         {
-            Monster monster = _pools[kindOf(name)].getObject();
+            Monster monster = _pools.getObject(name);
             monster.reset(platform, id, floor, name, pos, itemsHit, itemsDead);
             return monster;
-        }
-
-        static Type kindOf(string name)
-        {
-            if (name.EndsWith("Box")) {
-                return typeof(BoxMonster);
-            }
-            switch (name) {
-            case "SktSword":
-                return typeof(FourStatesMonster);
-            case "Bee":
-            case "FireFly":
-            case "Bat":
-                return typeof(FlyingMonster);
-            }
-            return typeof(GroundMonster);
         }
 
         /// <summary>
@@ -89,14 +67,13 @@ namespace logic
             _isDead = false;
             _velocityAdd = Vector3.zero;
             _lastAttackId = int.MinValue;
-            Shadow = true;
             _hitItemDropper.reset(platform);
             _deadItemDropper.reset(platform);
         }
 
         public override void release()
         {
-            _pools[GetType()].releaseObject(this);
+            _pools.releaseObject(this);
         }
 
         /// <summary>

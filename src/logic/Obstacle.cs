@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using misc;
 using phys;
 using logic.move;
 
@@ -17,13 +15,12 @@ namespace logic
     /// </summary>
     public class Obstacle : Entity
     {
-        static Dictionary<Type, ObjectPool<Obstacle>> _pools = new Dictionary<Type, ObjectPool<Obstacle>> {
-            { typeof(Obstacle), new ObjectPool<Obstacle>(() => new Obstacle()) },
-            { typeof(Trap), new ObjectPool<Obstacle>(() => new Trap()) },
-            { typeof(Bomb), new ObjectPool<Obstacle>(() => new Bomb()) },
-            { typeof(BananaPeel), new ObjectPool<Obstacle>(() => new BananaPeel()) },
-            { typeof(Poop), new ObjectPool<Obstacle>(() => new Poop()) },
-        };
+        static KindPools<Obstacle> _pools = new KindPools<Obstacle>()
+            .add<Trap>(name => name.StartsWith("Trap") || name == "CircularSaw")
+            .add<Bomb>(name => name.StartsWith("Bomb"))
+            .add<BananaPeel>(name => name.StartsWith("BananaPeel"))
+            .add<Poop>(name => name == "Poop")
+            .add<Obstacle>(name => true);
 
         string _name;
         bool _isTouchingHero;
@@ -33,33 +30,14 @@ namespace logic
 
         public static void Reserve()
         {
-            foreach (ObjectPool<Obstacle> pool in _pools.Values) {
-                pool.reserve(Common.reserveCountEachObstacle);
-            }
+            _pools.reserve(Common.reserveCountEachObstacle);
         }
 
         public static Obstacle Create(Platform platform, BodyId id, Floor floor, string name, UnitPos pos)
         {
-            Obstacle obstacle = _pools[kindOf(name)].getObject();
+            Obstacle obstacle = _pools.getObject(name);
             obstacle.reset(platform, id, floor, name, pos);
             return obstacle;
-        }
-
-        static Type kindOf(string name)
-        {
-            if (name.StartsWith("Trap") || name == "CircularSaw") {
-                return typeof(Trap);
-            }
-            if (name.StartsWith("Bomb")) {
-                return typeof(Bomb);
-            }
-            if (name.StartsWith("BananaPeel")) {
-                return typeof(BananaPeel);
-            }
-            if (name == "Poop") {
-                return typeof(Poop);
-            }
-            return typeof(Obstacle);
         }
 
         /// <summary>
@@ -89,7 +67,7 @@ namespace logic
 
         public override void release()
         {
-            _pools[GetType()].releaseObject(this);
+            _pools.releaseObject(this);
         }
 
         public override void update(uint seq)
