@@ -15,7 +15,7 @@ namespace logic {
 /// blue hearts (PlayerData BlueHeart Count, DiaCost, CoinCost) that the contest runs spend.
 /// A contest plays one stage of a Contest chapter of chapters.json, named by the contest reply.
 ///
-/// Replies parsed here (and the formats the server stand-in writes); timestamps are Unix ms:
+/// The server's replies parsed here; timestamps are Unix ms:
 ///  POST /dc/get {srid, lastGradeTS}:
 ///   {"contest": null | {"timestamp": 1700000000000,  the contest's id and start
 ///                       "endTS": 1700003600000,      when it ends
@@ -55,18 +55,10 @@ public class DailyContestCache {
 		public int crw30p;
 	}
 
-	public class RankItem {
-		public int rank;
-		public string name;
-		public string score;
-		public int hero;
+	public class RankItem : StageRankCache.Item {
 	}
 
-	public class RankItems {
-		public int version;
-		public bool enable;
-		public long endTS;
-		public List<RankItem> items = new List<RankItem>();
+	public class RankItems : StageRankCache.Ranks<RankItem> {
 	}
 
 	public static DailyContestCache _instance = null;
@@ -103,7 +95,7 @@ public class DailyContestCache {
 	}
 
 	public void setContest(string json) {
-		JsonData root = parse(json);
+		JsonData root = Helper.parseJsonObject(json);
 		if (root == null) {
 			return;
 		}
@@ -148,7 +140,7 @@ public class DailyContestCache {
 	}
 
 	public void setNextContest(string json) {
-		JsonData root = parse(json);
+		JsonData root = Helper.parseJsonObject(json);
 		if (root == null) {
 			return;
 		}
@@ -157,26 +149,14 @@ public class DailyContestCache {
 	}
 
 	public void setRank(string json) {
-		JsonData root = parse(json);
+		JsonData root = Helper.parseJsonObject(json);
 		if (root == null) {
 			return;
 		}
 
 		string gradeTS = (string)root["gradeTS"];
-		string type = (string)root["type"];
 		RankItems ranks = new RankItems();
-		ranks.enable = (bool)root["enable"];
-		ranks.endTS = (long)root["endTS"];
-		JsonData list = root["items"];
-		for (int i = 0; i < list.Count; ++i) {
-			JsonData jd = list[i];
-			RankItem item = new RankItem();
-			item.rank = (int)jd["rank"];
-			item.name = (string)jd["name"];
-			item.hero = (int)jd["hero"];
-			item.score = StageRankCache.toScore(type, (int)jd["points"], (int)jd["elapsedSeq"]);
-			ranks.items.Add(item);
-		}
+		ranks.read(root);
 		ranks.version = ++_version;
 		_ranks[gradeTS] = ranks;
 
@@ -184,6 +164,7 @@ public class DailyContestCache {
 		PlayerData.setDailyContestEachValue(gradeTS, "myRank", encodeRank((int)root["myRank"], totalCount));
 		PlayerData.setDailyContestEachValue(gradeTS, "totalCount", totalCount);
 		PlayerData.setDailyContestEachValue(gradeTS, "30pValue", (int)root["30pValue"]);
+		JsonData list = root["items"];
 		if (list.Count > 0) {
 			PlayerData.setDailyContestEachValue(gradeTS, "1stElapsedSeq", (int)list[0]["elapsedSeq"]);
 			PlayerData.setDailyContestEachValue(gradeTS, "1stPoints", (int)list[0]["points"]);
@@ -191,7 +172,7 @@ public class DailyContestCache {
 	}
 
 	public void joinContest(string gradeTS, string json) {
-		JsonData root = parse(json);
+		JsonData root = Helper.parseJsonObject(json);
 		if (root == null) {
 			return;
 		}
@@ -332,20 +313,6 @@ public class DailyContestCache {
 		}
 		int percent = System.Math.Max(1, System.Math.Min(99, place * 100 / totalCount));
 		return percent * 1000;
-	}
-
-	static JsonData parse(string json) {
-		JsonData root;
-		try {
-			root = JsonMapper.ToObject(new JsonReader(json));
-		}
-		catch {
-			root = null;
-		}
-		if (root == null || !root.IsObject) {
-			return null;
-		}
-		return root;
 	}
 }
 

@@ -19,7 +19,7 @@ namespace logic
 /// inCoolTime stays within inCTLimit. With the defaults (3600, 600, 10800) that is three ads ten
 /// minutes apart, then one an hour.
 ///
-/// Replies parsed here (and the formats the server stand-in writes):
+/// The server's replies parsed here:
 ///  POST /askredeem {srid, code}:
 ///   {"result": "ok", "item": "diamond" | "coin", "count": 50}, or
 ///   {"result": "no"}       no such coupon, or it has expired
@@ -82,7 +82,7 @@ public class Shop
         {
             return;
         }
-        StoreManager.Instance().buy(id,
+        StoreManager.Instance().buy(product,
             (string receipt) =>
             {
                 _platform.addDiamonds(product.totalDiamonds, Platform.AddDiamondsChannel.BYCASH, 0, id);
@@ -163,7 +163,7 @@ public class Shop
 
     void onRedeemCoupon(string text)
     {
-        JsonData root = parse(text);
+        JsonData root = Helper.parseJsonObject(text);
         if (root == null)
         {
             return;
@@ -222,7 +222,7 @@ public class Shop
 
     void onOfferWallReward(string text)
     {
-        JsonData root = parse(text);
+        JsonData root = Helper.parseJsonObject(text);
         if (root == null)
         {
             return;
@@ -440,19 +440,6 @@ public class Shop
     {
         int value = PlayerData.getSettings(key);
         return (value == 0) ? defaultValue : value;
-    }
-
-    static JsonData parse(string json)
-    {
-        try
-        {
-            JsonData root = JsonMapper.ToObject(new JsonReader(json));
-            return (root != null && root.IsObject) ? root : null;
-        }
-        catch
-        {
-            return null;
-        }
     }
 }
 }

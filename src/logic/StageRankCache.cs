@@ -7,7 +7,7 @@ namespace logic {
 /// server's /getdailyrank reply. Every reply taken raises the version of its list, which the rank
 /// views compare to know when to redraw.
 ///
-/// Reply of POST /getdailyrank {stage, limit, srid} (and the format the server stand-in writes):
+/// The server's reply to POST /getdailyrank {stage, limit, srid}:
 ///   {"stage": "W1S1",            the stage asked for
 ///    "type": "coin",             the stage's goal type: time, coin, item or monster
 ///    "enable": true,             false once today's ranking is closed
@@ -27,15 +27,38 @@ public class StageRankCache {
 		public int hero;
 	}
 
-	public class Items {
+	/// <summary>
+	/// A ranking as a rank reply gives it: "enable", "endTS" and the "items", best first, each
+	/// scored by the reply's goal "type". version is the cache's count of replies taken.
+	/// </summary>
+	public class Ranks<T> where T : Item, new() {
 		public int version;
 		public bool enable;
 		public long endTS;
+		public List<T> items = new List<T>();
+
+		public void read(JsonData root) {
+			string type = (string)root["type"];
+			enable = (bool)root["enable"];
+			endTS = (long)root["endTS"];
+			JsonData list = root["items"];
+			for (int i = 0; i < list.Count; ++i) {
+				JsonData jd = list[i];
+				T item = new T();
+				item.rank = (int)jd["rank"];
+				item.name = (string)jd["name"];
+				item.hero = (int)jd["hero"];
+				item.score = toScore(type, (int)jd["points"], (int)jd["elapsedSeq"]);
+				items.Add(item);
+			}
+		}
+	}
+
+	public class Items : Ranks<Item> {
 		public int month;
 		public int day;
 		public int startH;
 		public int endH;
-		public List<Item> items = new List<Item>();
 	}
 
 	public static StageRankCache _instance = null;
@@ -50,35 +73,17 @@ public class StageRankCache {
 	/// A reply that cannot be parsed or names no stage leaves the lists as they were.
 	/// </summary>
 	public void setStageRank(string json) {
-		JsonData root;
-		try {
-			root = JsonMapper.ToObject(new JsonReader(json));
-		}
-		catch {
-			root = null;
-		}
-		if (root == null || !root.IsObject || !root.Keys.Contains("stage")) {
+		JsonData root = misc.Helper.parseJsonObject(json);
+		if (root == null || !root.Keys.Contains("stage")) {
 			return;
 		}
 
-		string type = (string)root["type"];
 		Items items = new Items();
-		items.enable = (bool)root["enable"];
-		items.endTS = (long)root["endTS"];
+		items.read(root);
 		items.month = (int)root["month"];
 		items.day = (int)root["day"];
 		items.startH = (int)root["startH"];
 		items.endH = (int)root["endH"];
-		JsonData list = root["items"];
-		for (int i = 0; i < list.Count; ++i) {
-			JsonData jd = list[i];
-			Item item = new Item();
-			item.rank = (int)jd["rank"];
-			item.name = (string)jd["name"];
-			item.hero = (int)jd["hero"];
-			item.score = toScore(type, (int)jd["points"], (int)jd["elapsedSeq"]);
-			items.items.Add(item);
-		}
 		items.version = ++_version;
 		_ranks[(string)root["stage"]] = items;
 	}
@@ -97,7 +102,7 @@ public class StageRankCache {
 	/// <summary>
 	/// The score text of a rank entry: the run time ("mm:ss.cc") for a time goal, else the points.
 	/// </summary>
-	public static string toScore(string type, int points, int elapsedSeq) {
+	static string toScore(string type, int points, int elapsedSeq) {
 		if (type == "time") {
 			return misc.Helper.GetTimerTime((int)(elapsedSeq * Common.fixedDeltaTime * 100f));
 		}

@@ -56,28 +56,28 @@ namespace logic
         }
 
         /// <summary>
-        /// Buys a paid diamond pack. onPaid gets the receipt, onFailed the store's error text.
+        /// Buys a paid diamond pack of ProductsList.diamonds. onPaid gets the receipt, onFailed the
+        /// store's error text.
         /// </summary>
-        public void buy(string productId, Action<string> onPaid, Action<string> onFailed)
+        public void buy(ProductsList.Diamond product, Action<string> onPaid, Action<string> onFailed)
         {
-            ProductsList.Diamond product = ProductsList.find(ProductsList.diamonds, productId);
-            if (product == null || !IsInitialized)
+            if (!IsInitialized)
             {
                 onFailed("billing is not ready");
                 return;
             }
 
-            BillingStore.Purchase(productId, (bool success, string receipt, string error) =>
+            BillingStore.Purchase(product.id, (bool success, string receipt, string error) =>
             {
                 if (!success)
                 {
-                    Debug.Log("Purchase failed : " + productId + " " + error);
+                    Debug.Log("Purchase failed : " + product.id + " " + error);
                     onFailed(error);
                     return;
                 }
 
-                Networks.Instance().logPurchase(productId, product.price);
-                AnalyticsManager.newBusinessEventBuyDiamonds(Currency, product.price, productId, "shop", receipt);
+                Networks.Instance().logPurchase(product.id, product.price);
+                AnalyticsManager.newBusinessEventBuyDiamonds(Currency, product.price, product.id, "shop", receipt);
                 onPaid(receipt);
             });
         }

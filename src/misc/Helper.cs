@@ -1,12 +1,13 @@
 using System;
 using UnityEngine;
+using LitJson;
 using logic;
 
 namespace misc
 {
     /// <summary>
-    /// Time, hero-name, colour and timer-text helpers. Seconds here count from 0001-01-01 UTC
-    /// (DateTime ticks / 10^7), the scale of the free-hero times that Opening stores.
+    /// Time, hero-name, colour, timer-text and server-reply helpers. Seconds here count from
+    /// 0001-01-01 UTC (DateTime ticks / 10^7), the scale of the free-hero times that Opening stores.
     /// </summary>
     public static class Helper
     {
@@ -106,6 +107,22 @@ namespace misc
         public static string GetTimerTime(int hundredths)
         {
             return string.Format("{0:D2}:{1:D2}.{2:D2}", hundredths / 6000, hundredths / 100 % 60, hundredths % 100);
+        }
+
+        /// <summary>
+        /// A server reply's JSON object, or null when the reply is not one.
+        /// </summary>
+        public static JsonData parseJsonObject(string json)
+        {
+            try
+            {
+                JsonData root = JsonMapper.ToObject(new JsonReader(json));
+                return (root != null && root.IsObject) ? root : null;
+            }
+            catch
+            {
+                return null;
+            }
         }
     }
 }
