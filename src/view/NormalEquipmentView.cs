@@ -11,7 +11,7 @@ namespace view
     /// </summary>
     public class NormalEquipmentView : EquipmentView
     {
-        private static ObjectPool<GameObject> _gameObjectPool = null;
+        protected static ObjectPool<GameObject> _gameObjectPool = null;
 
         public NormalEquipmentView()
         {
@@ -34,7 +34,7 @@ namespace view
             _gameObjectPool.releaseObject(obj);
         }
 
-        private void loadGameObjects()
+        protected void loadGameObjects()
         {
             if(_gameObjectPool != null)
             {
