@@ -430,17 +430,10 @@ public class PortalToGame
     List<string> readHardStages()
     {
         List<string> result = new List<string>();
-        try
+        JsonData hard = JsonMapper.ToObject(PlayerData.getHardStages());
+        for (int i = 0; i < hard.Count; ++i)
         {
-            JsonData hard = JsonMapper.ToObject(PlayerData.getHardStages());
-            for (int i = 0; i < hard.Count; ++i)
-            {
-                result.Add((string)hard[i]);
-            }
-        }
-        catch
-        {
-            result.Clear();
+            result.Add((string)hard[i]);
         }
         return result;
     }

@@ -19,14 +19,10 @@ namespace phys {
         public void update(uint seq)
         {
             _updating++;
-            try {
-                foreach (Body body in _order) {
-                    body.update(seq);
-                }
+            foreach (Body body in _order) {
+                body.update(seq);
             }
-            finally {
-                _updating--;
-            }
+            _updating--;
             if (_updating == 0) {
                 applyPending();
             }

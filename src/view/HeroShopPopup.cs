@@ -131,7 +131,7 @@ namespace view
 
 		private void setupPage()
 		{
-			// Last page index. Example: if NUM is 13, (13-1)/6 gives 2, so pages 0..2.
+			// Last page index. Example: if COUNT is 13, (13-1)/6 gives 2, so pages 0..2.
 			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 1) / slotCount;
 
 			Prev.SetActive(_currentSlotsPage > 0);

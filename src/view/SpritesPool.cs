@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace view
@@ -9,19 +8,18 @@ namespace view
     public static class SpritesPool
     {
         /// <summary>
-        /// Null when the key is absent (or null) or the holder has not started yet; callers fall
-        /// back on null.
+        /// Null when the key is absent, or null (a notice without an icon); callers fall back on
+        /// null.
         /// </summary>
         public static Sprite loadSprite(string path)
         {
-            Dictionary<string, Sprite> sprites = SpritesHolder.GetSprites();
-            if (sprites == null || path == null)
+            if (path == null)
             {
                 return null;
             }
 
             Sprite sprite;
-            sprites.TryGetValue(path, out sprite);
+            SpritesHolder.GetSprites().TryGetValue(path, out sprite);
             return sprite;
         }
     }

@@ -4,7 +4,7 @@ namespace logic.move
 {
     /// <summary>
     /// A thrown flight under a given gravity to the centre of a lane cell, standing on the lane
-    /// (lane top + radius), in n equal hops that together take timeSec.
+    /// (lane top + radius), that takes timeSec.
     /// </summary>
     public class JumpingMove
     {
@@ -14,7 +14,6 @@ namespace logic.move
         Vector3 _target;
         Vector3 _gravity;
         float _timeSec;
-        int _hops;
 
         public void reset()
         {
@@ -22,7 +21,8 @@ namespace logic.move
         }
 
         /// <summary>
-        /// A floor outside the lanes lands on the nearest lane.
+        /// A floor outside the lanes lands on the nearest lane. n, the count of hops, is 1 from
+        /// every thrower: the flight is one hop.
         /// </summary>
         public void act(Platform platform, uint seq, Vector3 start, Vector3 gravity, float radius, float timeSec, Floor floor, UnitPos pos, int n)
         {
@@ -36,7 +36,6 @@ namespace logic.move
             _target = new Vector3((uint)pos * Common.worldUnitWidth + Common.worldUnitWidth * 0.5f, iTemp / Common.discreteRatio, start.z);
             _gravity = gravity;
             _timeSec = timeSec;
-            _hops = n < 1 ? 1 : n;
         }
 
         /// <summary>
@@ -53,13 +52,8 @@ namespace logic.move
                 pos = _target;
                 return true;
             }
-            float hopSec = _timeSec / _hops;
-            int hop = Mathf.Min((int)(t / hopSec), _hops - 1);
-            Vector3 a = _start + (_target - _start) * ((float)hop / _hops);
-            Vector3 b = _start + (_target - _start) * ((float)(hop + 1) / _hops);
-            float th = t - hop * hopSec;
-            Vector3 v = (b - a - 0.5f * hopSec * hopSec * _gravity) / hopSec;
-            pos = a + v * th + 0.5f * th * th * _gravity;
+            Vector3 v = (_target - _start - 0.5f * _timeSec * _timeSec * _gravity) / _timeSec;
+            pos = _start + v * t + 0.5f * t * t * _gravity;
             pos.z = _start.z;
             return true;
         }

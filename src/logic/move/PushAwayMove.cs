@@ -42,7 +42,7 @@ namespace logic.move
                 t = _timeSec;
                 _isActive = false;
             }
-            float rate = (_timeSec > 0f) ? t / _timeSec : 1f;
+            float rate = t / _timeSec;
             x = _startX + _distance * (1f - (1f - rate) * (1f - rate)) + _velocityX * t;
             return true;
         }
