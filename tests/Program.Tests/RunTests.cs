@@ -13,8 +13,6 @@ namespace Program.Tests
     /// </summary>
     public class RunTests : PlayTest
     {
-
-
         const string Go = "\nclick /Game/Ready/Inside/Start/Go";
         const string Up = "\ntouch 960 280\nrelease";
         const string Down = "\ntouch 320 280\nrelease";
