@@ -1,11 +1,10 @@
 // Stand-in for the anti-cheat in-memory value types (CodeStage.AntiCheat.ObscuredTypes): only what
 // the game's scripts use. The stand-in keeps the plain value; there is no masking.
-using System;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     /// <summary>An int that converts to and from int implicitly; arithmetic and comparisons go through int.</summary>
-    public struct ObscuredInt : IEquatable<ObscuredInt>
+    public struct ObscuredInt
     {
         private readonly int _value;
 
@@ -24,21 +23,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return value._value;
         }
 
-        public bool Equals(ObscuredInt other)
-        {
-            return _value == other._value;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ObscuredInt && Equals((ObscuredInt)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return _value.GetHashCode();
-        }
-
         public override string ToString()
         {
             return _value.ToString();
@@ -51,7 +35,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
     }
 
     /// <summary>A string that converts to and from string implicitly; == and != go through string.</summary>
-    public struct ObscuredString : IEquatable<ObscuredString>
+    public struct ObscuredString
     {
         private readonly string _value;
 
@@ -68,21 +52,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator string(ObscuredString value)
         {
             return value._value;
-        }
-
-        public bool Equals(ObscuredString other)
-        {
-            return string.Equals(_value, other._value);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ObscuredString && Equals((ObscuredString)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return _value == null ? 0 : _value.GetHashCode();
         }
 
         /// <summary>The value, or "" for an unset value (the string cast gives null there).</summary>
