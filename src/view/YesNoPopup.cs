@@ -20,8 +20,6 @@ namespace view
 
         protected override bool setup(int type)
         {
-            _func = null;
-
             misc.ViewHelper.setupButton(_inside + "/Yes", yes);
             misc.ViewHelper.setupButton(_inside + "/No", closeAndResetAndroidBack);
 
@@ -36,14 +34,6 @@ namespace view
         {
             _func = func;
             return true;
-        }
-
-        protected override void setText(string str)
-        {
-            if (string.IsNullOrEmpty(str)) return;
-
-            Text desc = GameObject.Find(_inside + "/Desc").GetComponent<Text>();
-            desc.text = str;
         }
 
         private void yes()
