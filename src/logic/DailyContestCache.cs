@@ -127,8 +127,7 @@ public class DailyContestCache {
 			if (gradeTS == PlayerData.getDailyContest("gradeTS") && !_needToShowResult) {
 				string rewardName = (string)r["rewardName"];
 				int rewardCount = (int)r["rewardCount"];
-				PlayerData.setDailyContestEachValue(gradeTS, "myRank", encodeRank((int)r["myRank"], (int)r["totalCount"]));
-				PlayerData.setDailyContestEachValue(gradeTS, "totalCount", (int)r["totalCount"]);
+				setMyRank(gradeTS, r);
 				PlayerData.setDailyContest("rewardName", rewardName);
 				PlayerData.setDailyContestInt("rewardCount", rewardCount);
 				if (rewardCount > 0 && (rewardName == "contestPoint" || rewardName == "ticketGr02" || rewardName == "ticketGr03")) {
@@ -160,9 +159,7 @@ public class DailyContestCache {
 		ranks.version = ++_version;
 		_ranks[gradeTS] = ranks;
 
-		int totalCount = (int)root["totalCount"];
-		PlayerData.setDailyContestEachValue(gradeTS, "myRank", encodeRank((int)root["myRank"], totalCount));
-		PlayerData.setDailyContestEachValue(gradeTS, "totalCount", totalCount);
+		setMyRank(gradeTS, root);
 		PlayerData.setDailyContestEachValue(gradeTS, "30pValue", (int)root["30pValue"]);
 		JsonData list = root["items"];
 		if (list.Count > 0) {
@@ -176,9 +173,7 @@ public class DailyContestCache {
 		if (root == null) {
 			return;
 		}
-		int totalCount = (int)root["totalCount"];
-		PlayerData.setDailyContestEachValue(gradeTS, "myRank", encodeRank((int)root["myRank"], totalCount));
-		PlayerData.setDailyContestEachValue(gradeTS, "totalCount", totalCount);
+		setMyRank(gradeTS, root);
 	}
 
 	/// <summary>
@@ -301,18 +296,18 @@ public class DailyContestCache {
 	}
 
 	/// <summary>
-	/// myRank as the views read it: 0 unranked, the place up to 100, beyond it the top percent
-	/// (1..99) x 1000.
+	/// Keeps the entry's "myRank" and "totalCount" of a reply; myRank as the views read it: 0
+	/// unranked, the place up to 100, beyond it the top percent (1..99) x 1000.
 	/// </summary>
-	static int encodeRank(int place, int totalCount) {
-		if (place <= 0) {
-			return 0;
+	static void setMyRank(string gradeTS, JsonData reply) {
+		int place = (int)reply["myRank"];
+		int totalCount = (int)reply["totalCount"];
+		int myRank = place;
+		if (place > 100 && totalCount > 0) {
+			myRank = System.Math.Max(1, System.Math.Min(99, place * 100 / totalCount)) * 1000;
 		}
-		if (place <= 100 || totalCount <= 0) {
-			return place;
-		}
-		int percent = System.Math.Max(1, System.Math.Min(99, place * 100 / totalCount));
-		return percent * 1000;
+		PlayerData.setDailyContestEachValue(gradeTS, "myRank", myRank);
+		PlayerData.setDailyContestEachValue(gradeTS, "totalCount", totalCount);
 	}
 }
 
