@@ -256,9 +256,7 @@ public class PortalToGame
         Chapter chapter = new Chapter();
         chapter.id = EventChapterID;
         chapter.title = "EVENT";
-        chapter.desc = string.Empty;
         chapter.gameType = Chapter.GameType.Event;
-        chapter.isUnlocked = true;
 
         JsonData goal = config["goal"];
         Stage stage = new Stage();
@@ -269,7 +267,6 @@ public class PortalToGame
         stage.type = (string)goal["type"];
         stage.targetName = goal.Keys.Contains("targetName") ? (string)goal["targetName"] : string.Empty;
         stage.index = 0;
-        stage.isUnlocked = true;
         chapter.stages.Add(stage);
         setIndices(stage);
         readStageProgress(stage);
@@ -418,11 +415,9 @@ public class PortalToGame
 
         foreach (Chapter chapter in _contestChapters)
         {
-            chapter.isUnlocked = true;
             foreach (Stage stage in chapter.stages)
             {
                 readStageProgress(stage);
-                stage.isUnlocked = true;
             }
         }
     }
