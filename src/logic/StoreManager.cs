@@ -47,21 +47,13 @@ namespace logic
             BillingStore.Initialize(ids.ToArray(), (bool success) => { _isInitialized = success; });
         }
 
-        public bool IsInitialized
-        {
-            get
-            {
-                return _isInitialized && BillingStore.IsInitialized;
-            }
-        }
-
         /// <summary>
         /// Buys a paid diamond pack of ProductsList.diamonds. onPaid gets the receipt, onFailed the
         /// store's error text.
         /// </summary>
         public void buy(ProductsList.Diamond product, Action<string> onPaid, Action<string> onFailed)
         {
-            if (!IsInitialized)
+            if (!_isInitialized)
             {
                 onFailed("billing is not ready");
                 return;

@@ -6,12 +6,9 @@ namespace Billing
 {
     public static class BillingStore
     {
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>Takes the products and answers true.</summary>
         public static void Initialize(string[] productIds, Action<bool> onDone)
         {
-            IsInitialized = true;
             Console.WriteLine("[Billing stand-in] initialized with " + productIds.Length + " products");
             onDone(true);
         }
