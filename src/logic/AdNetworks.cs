@@ -152,25 +152,18 @@ namespace logic
         /// </summary>
         string pickNetwork()
         {
+            List<int> portions = new List<int>();
             int total = 0;
             foreach (string n in NetworkNames)
             {
-                total += System.Math.Max(0, PlayerData.getAdNetworkPortion(n));
+                portions.Add(System.Math.Max(0, PlayerData.getAdNetworkPortion(n)));
+                total += portions[portions.Count - 1];
             }
             if (total <= 0)
             {
                 return NetworkNames[0];
             }
-            int r = G.random.Next(total);
-            foreach (string n in NetworkNames)
-            {
-                r -= System.Math.Max(0, PlayerData.getAdNetworkPortion(n));
-                if (r < 0)
-                {
-                    return n;
-                }
-            }
-            return NetworkNames[0];
+            return NetworkNames[new DiscreteDistributionRnd(portions).Next(G.random)];
         }
     }
 }
