@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using logic;
 using logic.level;
+using misc;
 using UnityEngine;
 
 namespace view
@@ -27,23 +28,23 @@ namespace view
 
         private List<Run> _runs = new List<Run>();
         private uint _unitsCount;
-        private string _rootName;
         private string _spriteFolder;
         private uint _cellUnits;
         private int _floorsCount;
         private GameObject _root;
         private Dictionary<uint, List<GameObject>> _shownCells = new Dictionary<uint, List<GameObject>>();
-        private Stack<GameObject> _pool = new Stack<GameObject>();
+        private ObjectPool<GameObject> _pool;
         private List<uint> _removeTargets = new List<uint>();
 
         public TilesView(ViewParent parent, object logic, string rootName, string spriteFolder, uint cellUnits, int floorsCount)
             : base(parent, logic)
         {
             _platform = (Platform)logic;
-            _rootName = rootName;
+            _root = GameObject.Find("/" + rootName);
             _spriteFolder = spriteFolder;
             _cellUnits = cellUnits;
             _floorsCount = floorsCount;
+            _pool = new ObjectPool<GameObject>(makeTile);
         }
 
         public void initImages(int tileCount)
@@ -68,21 +69,16 @@ namespace view
             _unitsCount = (uint)pos + len;
         }
 
+        /// <summary>
+        /// Every tile made, shown or kept in the pool, is a child of the root.
+        /// </summary>
         public override void releaseGameObjects()
         {
-            foreach (var e in _shownCells)
+            foreach (Transform tile in _root.transform)
             {
-                foreach (GameObject obj in e.Value)
-                {
-                    UnityEngine.Object.Destroy(obj);
-                }
+                UnityEngine.Object.Destroy(tile.gameObject);
             }
             _shownCells.Clear();
-            foreach (GameObject obj in _pool)
-            {
-                UnityEngine.Object.Destroy(obj);
-            }
-            _pool.Clear();
         }
 
         public override void viewUpdate(float dt)
@@ -91,10 +87,6 @@ namespace view
             if (cam.StateForRender.Sequence == 0)
             {
                 return;
-            }
-            if (_root == null)
-            {
-                _root = GameObject.Find("/" + _rootName);
             }
             Vector2 camPos = cam.Rect.position;
             _root.transform.position = new Vector3(-camPos.x, -camPos.y, ZOrder.wall);
@@ -126,7 +118,7 @@ namespace view
                 foreach (GameObject obj in _shownCells[cell])
                 {
                     obj.SetActive(false);
-                    _pool.Push(obj);
+                    _pool.releaseObject(obj);
                 }
                 _shownCells.Remove(cell);
             }
@@ -171,7 +163,7 @@ namespace view
                 {
                     continue;
                 }
-                GameObject obj = getObject();
+                GameObject obj = _pool.getObject();
                 obj.transform.localPosition = new Vector3((unit + _cellUnits * 0.5f) * Common.worldUnitWidth, getPosY(floor), 0);
                 obj.GetComponent<SpriteRenderer>().sprite = SpritesPool.loadSprite(_spriteFolder + file);
                 obj.SetActive(true);
@@ -192,12 +184,8 @@ namespace view
             return null;
         }
 
-        private GameObject getObject()
+        private GameObject makeTile()
         {
-            if (_pool.Count > 0)
-            {
-                return _pool.Pop();
-            }
             GameObject obj = new GameObject("Tile");
             obj.AddComponent<SpriteRenderer>();
             obj.transform.SetParent(_root.transform, false);
