@@ -67,7 +67,7 @@ namespace logic
         {
             foreach (Diamond d in list)
             {
-                if (d.id != string.Empty && d.id == id)
+                if (d.id == id)
                 {
                     return d;
                 }
