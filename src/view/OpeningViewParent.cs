@@ -24,10 +24,10 @@ namespace view
             addUpDownBtns(opening);
             addPopup(new VersionUpConfirmPopup(this, opening));
 
-            // The touch area covers the whole screen (1280 x 720).
+            // The touch area covers the whole screen.
             RectTransform touchArea = GameObject.Find("/Game/Opening/TouchArea").GetComponent<RectTransform>();
-            touchArea.sizeDelta = new Vector2(1280, 720);
-            touchArea.position = new Vector3(640, 360, touchArea.position.z);
+            touchArea.sizeDelta = new Vector2(UI.ScreenWidth, UI.ScreenHeight);
+            touchArea.position = new Vector3(UI.ScreenWidth / 2f, UI.ScreenHeight / 2f, touchArea.position.z);
             RectList rects = new RectList();
             rects.Add(touchArea);
             _opening.InputManager.addOtherInput(rects, touchBegin);
