@@ -234,29 +234,23 @@ namespace logic
         }
 
         /// <summary>
-        /// Replaces this recording with the one in json. Missing fields read as 0, false or empty.
+        /// Replaces this recording with the one in json (as toJson writes it). An entry's fields
+        /// that its kind does not write read as 0, false or empty.
         /// </summary>
         public void fromJson(string json)
         {
             JsonData root = JsonMapper.ToObject(json);
             metaInfo = new MetaInfo();
             _data.Clear();
-            if (has(root, "metaInfo"))
-            {
-                JsonData meta = root["metaInfo"];
-                metaInfo.stageIndex = getInt(meta, "stageIndex");
-                metaInfo.type = getString(meta, "type");
-                metaInfo.worldIndex = getInt(meta, "worldIndex");
-                metaInfo.eventTitle = getString(meta, "eventTitle");
-                metaInfo.complete = has(meta, "complete") && (bool)meta["complete"];
-                metaInfo.elapsedSeq = getInt(meta, "elapsedSeq");
-                metaInfo.points = getInt(meta, "points");
-                metaInfo.hash = getInt(meta, "hash");
-            }
-            if (!has(root, "data"))
-            {
-                return;
-            }
+            JsonData meta = root["metaInfo"];
+            metaInfo.stageIndex = getInt(meta, "stageIndex");
+            metaInfo.type = getString(meta, "type");
+            metaInfo.worldIndex = getInt(meta, "worldIndex");
+            metaInfo.eventTitle = getString(meta, "eventTitle");
+            metaInfo.complete = has(meta, "complete") && (bool)meta["complete"];
+            metaInfo.elapsedSeq = getInt(meta, "elapsedSeq");
+            metaInfo.points = getInt(meta, "points");
+            metaInfo.hash = getInt(meta, "hash");
             JsonData list = root["data"];
             for (int i = 0; i < list.Count; ++i)
             {
@@ -332,51 +326,17 @@ namespace logic
             return has(obj, key) ? (string)obj[key] : string.Empty;
         }
 
-        /// <summary>
-        /// LitJson keeps the number kind it read, so whole numbers and decimals are both taken.
-        /// </summary>
         private static int getInt(JsonData obj, string key)
         {
-            if (!has(obj, key))
-            {
-                return 0;
-            }
-            JsonData d = obj[key];
-            if (d.IsInt)
-            {
-                return (int)d;
-            }
-            if (d.IsLong)
-            {
-                return (int)(long)d;
-            }
-            if (d.IsDouble)
-            {
-                return (int)(double)d;
-            }
-            return 0;
+            return has(obj, key) ? (int)obj[key] : 0;
         }
 
+        /// <summary>
+        /// toJson writes every decimal with a point, so it reads back as a double.
+        /// </summary>
         private static float getFloat(JsonData obj, string key)
         {
-            if (!has(obj, key))
-            {
-                return 0f;
-            }
-            JsonData d = obj[key];
-            if (d.IsDouble)
-            {
-                return (float)(double)d;
-            }
-            if (d.IsInt)
-            {
-                return (int)d;
-            }
-            if (d.IsLong)
-            {
-                return (long)d;
-            }
-            return 0f;
+            return has(obj, key) ? (float)(double)obj[key] : 0f;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace logic.move
 
         /// <summary>
         /// A floor outside the lanes lands on the nearest lane. n, the count of hops, is 1 from
-        /// every thrower: the flight is one hop.
+        /// both callers (Item.jumpTo, Bomb.jumpTo): the flight is one hop.
         /// </summary>
         public void act(Platform platform, uint seq, Vector3 start, Vector3 gravity, float radius, float timeSec, Floor floor, UnitPos pos, int n)
         {
