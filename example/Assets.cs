@@ -1,6 +1,6 @@
 // The start's stand-in for the scene's asset registries as the editor filled them: the names of
 // the prefabs, sprites and animator controllers that the scripts and the game's data ask for, each
-// given as a blank placeholder (EngineHost.CreateAsset, Resources.Load).
+// given as a blank placeholder (Resources.Load).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,7 +64,7 @@ namespace Example
             List<GameObject> list = new List<GameObject>();
             foreach (string name in _prefabs)
             {
-                list.Add(EngineHost.CreateAsset(name));
+                list.Add(Resources.Load<GameObject>(name));
             }
             return list;
         }

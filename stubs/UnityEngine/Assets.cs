@@ -164,7 +164,7 @@ namespace UnityEngine
             }
             else if (typeof(T) == typeof(AudioClip)) made = new AudioClip { name = name };
             else if (typeof(T) == typeof(RuntimeAnimatorController)) made = new RuntimeAnimatorController { name = name };
-            else if (typeof(T) == typeof(GameObject)) made = EngineHost.CreateAsset(name);
+            else if (typeof(T) == typeof(GameObject)) made = new GameObject(name, true);
             if (made != null) _loaded[path + "#" + typeof(T).Name] = made;
             return (T)made;
         }
@@ -219,28 +219,20 @@ namespace UnityEngine
 
         internal static AssetBundle FromZip(byte[] data)
         {
-            try
+            AssetBundle bundle = new AssetBundle();
+            using (ZipArchive zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
             {
-                AssetBundle bundle = new AssetBundle();
-                using (ZipArchive zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+                foreach (ZipArchiveEntry entry in zip.Entries)
                 {
-                    foreach (ZipArchiveEntry entry in zip.Entries)
+                    using (Stream s = entry.Open())
                     {
-                        if (entry.FullName.EndsWith("/")) continue;
-                        using (Stream s = entry.Open())
-                        {
-                            MemoryStream m = new MemoryStream();
-                            s.CopyTo(m);
-                            bundle._entries[entry.FullName] = m.ToArray();
-                        }
+                        MemoryStream m = new MemoryStream();
+                        s.CopyTo(m);
+                        bundle._entries[entry.FullName] = m.ToArray();
                     }
                 }
-                return bundle;
             }
-            catch (InvalidDataException)
-            {
-                return null;
-            }
+            return bundle;
         }
 
         /// <summary>
@@ -282,8 +274,6 @@ namespace UnityEngine
         readonly string _cacheFile;
 
         public WWW(string url) : this(url, null, null) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {

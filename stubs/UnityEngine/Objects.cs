@@ -33,30 +33,13 @@ namespace UnityEngine
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public override bool Equals(object other) { return ReferenceEquals(this, other); }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         /// <summary>
-        /// Copies a GameObject with its children and components (or a component's GameObject,
-        /// returning the copy's component) into the scene, as a root.
+        /// Copies a GameObject with its children and components into the scene, as a root.
         /// </summary>
-        public static T Instantiate<T>(T original) where T : Object
+        public static GameObject Instantiate(GameObject original)
         {
-            return (T)Instantiate((Object)original);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            if (original is GameObject)
-            {
-                return ((GameObject)original).Clone(null);
-            }
-            Component component = original as Component;
-            if (component != null)
-            {
-                GameObject copy = component.gameObject.Clone(null);
-                return copy.GetComponent(component.GetType());
-            }
-            return original;
+            return original.Clone(null);
         }
 
         /// <summary>
