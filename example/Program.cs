@@ -70,7 +70,7 @@ namespace Example
         /// </summary>
         public static void start(string saveFolder, string server, string apiKey)
         {
-            EngineHost.Configure(Path.Combine(AppContext.BaseDirectory, "Resources"), saveFolder);
+            EngineHost.Configure(saveFolder);
             logic.Common.basicAPIServer = server + "/prod";
             logic.Common.cdnServer = server;
             if (apiKey != null)

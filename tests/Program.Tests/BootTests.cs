@@ -147,7 +147,7 @@ click /Game/Option/Inside/Music/On");
         [Fact]
         public void MusicFadesOutAtItsSpeedThenPausesDucksForASoftMomentAndComesBackFadingIn()
         {
-            EngineHost.Configure(null, SaveDir);
+            EngineHost.Configure(SaveDir);
             try
             {
                 GameObject obj = new GameObject("BGM");
@@ -188,7 +188,7 @@ click /Game/Option/Inside/Music/On");
         [Fact]
         public void EachEffectPlaysOnAPooledSourceThatMuteReachesWhilePlayingAndThatIsReusedWhenDone()
         {
-            EngineHost.Configure(null, SaveDir);
+            EngineHost.Configure(SaveDir);
             try
             {
                 SoundManager sounds = SoundManager.Instance();

@@ -17,7 +17,7 @@ namespace Program.Tests
 
         protected EngineTest()
         {
-            EngineHost.Configure(null, SaveDir);
+            EngineHost.Configure(SaveDir);
         }
 
         protected static void Frames(int n)
