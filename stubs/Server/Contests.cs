@@ -14,7 +14,6 @@ namespace Server
     public partial class Backend
     {
         int _contestMinutes;
-        Dictionary<string, Dictionary<string, RankEntry>> _leagues = new Dictionary<string, Dictionary<string, RankEntry>>();
 
         void initializeContests()
         {
@@ -40,17 +39,6 @@ namespace Server
             JsonArray stages = readData("contest.json")["stages"].AsArray();
             long index = unixMS(start) / 60000 / _contestMinutes;
             return stages[(int)(index % stages.Count)];
-        }
-
-        Dictionary<string, RankEntry> league(string gradeTS)
-        {
-            Dictionary<string, RankEntry> entries;
-            if (!_leagues.TryGetValue(gradeTS, out entries))
-            {
-                entries = new Dictionary<string, RankEntry>();
-                _leagues.Add(gradeTS, entries);
-            }
-            return entries;
         }
 
         static long timestampOf(string gradeTS)
@@ -110,7 +98,7 @@ namespace Server
             long timestamp = timestampOf(gradeTS);
             if (timestamp > 0 && contestEnd(timestamp) <= unixMS(now))
             {
-                List<RankEntry> ranked = Backend.ranked(league(gradeTS));
+                List<RankEntry> ranked = Backend.ranked(ranking(gradeTS));
                 int myPlace = place(ranked, str(request, "srid"));
                 bool top30 = myPlace > 0 && myPlace <= top30Places(ranked.Count);
                 string name = gradeTS.StartsWith("Gr03") ? "contestPoint" : gradeTS.StartsWith("Gr02") ? "ticketGr03" : "ticketGr02";
@@ -121,7 +109,7 @@ namespace Server
                 JsonObject result = new JsonObject();
                 result["gradeTS"] = gradeTS;
                 result["myRank"] = myPlace;
-                result["totalCount"] = league(gradeTS).Count;
+                result["totalCount"] = ranking(gradeTS).Count;
                 result["rewardName"] = name;
                 result["rewardCount"] = count;
                 reply["result"] = result;
@@ -141,7 +129,7 @@ namespace Server
         {
             string gradeTS = str(request, "gradeTS");
             string srid = str(request, "srid");
-            Dictionary<string, RankEntry> entries = league(gradeTS);
+            Dictionary<string, RankEntry> entries = ranking(gradeTS);
             if (!entries.ContainsKey(srid))
             {
                 RankEntry entry = new RankEntry();
@@ -161,7 +149,7 @@ namespace Server
         {
             string gradeTS = str(request, "gradeTS");
             _stageTypes[gradeTS] = str(request, "type");
-            putValue(league(gradeTS), request);
+            putValue(ranking(gradeTS), request);
             return done();
         }
 
@@ -169,7 +157,7 @@ namespace Server
         {
             string gradeTS = str(request, "gradeTS");
             long timestamp = timestampOf(gradeTS);
-            Dictionary<string, RankEntry> entries = league(gradeTS);
+            Dictionary<string, RankEntry> entries = ranking(gradeTS);
             List<RankEntry> ranked = Backend.ranked(entries);
             string type;
             if (!_stageTypes.TryGetValue(gradeTS, out type))

@@ -29,9 +29,10 @@ namespace Server
 
         long _putCount = 0;
         /// <summary>
-        /// Today's entries per stage ("chapterId"+"stageId"), keyed by the UTC+9 date.
+        /// The entries of each ranking: a stage's ("chapterId"+"stageId") on a day, keyed by the
+        /// UTC+9 date and the stage, or a contest league, keyed by its gradeTS.
         /// </summary>
-        Dictionary<string, Dictionary<string, RankEntry>> _dailyRanks = new Dictionary<string, Dictionary<string, RankEntry>>();
+        Dictionary<string, Dictionary<string, RankEntry>> _rankings = new Dictionary<string, Dictionary<string, RankEntry>>();
         Dictionary<string, string> _stageTypes = new Dictionary<string, string>();
 
         /// <summary>
@@ -89,16 +90,20 @@ namespace Server
             return items;
         }
 
-        Dictionary<string, RankEntry> dailyEntries(string stage)
+        Dictionary<string, RankEntry> ranking(string key)
         {
-            string key = localDate(DateTime.UtcNow).ToString("yyyy-MM-dd") + "/" + stage;
             Dictionary<string, RankEntry> entries;
-            if (!_dailyRanks.TryGetValue(key, out entries))
+            if (!_rankings.TryGetValue(key, out entries))
             {
                 entries = new Dictionary<string, RankEntry>();
-                _dailyRanks.Add(key, entries);
+                _rankings.Add(key, entries);
             }
             return entries;
+        }
+
+        Dictionary<string, RankEntry> dailyEntries(string stage)
+        {
+            return ranking(localDate(DateTime.UtcNow).ToString("yyyy-MM-dd") + "/" + stage);
         }
 
         Reply putDailyRankValue(JsonNode request)
