@@ -4,12 +4,11 @@
 // testers, coupons and event-stage bundles are data files in data/ beside the program.
 //
 // Usage: Server [port] [apiKey] [noticeFile]
-//   port        default 8080 (or SERVER_PORT)
-//   apiKey      the x-api-key the backend accepts; default SERVER_API_KEY, else the game's
-//               placeholder key "YOUR_API_KEY" (logic.Common.basicAPIKey)
+//   port        default 8080
+//   apiKey      the x-api-key the backend accepts; default the game's placeholder key
+//               "YOUR_API_KEY" (logic.Common.basicAPIKey)
 //   noticeFile  the file in data/ that /getlatestnotice serves; default SERVER_NOTICE, else
 //               notice.json
-// SERVER_DATA points at another data folder.
 using System;
 using System.IO;
 using System.Net;
@@ -21,18 +20,11 @@ namespace Server
     {
         public static int Main(string[] args)
         {
-            int port = 8080;
-            string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("SERVER_PORT");
-            if (!string.IsNullOrEmpty(portText) && !int.TryParse(portText, out port))
-            {
-                Console.Error.WriteLine("bad port: " + portText);
-                return 2;
-            }
-            string apiKey = args.Length > 1 ? args[1] : (Environment.GetEnvironmentVariable("SERVER_API_KEY") ?? "YOUR_API_KEY");
+            int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            string apiKey = args.Length > 1 ? args[1] : "YOUR_API_KEY";
             string noticeFile = args.Length > 2 ? args[2] : (Environment.GetEnvironmentVariable("SERVER_NOTICE") ?? "notice.json");
-            string dataPath = Environment.GetEnvironmentVariable("SERVER_DATA") ?? Path.Combine(AppContext.BaseDirectory, "data");
 
-            serve(port, apiKey, dataPath, noticeFile).Join();
+            serve(port, apiKey, Path.Combine(AppContext.BaseDirectory, "data"), noticeFile).Join();
             return 0;
         }
 
