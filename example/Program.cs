@@ -17,7 +17,7 @@
 // of that name, as show prints it. Lines starting with # are skipped. Debug.Log lines and scene
 // changes go to standard output.
 //
-// Usage: Example [saveFolder]   (default GAME_SAVE_DIR, else ./save)
+// Usage: Example [saveFolder]   (default ./save)
 // Settings: GAME_SERVER (the server stand-in's address, default http://127.0.0.1:GAME_SERVER_PORT,
 // port default 8080); GAME_API_KEY (the backend key, if not the game's own).
 using System;
@@ -35,8 +35,7 @@ namespace Example
 
         public static int Main(string[] args)
         {
-            string saveFolder = args.Length > 0 ? args[0]
-                : (Environment.GetEnvironmentVariable("GAME_SAVE_DIR") ?? Path.Combine(Environment.CurrentDirectory, "save"));
+            string saveFolder = args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "save");
             string server = Environment.GetEnvironmentVariable("GAME_SERVER")
                 ?? "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8080");
             string apiKey = Environment.GetEnvironmentVariable("GAME_API_KEY");
