@@ -8,7 +8,6 @@ namespace GooglePlayGames.BasicApi
 {
     public enum CommonStatusCodes
     {
-        SignInRequired,
         Error
     }
 }
@@ -29,17 +28,9 @@ namespace GooglePlayGames
         /// <summary>Signs in the local player at once and answers true, silent or not.</summary>
         public static void Authenticate(Action<bool> onDone, bool silent)
         {
-            string name = Environment.GetEnvironmentVariable("PLAYER_NAME");
-            if (string.IsNullOrWhiteSpace(name))
-            {
-                name = "Player";
-            }
-            _playerName = name.Trim();
+            _playerName = Environment.GetEnvironmentVariable("PLAYER_NAME") ?? "Player";
             Console.WriteLine("[PlayGames stand-in] signed in locally as " + _playerName + (silent ? " (silent)" : ""));
-            if (onDone != null)
-            {
-                onDone(true);
-            }
+            onDone(true);
         }
 
         public static void SignOut()
@@ -61,27 +52,19 @@ namespace GooglePlayGames
         }
 
         /// <summary>
-        /// There is no auth server: answers SignInRequired when not signed in, else Error; the code
-        /// is always null.
+        /// There is no auth server: answers Error, with no code.
         /// </summary>
         public static void GetServerAuthCode(Action<CommonStatusCodes, string> onDone)
         {
-            CommonStatusCodes status = IsAuthenticated() ? CommonStatusCodes.Error : CommonStatusCodes.SignInRequired;
-            Console.WriteLine("[PlayGames stand-in] GetServerAuthCode: no auth server (" + status + ")");
-            if (onDone != null)
-            {
-                onDone(status, null);
-            }
+            Console.WriteLine("[PlayGames stand-in] GetServerAuthCode: no auth server");
+            onDone(CommonStatusCodes.Error, null);
         }
 
         /// <summary>There is no achievements UI: answers false.</summary>
         public static void ShowAchievementsUI(Action<bool> onDone)
         {
             Console.WriteLine("[PlayGames stand-in] ShowAchievementsUI: no achievements UI");
-            if (onDone != null)
-            {
-                onDone(false);
-            }
+            onDone(false);
         }
     }
 }

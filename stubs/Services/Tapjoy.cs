@@ -14,14 +14,9 @@ namespace TapjoyUnity
 
         public static bool IsConnected { get; private set; }
 
-        /// <summary>Connects locally. An empty key does not connect.</summary>
+        /// <summary>Connects locally.</summary>
         public static void Connect(string sdkKey)
         {
-            if (string.IsNullOrEmpty(sdkKey))
-            {
-                Console.WriteLine("[Tapjoy stand-in] Connect: no SDK key, not connected");
-                return;
-            }
             IsConnected = true;
             Console.WriteLine("[Tapjoy stand-in] Connect: connected locally (no offer-wall service)");
             OnConnectSuccessHandler handler = OnConnectSuccess;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity Analytics API (UnityEngine.Analytics): only the members the game's
-// scripts call. Nothing is sent anywhere: each accepted call is logged as one line to the console.
+// scripts call. Nothing is sent anywhere: each call is logged as one line to the console.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,8 +10,7 @@ namespace UnityEngine.Analytics
     public enum AnalyticsResult
     {
         Ok,
-        TooManyItems,
-        InvalidData
+        TooManyItems
     }
 
     public static class Analytics
@@ -20,29 +19,22 @@ namespace UnityEngine.Analytics
         public const int MaxCustomEventParameters = 10;
 
         /// <summary>
-        /// Records the event. An empty name gives InvalidData, more than MaxCustomEventParameters
-        /// parameters give TooManyItems; neither is recorded.
+        /// Records the event; more than MaxCustomEventParameters parameters give TooManyItems, and
+        /// the event is not recorded.
         /// </summary>
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            if (string.IsNullOrEmpty(customEventName))
+            if (eventData.Count > MaxCustomEventParameters)
             {
-                return Reject("CustomEvent without a name", AnalyticsResult.InvalidData);
-            }
-            if (eventData != null && eventData.Count > MaxCustomEventParameters)
-            {
-                return Reject("CustomEvent " + customEventName + " has " + eventData.Count + " parameters",
-                    AnalyticsResult.TooManyItems);
+                Record("rejected (TooManyItems): CustomEvent " + customEventName + " has " + eventData.Count + " parameters");
+                return AnalyticsResult.TooManyItems;
             }
 
             StringBuilder line = new StringBuilder("CustomEvent " + customEventName);
-            if (eventData != null)
+            foreach (KeyValuePair<string, object> pair in eventData)
             {
-                foreach (KeyValuePair<string, object> pair in eventData)
-                {
-                    line.Append(' ').Append(pair.Key).Append('=')
-                        .Append(Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
-                }
+                line.Append(' ').Append(pair.Key).Append('=')
+                    .Append(Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
             }
             Record(line.ToString());
             return AnalyticsResult.Ok;
@@ -51,10 +43,6 @@ namespace UnityEngine.Analytics
         public static AnalyticsResult Transaction(string productId, decimal amount, string currency, string receipt,
             string signature)
         {
-            if (string.IsNullOrEmpty(productId))
-            {
-                return Reject("Transaction without a product id", AnalyticsResult.InvalidData);
-            }
             Record(string.Format(CultureInfo.InvariantCulture,
                 "Transaction productId={0} amount={1} currency={2} receipt={3} signature={4}",
                 productId, amount, currency, receipt, signature));
@@ -64,12 +52,6 @@ namespace UnityEngine.Analytics
         private static void Record(string line)
         {
             Console.WriteLine("[Analytics stand-in] " + line);
-        }
-
-        private static AnalyticsResult Reject(string reason, AnalyticsResult result)
-        {
-            Console.WriteLine("[Analytics stand-in] rejected (" + result + "): " + reason);
-            return result;
         }
     }
 }
