@@ -8,9 +8,6 @@ namespace Program.Tests
 {
     public class BootTests : PlayTest
     {
-
-
-
         /// <summary>
         /// Plays as Play does, and gives the requests that the server stand-in (in this process;
         /// the tests run one at a time) logged meanwhile.
@@ -140,86 +137,69 @@ click /Game/Option/Inside/Music/On");
             finally
             {
                 SoundManager.Instance().setMute(false);
-                EngineHost.Reset();
             }
         }
 
         [Fact]
         public void MusicFadesOutAtItsSpeedThenPausesDucksForASoftMomentAndComesBackFadingIn()
         {
-            EngineHost.Configure(SaveDir);
-            try
-            {
-                GameObject obj = new GameObject("BGM");
-                AudioSource music = obj.AddComponent<AudioSource>();
-                BGMScript bgm = obj.AddComponent<BGMScript>();
-                EngineHost.RunFrame();
-                bgm.initialize(null, "Song", true);
-                bgm.on();
-                EngineHost.RunSeconds(1.1f);
-                Assert.Equal(1f, music.volume);
+            GameObject obj = new GameObject("BGM");
+            AudioSource music = obj.AddComponent<AudioSource>();
+            BGMScript bgm = obj.AddComponent<BGMScript>();
+            EngineHost.RunFrame();
+            bgm.initialize(null, "Song", true);
+            bgm.on();
+            EngineHost.RunSeconds(1.1f);
+            Assert.Equal(1f, music.volume);
 
-                bgm.setSoft();
-                EngineHost.RunSeconds(0.5f);
-                Assert.InRange(music.volume, 0.5f, 0.6f);
-                EngineHost.RunSeconds(1.5f);
-                Assert.Equal(1f, music.volume);
+            bgm.setSoft();
+            EngineHost.RunSeconds(0.5f);
+            Assert.InRange(music.volume, 0.5f, 0.6f);
+            EngineHost.RunSeconds(1.5f);
+            Assert.Equal(1f, music.volume);
 
-                bgm.off(2f);
-                EngineHost.RunSeconds(0.25f);
-                Assert.Equal(0.5f, music.volume, 1);
-                Assert.True(music.isPlaying);
-                EngineHost.RunSeconds(0.3f);
-                Assert.Equal(0f, music.volume);
-                Assert.False(music.isPlaying);
+            bgm.off(2f);
+            EngineHost.RunSeconds(0.25f);
+            Assert.Equal(0.5f, music.volume, 1);
+            Assert.True(music.isPlaying);
+            EngineHost.RunSeconds(0.3f);
+            Assert.Equal(0f, music.volume);
+            Assert.False(music.isPlaying);
 
-                bgm.on();
-                EngineHost.RunSeconds(0.5f);
-                Assert.True(music.isPlaying);
-                Assert.Equal(0.5f, music.volume, 1);
-                Assert.Empty(EngineHost.Exceptions);
-            }
-            finally
-            {
-                EngineHost.Reset();
-            }
+            bgm.on();
+            EngineHost.RunSeconds(0.5f);
+            Assert.True(music.isPlaying);
+            Assert.Equal(0.5f, music.volume, 1);
+            Assert.Empty(EngineHost.Exceptions);
         }
 
         [Fact]
         public void EachEffectPlaysOnAPooledSourceThatMuteReachesWhilePlayingAndThatIsReusedWhenDone()
         {
-            EngineHost.Configure(SaveDir);
-            try
-            {
-                SoundManager sounds = SoundManager.Instance();
-                sounds.setMute(false);
-                SoundManager.SoundType jump = new SoundManager.SoundType();
-                jump.set(AudioClips.get("Jump1_short"), 0.3f);
+            SoundManager sounds = SoundManager.Instance();
+            sounds.setMute(false);
+            SoundManager.SoundType jump = new SoundManager.SoundType();
+            jump.set(AudioClips.get("Jump1_short"), 0.3f);
 
-                AudioSource first = sounds.play(jump);
-                AudioSource overlapping = sounds.play(jump);
-                Assert.NotSame(first, overlapping);
-                Assert.Equal("Jump1_short", first.clip.name);
-                Assert.Equal(0.3f, first.volume);
-                Assert.False(first.mute);
-                Assert.Null(sounds.play(new SoundManager.SoundType()));
+            AudioSource first = sounds.play(jump);
+            AudioSource overlapping = sounds.play(jump);
+            Assert.NotSame(first, overlapping);
+            Assert.Equal("Jump1_short", first.clip.name);
+            Assert.Equal(0.3f, first.volume);
+            Assert.False(first.mute);
+            Assert.Null(sounds.play(new SoundManager.SoundType()));
 
-                sounds.setMute(true);
-                sounds.update();
-                Assert.True(first.mute && overlapping.mute);
+            sounds.setMute(true);
+            sounds.update();
+            Assert.True(first.mute && overlapping.mute);
 
-                EngineHost.RunFrame();
-                sounds.update();
-                sounds.setMute(false);
-                AudioSource again = sounds.play(jump);
-                Assert.True(again == first || again == overlapping);
-                Assert.False(again.mute);
-                Assert.Empty(EngineHost.Exceptions);
-            }
-            finally
-            {
-                EngineHost.Reset();
-            }
+            EngineHost.RunFrame();
+            sounds.update();
+            sounds.setMute(false);
+            AudioSource again = sounds.play(jump);
+            Assert.True(again == first || again == overlapping);
+            Assert.False(again.mute);
+            Assert.Empty(EngineHost.Exceptions);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Program.Tests
     /// commands, against the server stand-in running in this process. Each test has its own save
     /// folder, so its player is new to the server.
     /// </summary>
-    public abstract class PlayTest : IDisposable
+    public abstract class PlayTest : EngineTest
     {
         static readonly Lazy<string> _server = new Lazy<string>(() => StartServer(null, "notice.json"));
 
@@ -69,7 +69,6 @@ namespace Program.Tests
         protected const string BackToStageSelect = "click /Game/Ready/Inside/BackBtn\nwait 3\nclick /Game/ResourceConfirm/Inside\nwait 1\n"
             + "click /Game/AttendanceBook/Inside/Confirm\nwait 1\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
 
-        protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "program-play-" + Guid.NewGuid().ToString("N"));
         protected readonly Dictionary<string, string> Env = new Dictionary<string, string>();
 
         /// <summary>
@@ -172,11 +171,6 @@ namespace Program.Tests
         protected static string Shown(string text)
         {
             return "\"" + text.Replace("\n", "\\n") + "\"";
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);
         }
     }
 }

@@ -234,10 +234,9 @@ show /Game/{1}
 click /Game/{1}/Inside/Ok
 click /Game/{1}/Inside
 wait 1";
-            using (ShopTests other = new ShopTests())
-            {
-                other.Play(ToStageSelect + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
-            }
+            // Another player uses up FIRSTONLY.
+            Play(ToStageSelect + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
+            Directory.Delete(SaveDir, true);
             string output = Play(ToStageSelect + ToDiamondStore
                 + string.Format(Redeem, "NOSUCHCODE", "Confirm")
                 + string.Format(Redeem, "FIRSTONLY", "Confirm")
