@@ -58,16 +58,25 @@ namespace Program.Tests
             + "touch 960 280\nwait 0.3\nrelease\n";
 
         /// <summary>
+        /// From a stage's complete screen (its daily rank over it) back to stage select.
+        /// </summary>
+        protected const string CompleteToStageSelect = "click /Game/DailyStageRank/Inside/Close\nwait 1\nclick /Game/Complete/Back\nwait 3\n";
+
+        /// <summary>
+        /// At stage select, closes the popups of the day's first visit.
+        /// </summary>
+        protected const string CloseDayPopups = "click /Game/ResourceConfirm/Inside\nwait 1\n"
+            + "click /Game/AttendanceBook/Inside/Confirm\nwait 1\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
+
+        /// <summary>
         /// From the first stage's Ready screen: run it to the end, then back to stage select.
         /// </summary>
-        protected const string RunFirstStage = "click /Game/Ready/Inside/Start/Go\nwait 1\n" + ThreeJumps
-            + "wait 20\nclick /Game/DailyStageRank/Inside/Close\nwait 1\nclick /Game/Complete/Back\nwait 3\n";
+        protected const string RunFirstStage = "click /Game/Ready/Inside/Start/Go\nwait 1\n" + ThreeJumps + "wait 20\n" + CompleteToStageSelect;
 
         /// <summary>
         /// From a Ready screen back to stage select, closing the popups of the day's first visit.
         /// </summary>
-        protected const string BackToStageSelect = "click /Game/Ready/Inside/BackBtn\nwait 3\nclick /Game/ResourceConfirm/Inside\nwait 1\n"
-            + "click /Game/AttendanceBook/Inside/Confirm\nwait 1\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
+        protected const string BackToStageSelect = "click /Game/Ready/Inside/BackBtn\nwait 3\n" + CloseDayPopups;
 
         protected readonly Dictionary<string, string> Env = new Dictionary<string, string>();
 

@@ -21,18 +21,6 @@ namespace Program.Tests
         /// its back button leads to stage select.
         /// </summary>
         const string Restart = Launch + "click /Game/Ready/Inside/BackBtn\nwait 3\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
-        /// <summary>From the complete screen of the first run to stage select.</summary>
-        const string CompleteToSelectStage = @"click /Game/DailyStageRank/Inside/Close
-wait 1
-click /Game/Complete/Back
-wait 3
-click /Game/ResourceConfirm/Inside
-wait 1
-click /Game/AttendanceBook/Inside/Confirm
-wait 1
-click /Game/NewFeatureNotice/Inside/Close
-wait 1
-";
         /// <summary>Three jumps up: W1S1 ends with 4 coins, W1S2 in its rival's 832 ticks.</summary>
         const string RunHigh = "wait 1\n" + ThreeJumps + "wait 25\n";
         /// <summary>One jump after a second: W1S1 ends with 8 coins.</summary>
@@ -58,7 +46,7 @@ wait 1
             string output = Play(FirstRun + @"show /Game/Ready/Inside
 click /Game/Ready/Inside/Start/Go
 " + RunJumpAt1 + @"show /Game/DailyStageRank/Inside/Scroll
-" + CompleteToSelectStage + @"click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[1]/Back
+" + CompleteToStageSelect + CloseDayPopups + @"click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[1]/Back
 wait 3
 show /Game/Ready/Inside/DailyStageRank");
 
@@ -74,14 +62,14 @@ show /Game/Ready/Inside/DailyStageRank");
         public void DailyRankListsTheLowestValueFirstKeepsEachPlayersBestAndTimesATimeStage()
         {
             // Player A: 8 coins, then a worse run of 4 that does not replace it.
-            Play(FirstRun + "click /Game/Ready/Inside/Start/Go\n" + RunJumpAt1 + CompleteToSelectStage
+            Play(FirstRun + "click /Game/Ready/Inside/Start/Go\n" + RunJumpAt1 + CompleteToStageSelect + CloseDayPopups
                 + "click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[1]/Back\nwait 3\n"
                 + "click /Game/Ready/Inside/Start/Go\n" + RunHigh);
             Directory.Delete(SaveDir, true);
 
             // Player B: 14 coins, then the time stage.
             string output = Play(FirstRun + "click /Game/Ready/Inside/Start/Go\n" + RunJumpAt2
-                + "show /Game/DailyStageRank/Inside/Scroll/Viewport/Content\n" + CompleteToSelectStage
+                + "show /Game/DailyStageRank/Inside/Scroll/Viewport/Content\n" + CompleteToStageSelect + CloseDayPopups
                 + "click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[2]/Back\nwait 3\n"
                 + "click /Game/Ready/Inside/Start/Go\n" + RunHigh + "show /Game/DailyStageRank/Inside/Scroll");
 
@@ -201,7 +189,7 @@ show /Game/Ready/Inside/ContestInfo/Title");
         [Fact]
         public void RivalReplaysItsRecordedRunAndSpeaksBeforeAndAfterTheRace()
         {
-            string output = Play(FirstRun + "click /Game/Ready/Inside/Start/Go\n" + RunHigh + CompleteToSelectStage
+            string output = Play(FirstRun + "click /Game/Ready/Inside/Start/Go\n" + RunHigh + CompleteToStageSelect + CloseDayPopups
                 + "click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)[2]/Back\nwait 3\n"
                 + "show /Entities/HeroEntity(Clone)[2]/Chat\nclick /Game/Ready/Inside/Start/Go\n" + RunHigh
                 + "show /Entities/HeroEntity(Clone)[2]/Chat/Canvas/Bubble/Text");
