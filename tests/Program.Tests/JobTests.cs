@@ -4,7 +4,6 @@ namespace Program.Tests
 {
     public class JobTests : PlayTest
     {
-
         [Fact]
         public void FirstRunGoesFromTheOpeningThroughTheIntroAndTheFreeHeroPickToTheFirstStage()
         {

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -33,7 +31,6 @@ namespace Program.Tests
             }
             return count;
         }
-
 
         // Job 5
 

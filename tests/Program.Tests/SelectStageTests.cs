@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Program.Tests
@@ -10,9 +8,6 @@ namespace Program.Tests
     /// </summary>
     public class SelectStageTests : PlayTest
     {
-
-
-
         const string Inside = "/Game/SelectStage/Inside";
         const string Stages = Inside + "/Scroll/Viewport/Content/Page1/StageItem(Clone)";
         const string Notice = Inside + "/ChapterInfo/Notice";
@@ -332,6 +327,5 @@ show /Game/AttendanceBook");
             Assert.Equal("", Screen(output, "/Game/AttendanceBook", 2));
             Assert.Equal("1520", Saved("1.3/Player/VillageCoins"));
         }
-
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Program.Tests
@@ -279,6 +278,5 @@ wait 1");
             Assert.Matches("Text \"1시간 [0-9]+분\"", Screen(output, Content + "/ItemFree/Timer"));
             Assert.Contains("GetFree is not interactable", output);
         }
-
     }
 }
