@@ -41,12 +41,10 @@ namespace UnityEngine
             if (name == "on") _state = StringToHash(value ? "Idle" : "Off");
         }
         public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
-        public bool GetBool(string name) { return Get<bool>(name); }
-
-        T Get<T>(string name)
+        public bool GetBool(string name)
         {
             object value;
-            return _parameters.TryGetValue(StringToHash(name), out value) && value is T ? (T)value : default(T);
+            return _parameters.TryGetValue(StringToHash(name), out value) && value is bool && (bool)value;
         }
 
         public void Play(string stateName) { Play(StringToHash(stateName)); }

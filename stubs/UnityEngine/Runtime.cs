@@ -116,14 +116,11 @@ namespace UnityEngine
 
         static void Write()
         {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            string temp = FilePath + ".tmp";
-            File.WriteAllText(temp, JsonSerializer.Serialize(Data));
-            File.Move(temp, FilePath, true);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Stationary, Ended, Canceled }
 
     public struct Touch
     {
@@ -132,7 +129,7 @@ namespace UnityEngine
         public TouchPhase phase { get; internal set; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     /// <summary>
     /// One finger and the keys, as the host sets them: a touch is Began for its first frame,
@@ -167,7 +164,7 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            _touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            _touches.RemoveAll(t => t.phase == TouchPhase.Ended);
             for (int i = 0; i < _touches.Count; i++)
             {
                 Touch t = _touches[i];
