@@ -24,12 +24,7 @@ namespace Program.Tests
 
         static int Count(string output, string text)
         {
-            int count = 0;
-            for (int at = output.IndexOf(text, StringComparison.Ordinal); at >= 0; at = output.IndexOf(text, at + 1, StringComparison.Ordinal))
-            {
-                ++count;
-            }
-            return count;
+            return output.Split(text).Length - 1;
         }
 
         // Job 5
