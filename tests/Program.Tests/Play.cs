@@ -15,7 +15,7 @@ namespace Program.Tests
     /// commands, against the server stand-in running in this process. Each test has its own save
     /// folder, so its player is new to the server.
     /// </summary>
-    public abstract class PlayTest : IDisposable
+    public abstract class PlayTest : EngineTest
     {
         static readonly Lazy<string> _server = new Lazy<string>(() => StartServer(null, "notice.json"));
 
@@ -58,18 +58,26 @@ namespace Program.Tests
             + "touch 960 280\nwait 0.3\nrelease\n";
 
         /// <summary>
+        /// From a stage's complete screen (its daily rank over it) back to stage select.
+        /// </summary>
+        protected const string CompleteToStageSelect = "click /Game/DailyStageRank/Inside/Close\nwait 1\nclick /Game/Complete/Back\nwait 3\n";
+
+        /// <summary>
+        /// At stage select, closes the popups of the day's first visit.
+        /// </summary>
+        protected const string CloseDayPopups = "click /Game/ResourceConfirm/Inside\nwait 1\n"
+            + "click /Game/AttendanceBook/Inside/Confirm\nwait 1\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
+
+        /// <summary>
         /// From the first stage's Ready screen: run it to the end, then back to stage select.
         /// </summary>
-        protected const string RunFirstStage = "click /Game/Ready/Inside/Start/Go\nwait 1\n" + ThreeJumps
-            + "wait 20\nclick /Game/DailyStageRank/Inside/Close\nwait 1\nclick /Game/Complete/Back\nwait 3\n";
+        protected const string RunFirstStage = "click /Game/Ready/Inside/Start/Go\nwait 1\n" + ThreeJumps + "wait 20\n" + CompleteToStageSelect;
 
         /// <summary>
         /// From a Ready screen back to stage select, closing the popups of the day's first visit.
         /// </summary>
-        protected const string BackToStageSelect = "click /Game/Ready/Inside/BackBtn\nwait 3\nclick /Game/ResourceConfirm/Inside\nwait 1\n"
-            + "click /Game/AttendanceBook/Inside/Confirm\nwait 1\nclick /Game/NewFeatureNotice/Inside/Close\nwait 1\n";
+        protected const string BackToStageSelect = "click /Game/Ready/Inside/BackBtn\nwait 3\n" + CloseDayPopups;
 
-        protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "program-play-" + Guid.NewGuid().ToString("N"));
         protected readonly Dictionary<string, string> Env = new Dictionary<string, string>();
 
         /// <summary>
@@ -172,11 +180,6 @@ namespace Program.Tests
         protected static string Shown(string text)
         {
             return "\"" + text.Replace("\n", "\\n") + "\"";
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);
         }
     }
 }

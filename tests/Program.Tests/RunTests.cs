@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -26,14 +24,8 @@ namespace Program.Tests
 
         static int Count(string output, string text)
         {
-            int count = 0;
-            for (int at = output.IndexOf(text, StringComparison.Ordinal); at >= 0; at = output.IndexOf(text, at + 1, StringComparison.Ordinal))
-            {
-                ++count;
-            }
-            return count;
+            return output.Split(text).Length - 1;
         }
-
 
         // Job 5
 

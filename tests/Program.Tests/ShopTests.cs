@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Program.Tests
@@ -234,10 +233,9 @@ show /Game/{1}
 click /Game/{1}/Inside/Ok
 click /Game/{1}/Inside
 wait 1";
-            using (ShopTests other = new ShopTests())
-            {
-                other.Play(ToStageSelect + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
-            }
+            // Another player uses up FIRSTONLY.
+            Play(ToStageSelect + ToDiamondStore + string.Format(Redeem, "FIRSTONLY", "Confirm"));
+            Directory.Delete(SaveDir, true);
             string output = Play(ToStageSelect + ToDiamondStore
                 + string.Format(Redeem, "NOSUCHCODE", "Confirm")
                 + string.Format(Redeem, "FIRSTONLY", "Confirm")
@@ -280,6 +278,5 @@ wait 1");
             Assert.Matches("Text \"1시간 [0-9]+분\"", Screen(output, Content + "/ItemFree/Timer"));
             Assert.Contains("GetFree is not interactable", output);
         }
-
     }
 }
