@@ -70,12 +70,12 @@ public class BGMScript : MonoBehaviour
                     }
 
                     _fFadeOut -= deltaTime * _fadeOutSpeed;
-                    _audioSource.volume = _volume * System.Math.Max(0f, _fFadeOut);
 
                     if (_fFadeOut < _softFadeOutTarget)
                     {
                         _fFadeOut = _softFadeOutTarget;
                     }
+                    _audioSource.volume = _volume * System.Math.Max(0f, _fFadeOut);
                 }
             }
             else if (_fFadeOut < 1f)
@@ -98,6 +98,7 @@ public class BGMScript : MonoBehaviour
 
         if (name == string.Empty)
         {
+            _name = name;
             _audioSource.clip = null;
         }
         else

@@ -304,6 +304,8 @@ public class ManagerScript : MonoBehaviour {
 
     // ロゴシーンからオープニングへ！
     IEnumerator goToOpening() {
+        // The logo shows once the cover has faded out, before it is covered again.
+        yield return new WaitForSeconds(1.5f);
         coverOn();
 
         yield return new WaitForSeconds(0.7f);

@@ -8,7 +8,6 @@ class UIController {
 	private GameObject _eventSystem;
 
 	private UIController() {
-		// Looked up only once; if not found, checkEventSystem never toggles anything.
 		_eventSystem = GameObject.Find ("/EventSystem"); 
 	}
 
@@ -34,7 +33,10 @@ class UIController {
 	}
 
 	public void checkEventSystem () {
-		
+		// Looked up again once a scene load has destroyed the one found before.
+		if (_eventSystem == null) {
+			_eventSystem = GameObject.Find ("/EventSystem");
+		}
 		if (_eventSystem == null) {
 			return;
 		}

@@ -213,7 +213,7 @@ public static class AnalyticsManager {
 		if (coins == 0) {
 			return;
 		}
-		GameAnalytics.NewResourceEvent (GAResourceFlowType.Source, "coin", coins, "diamondbyad", "stage."+chapterID+stageID);
+		GameAnalytics.NewResourceEvent (GAResourceFlowType.Source, "coin", coins, "coinbyad", "stage."+chapterID+stageID);
 	}
 
 	public static void newResourceEventEarnCoinsByContest(int coins) {

@@ -100,7 +100,7 @@ public class AttendanceBookCache {
 	
 	/// <summary>
 	/// Cycle 1 maps to row 0, cycle 2 to row 1, and cycle 3 back to row 0; cycles below 1 use row
-	/// 0. Day is clamped to 1..7 and used directly as the column.
+	/// 0. Day is clamped to 1..7, and day 1 is column 0.
 	/// </summary>
 	public RewardInfo getRewardInfo(int cycle, int day) {
 		cycle = cycle - 1;
@@ -108,7 +108,7 @@ public class AttendanceBookCache {
 		
 		day = Mathf.Clamp(day, 1, 7);
 		
-		return _rewardInfo[cycle % 2, day];
+		return _rewardInfo[cycle % 2, day - 1];
 	}
 	
 	public static AttendanceBookCache Instance() {

@@ -420,7 +420,7 @@ public class BaseHero : Entity {
         if (_act == ActState.RESPAWN && act != ActState.RUN && act != ActState.START) { // runner ready after respawn
             return;
         }
-        if (_act == ActState.END && act != ActState.WIN && act != ActState.LAUGH && act != ActState.CRY) {
+        if (_act == ActState.END && act != ActState.WIN && act != ActState.LAUGH && act != ActState.CRY && act != ActState.TALK) {
             return;
         }
         // The request is recorded before the guards in the switch, so replay receives it even when
@@ -1107,8 +1107,10 @@ public class BaseHero : Entity {
             // Spawn position and lane are refreshed only in steady acts such as running or
             // standing, so they always point to the last place the hero was standing or running,
             // never to a place in mid-air or while dying.
-            _spawnPosX = Transform.position.x;
-            _spawnLane = _floor;
+            if (!isJumpingState()) {
+                _spawnPosX = Transform.position.x;
+                _spawnLane = _floor;
+            }
             checkGameProcess();
         }
     }

@@ -134,7 +134,7 @@ public class Camera : Body {
     
     public void resetPosToTarget() {
         if (_platform is Stage) {
-            float x = _hero.Transform.position.x;
+            float x = _hero.Transform.position.x - Common.cameraXDiffFromHero;
             if (x > _maxX) {
                 x = _maxX;
             }

@@ -436,8 +436,7 @@ namespace logic
             checkContestOver();
 
             // 2. update ui countdown
-            if (_timeLimitMS == -1)
-                return;
+            if (_timeLimitMS != -1)
                 _goal.notifyRemainedTime(getRemainedMS());
 
             // 3. update timerSeq
@@ -572,6 +571,9 @@ namespace logic
             {
                 PlayerData.addCollectedMonsters(monster.Key, monster.Value);
             }
+            // Cleared once saved, so a second save in the same run can't add them again.
+            _collectedItems.Clear();
+            _collectedMonsters.Clear();
         }
         // checking Contest Over as time over
         private void checkContestOver()

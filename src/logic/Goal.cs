@@ -101,6 +101,7 @@ namespace logic
             {
                 _currentCount = 0;
                 _currentTargetIndex = 0;
+                _isCompleted = false;
             }
             else
             {

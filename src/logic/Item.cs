@@ -315,12 +315,11 @@ namespace logic
                 uint myLane = (uint)CurrentUnitPos;
                 uint heroLane = (uint)h.CurrentUnitPos;
                 // If the item is not being pulled, it is only tested when the hero is within one
-                // lane. The math is unsigned, so for lane 0, myLane - 1 wraps to uint.MaxValue and
-                // the lower-bound test is never true.
+                // lane.
                 if(!_beingPulled)
                 {
                     if (heroLane > myLane + 1 ||
-                        heroLane < myLane - 1)
+                        heroLane + 1 < myLane)
                         return;
                 }
                 // A burning hero, or one not in a running state, passes through items without

@@ -512,7 +512,10 @@ namespace logic
 
             if (www.error == null)
             {
-                whenServerRespond(www.text);
+                if (whenServerRespond != null)
+                {
+                    whenServerRespond(www.text);
+                }
             }
             else
             {

@@ -267,8 +267,8 @@ namespace logic
                 if (!typeof(FlyingMonster).IsAssignableFrom(body.GetType()))
                 {
                     // Non-flying monsters must sit from the hero's unit position up to 3 units
-                    // ahead. Subtracting 3 wraps as unsigned when the monster is below 3.
-                    if (heroUp > monsUp || heroUp < monsUp - 3)
+                    // ahead.
+                    if (heroUp > monsUp || heroUp + 3 < monsUp)
                     {
                         continue;
                     }
@@ -331,7 +331,7 @@ namespace logic
                 }
 
                 uint monsUp = (uint)monster.CurrentUnitPos;
-                if (heroUp > monsUp || heroUp < monsUp - 3)
+                if (heroUp > monsUp || heroUp + 3 < monsUp)
                 {
                     continue;
                 }

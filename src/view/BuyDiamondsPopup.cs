@@ -485,9 +485,10 @@ namespace view
 			anim1.enabled = !interactable;
 			img1.color = (interactable ? Color.gray : Color.white);
 
-			// A dt of 1 forces an immediate timer update; it can call back here only if the state
-			// disagrees with the wait, and this call has already set the flag to match.
+			// A dt of 1 forces an immediate timer update. It calls back here when the state
+			// disagrees with the wait; the flag is set again after it to match the button below.
 			refreshTime(1f);
+			_isInteractableFreeItem = interactable;
 
 			ItemFreeDiaCount.text = ProductsList.diamonds[0].totalDiamonds.ToString("N0");
 

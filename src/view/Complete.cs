@@ -220,6 +220,7 @@ namespace view
             _state = 0;
             _stateSec = 0;
             _missionComplete = true;
+            _stageCoins = _stage.Game.Coins;
 
             PortalToGame.Stage stage = PortalToGame.CurrentStage;
 
@@ -490,9 +491,9 @@ namespace view
                 Complete.Firework.SetActive(true);
                 Complete.Firework.GetComponent<ParticleSystem>().Play();
 
-                // Stage coins are added to the village once, on the frame the animation first goes
-                // idle. Doubling through the ad adds them again.
-                _stage.addVillageCoins(_stage.Game.Coins, Platform.AddCoinsChannel.BYPLAY);
+                // Stage coins, as they were when the screen showed, are added to the village once,
+                // on the frame the animation first goes idle. Doubling through the ad adds them again.
+                _stage.addVillageCoins(_stageCoins, Platform.AddCoinsChannel.BYPLAY);
                 _state = 1;
                 _stateSec = 0;
             }

@@ -651,7 +651,6 @@ namespace view {
 				return;
 			}
 
-			SoundManager.Instance().play(SoundManager.Instance().soundClick);
 			string gradeTS = _currentContestGrade + contest.timestamp.ToString();
 			Networks.Instance().DCGetRank(gradeTS, 10, null);
 			_platform.PopupController.callIncidentFuncs(Platform.PopupIncident.DAILYCONTESTRANK, 0, null, gradeTS);
@@ -683,9 +682,11 @@ namespace view {
 			// Gr01 costs coins only for a first entry in this contest. The join request is sent
 			// only after payToEnterGr01 succeeds, and the stage starts only if both succeed.
 			if ((_currentContestGrade == "Gr01") && (gradeTS != PlayerData.getDailyContest("gradeTS"))) {
-				SoundManager.Instance().play(SoundManager.Instance().soundBuyCoins);
-				if ((_platform.Shop.payToEnterGr01()) && (DailyContestCache.Instance().requestJoin(gradeTS))) {
-					startStage();
+				if (_platform.Shop.payToEnterGr01()) {
+					SoundManager.Instance().play(SoundManager.Instance().soundBuyCoins);
+					if (DailyContestCache.Instance().requestJoin(gradeTS)) {
+						startStage();
+					}
 				}
 				return;
 			}

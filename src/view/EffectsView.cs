@@ -25,7 +25,7 @@ namespace view {
         static  Dictionary<string, ObjectPool<GOCache>> _gameObjectPools;        
 		Dictionary<uint, GOCache> _idtoGoc = new Dictionary<uint, GOCache>();    
         
-        List<GameObject> _preloadedGameObjects = new List<GameObject>();
+        List<GOCache> _preloadedGameObjects = new List<GOCache>();
 
 		public EffectsView(ViewParent parent, object logic) : base(parent, logic, global::logic.GID.effect)
 		{
@@ -149,16 +149,15 @@ namespace view {
 					gameObject.transform.position = tmp;
 				}
 				playEffectGameObject(goc);
-				_preloadedGameObjects.Add(gameObject);
+				_preloadedGameObjects.Add(goc);
 			}
 		}
 
 		public void releasePreloaded()
 		{
-			foreach (var obj in _preloadedGameObjects) {
-				// Id 0 is passed, so return to a pool depends on whatever _idtoGoc holds under id
-				// 0.
-				removeObject(0, obj);
+			foreach (var goc in _preloadedGameObjects) {
+				goc.gameObject.SetActive(false);
+				_gameObjectPools[goc.gameObject.name].releaseObject(goc);
 			}
 		}
 
@@ -170,6 +169,7 @@ namespace view {
 			GOCache goc = null; 
 			if (_idtoGoc.TryGetValue((uint)id, out goc)) {
 				_gameObjectPools[name].releaseObject(goc);
+				_idtoGoc.Remove((uint)id);
 			}
 		}
 

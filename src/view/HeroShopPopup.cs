@@ -87,6 +87,7 @@ namespace view
 			decideInitialSlotPage();
 
 			_currentPlayingVoice = null;
+			refreshDecidedHero();
 			setupPage();
 			setupAllHeroes();
 			if (BackBtn == null) {
@@ -131,8 +132,9 @@ namespace view
 
 		private void setupPage()
 		{
-			// Last page index. Example: if COUNT is 13, (13-1)/6 gives 2, so pages 0..2.
-			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 1) / slotCount;
+			// Last page index: heroes 1..COUNT-1, six a page. Example: if COUNT is 14, (14-2)/6
+			// gives 2, so pages 0..2.
+			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 2) / slotCount;
 
 			Prev.SetActive(_currentSlotsPage > 0);
 			Next.SetActive(_currentSlotsPage < pageMax);
@@ -177,7 +179,7 @@ namespace view
 		private void nextPage()
 		{
 			SoundManager.Instance().play(SoundManager.Instance().soundClick);
-			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 1) / slotCount;
+			int pageMax = ((int)logic.BaseHero.HeroType.COUNT - 2) / slotCount;
 			if (_currentSlotsPage >= pageMax) {
 				return;
 			}
@@ -298,6 +300,7 @@ namespace view
 			if (selectedName == "None") {
 				return;
 			}
+			_currentHeroName = selectedName;
 			foreach (KeyValuePair<string, HeroSlot> item in _heroes) {
 				string name = item.Key;
 				Animator herAnimator = item.Value.animator;

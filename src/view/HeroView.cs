@@ -219,7 +219,7 @@ namespace view
         }
 		private void setupHero()
         {
-            _currentHeroAlpha = 1;
+            _currentHeroAlpha = 0;
             // Category decides presentation: recorded runs are drawn at half alpha with no shadow,
             // and only monster and item runs show a points counter.
             string category = "myself";

@@ -37,6 +37,8 @@ namespace view
         private void go()
         {
             SoundManager.Instance().play(SoundManager.Instance().soundClick);
+            close();
+            _platform.InputManager.popAndroidBackFunc();
             // Opens the hero shop on slot page 1 before the state transition reads it.
             HeroShopPopup.InitialSlotPage = 1;
             _platform.StateController.transit(SelectStage.State.GOTOHEROSHOP);

@@ -142,6 +142,7 @@ namespace view
 			// "(null)" is the value that means no contest grade; no request is sent then.
 			if (gradeTS == "(null)")
 			{
+				DailyStageRank.SetActive(false);
 				return;
 			}
 

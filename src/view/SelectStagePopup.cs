@@ -289,8 +289,8 @@ namespace view
 
             RectTransform bullets = GameObject.Find(_inside + "/SelectChapter/Back/Scroll/Bullets").GetComponent<RectTransform>();
             // j is the index of the page where building stopped, so j + 1 bullets are made. If all
-            // 5 pages fill without ending, the loop leaves j at 5, giving 6 bullets for 5 pages.
-            setupBullets(bullets, j + 1);
+            // 5 pages fill without ending, the loop leaves j at 5, which still gives 5 bullets.
+            setupBullets(bullets, Mathf.Min(j + 1, 5));
 
             scrollSnap.refresh();
             // Set after refresh so the snap component's own reset doesn't overwrite the initial
@@ -370,7 +370,7 @@ namespace view
             }
 
             RectTransform bullets = GameObject.Find(_inside + "/Scroll/Bullets").GetComponent<RectTransform>();
-            setupBullets(bullets, j + 1);
+            setupBullets(bullets, Mathf.Min(j + 1, 5));
 
             scrollSnap.refresh();
             content.anchoredPosition = new Vector2(posXForInitialScroll, content.anchoredPosition.y);

@@ -61,16 +61,16 @@ namespace view
 			{
 				// Clearing the local GameObject too keeps the special-button rect lists below
 				// null.
-				_rightSpecialRndr.enabled = false;		_rightSpecialRndr = null;	rightSpecialBtn = null;
-				_leftSpecialRndr.enabled = false;		_leftSpecialRndr = null;	leftSpecialBtn = null;
+				if (_rightSpecialRndr != null) _rightSpecialRndr.enabled = false;		_rightSpecialRndr = null;	rightSpecialBtn = null;
+				if (_leftSpecialRndr != null) _leftSpecialRndr.enabled = false;		_leftSpecialRndr = null;	leftSpecialBtn = null;
 
 				_upRndr.enabled = true;
 				_downRndr.enabled = true;
 			}
 			else
 			{
-				_rightSpecialRndr.enabled = false;		_rightSpecialRndr = null;	rightSpecialBtn = null;
-				_leftSpecialRndr.enabled = false;		_leftSpecialRndr = null;	leftSpecialBtn = null;
+				if (_rightSpecialRndr != null) _rightSpecialRndr.enabled = false;		_rightSpecialRndr = null;	rightSpecialBtn = null;
+				if (_leftSpecialRndr != null) _leftSpecialRndr.enabled = false;		_leftSpecialRndr = null;	leftSpecialBtn = null;
 
 				// Outside a Stage the up and down buttons are hidden and dropped, so their rect
 				// lists stay null and viewUpdate skips their sprites.

@@ -111,7 +111,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void MusicFadesInAtTheOpeningAndTheSoundAndMusicOptionsMuteFromTheNextStart()
+        public void TheLogoStaysUncoveredThenMusicFadesInAtTheOpeningAndTheSoundAndMusicOptionsMuteFromTheNextStart()
         {
             Play(FirstRun + @"click /Game/Ready/Inside/BackBtn
 wait 3
@@ -126,6 +126,8 @@ click /Game/Option/Inside/Music/On");
             {
                 AudioSource music = GameObject.Find("/BGM").GetComponent<AudioSource>();
                 Example.Program.run("wait 1.2");
+                Assert.True(GameObject.Find("Scenes/Cover").GetComponent<Animator>().GetBool("FadeOut"));
+                Example.Program.run("wait 1.5");
                 Assert.Equal("AnotherTerrestrial", music.clip.name);
                 Assert.True(music.isPlaying && music.mute);
                 Assert.InRange(music.volume, 0.2f, 0.8f);
@@ -154,7 +156,7 @@ click /Game/Option/Inside/Music/On");
 
             bgm.setSoft();
             EngineHost.RunSeconds(0.5f);
-            Assert.InRange(music.volume, 0.5f, 0.6f);
+            Assert.Equal(0.6f, music.volume);
             EngineHost.RunSeconds(1.5f);
             Assert.Equal(1f, music.volume);
 

@@ -145,9 +145,9 @@ namespace logic.level
 				
 				Module module = new Module();
 
-				// The result of readModuleConfig is not checked, so a module with a wrong version
-				// is still added, with length and tiles left unread.
-				readModuleConfig(root, config.laneUnits, config.laneTypes, config.wallUnits, module.config, moduleName, localBundle, false);
+				if (!readModuleConfig(root, config.laneUnits, config.laneTypes, config.wallUnits, module.config, moduleName, localBundle, false)) {
+					return false;
+				}
 				module.config.laneUnitBase = config.laneUnitBase;
 				
 				// Included snippet files are read before the module's own snippets. readSnippets
