@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using logic;
+using logic.level;
 using phys;
 using UnityEngine;
 using Xunit;
@@ -125,6 +127,27 @@ namespace Program.Tests
             Assert.Equal(new Vector3(1f, 0.5f, 9f), render.getTransformById(GroupId.basic, (BodyId)1).position);
             Assert.Equal(new Vector3(8f, 8f, 0f), render.getTransformById(GroupId.basic, (BodyId)2).position);
             Assert.False(respawned.BodyState.AbsoluteTransform);
+        }
+
+        [Fact]
+        public void AStageWhoseModuleIsOfAnotherVersionDoesNotLoad()
+        {
+            string stage = Path.Combine(AppContext.BaseDirectory, "Resources", "level", "W1S1");
+            string copy = Path.Combine(AppContext.BaseDirectory, "Resources", "level", "OldModule");
+            Directory.CreateDirectory(copy);
+            try
+            {
+                File.Copy(Path.Combine(stage, "stage.json"), Path.Combine(copy, "stage.json"));
+                File.Copy(Path.Combine(stage, "m1.json"), Path.Combine(copy, "m1.json"));
+                File.WriteAllText(Path.Combine(copy, "m2.json"), File.ReadAllText(Path.Combine(stage, "m2.json")).Replace(Common.moduleVersion, "0.4-160101"));
+
+                Assert.True(new LevelSerializer().loadStage("level/W1S1/stage", null));
+                Assert.False(new LevelSerializer().loadStage("level/OldModule/stage", null));
+            }
+            finally
+            {
+                Directory.Delete(copy, true);
+            }
         }
 
         [Fact]

@@ -218,6 +218,26 @@ namespace Program.Tests
             Assert.Equal(3, Count(output, "[scene] GAME\n"));
         }
 
+        /// <summary>
+        /// In this process, so that the scene can be looked at: the hero fades in as the stage
+        /// shows, and a restart hands the effects preloaded for the stage back to their pools.
+        /// </summary>
+        [Fact]
+        public void TheHeroFadesInAndARestartReusesTheEffectsPreloadedForTheStage()
+        {
+            Example.Program.start(SaveDir, StartServer(null, "notice.json"), null);
+            Action<string> run = commands => { foreach (string line in commands.Split('\n', StringSplitOptions.RemoveEmptyEntries)) Example.Program.run(line); };
+            Func<float> alpha = () => UnityEngine.GameObject.Find("/Entities/HeroEntity(Clone)").GetComponent<UnityEngine.SpriteRenderer>().color.a;
+            run(FirstRun);
+            int effects = UnityEngine.GameObject.Find("/Effects").transform.childCount;
+
+            run(Go + "\nwait 1" + ToBackground + "\nclick /Game/Pause/Inside/Restart\nwait 3");
+            Assert.Equal(effects, UnityEngine.GameObject.Find("/Effects").transform.childCount);
+            Assert.InRange(alpha(), 0.01f, 0.99f);
+            run("wait 2");
+            Assert.Equal(1f, alpha());
+        }
+
         // Job 9
 
         [Fact]

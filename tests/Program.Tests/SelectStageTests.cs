@@ -236,8 +236,10 @@ show /Game/NewFeatureNotice");
 
             output = Play(Launch + @"
 click /Game/NewFeatureNotice/Inside/Go
+show /Game/NewFeatureNotice
 wait 2
 show /Game/HeroShop/Inside/Prev");
+            Assert.Equal("", Screen(output, "/Game/NewFeatureNotice"));
             Assert.Contains("[scene] HEROSHOP\n", After(output, "click /Game/NewFeatureNotice/Inside/Go"));
             Assert.Equal("Prev", Screen(output, "/Game/HeroShop/Inside/Prev"));
 
@@ -302,6 +304,7 @@ show /Game/Ready/Inside/StageTitle");
             string output = Play(Launch + "\n" + RunFirstStage + @"
 show /Game/AttendanceBook/Inside/Cycle
 show /Game/AttendanceBook/Inside/Days/Day1
+show /Game/AttendanceBook/Inside/Days/Day2
 show /Game/ResourceConfirm/Inside/Desc
 show /Game/SelectStage/Inside/Bottom/Currency/Coin
 click /Game/ResourceConfirm/Inside
@@ -310,6 +313,7 @@ click /Game/AttendanceBook/Inside/Confirm
 wait 1");
             Assert.Contains(Shown(string.Format(logic.Text.attendanceBookCycleDesc, 1)), Screen(output, "/Game/AttendanceBook/Inside/Cycle"));
             Assert.Contains("Count \"1,500\"", Screen(output, "/Game/AttendanceBook/Inside/Days/Day1"));
+            Assert.Contains("Count \"1,500\"", Screen(output, "/Game/AttendanceBook/Inside/Days/Day2"));
             Assert.Contains(Shown(string.Format(logic.Text.earnResourceCoin, "1,500")), Screen(output, "/Game/ResourceConfirm/Inside/Desc"));
             Assert.Contains("Coins \"1,520\"", Screen(output, Inside + "/Bottom/Currency/Coin"));
             Assert.Equal("1520", Saved("1.3/Player/VillageCoins"));
