@@ -36,9 +36,7 @@ namespace view
         }
         private void go()
         {
-            SoundManager.Instance().play(SoundManager.Instance().soundClick);
-            close();
-            _platform.InputManager.popAndroidBackFunc();
+            closeAndResetAndroidBack();
             // Opens the hero shop on slot page 1 before the state transition reads it.
             HeroShopPopup.InitialSlotPage = 1;
             _platform.StateController.transit(SelectStage.State.GOTOHEROSHOP);

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -227,12 +228,12 @@ namespace Program.Tests
         {
             Example.Program.start(SaveDir, StartServer(null, "notice.json"), null);
             Action<string> run = commands => { foreach (string line in commands.Split('\n', StringSplitOptions.RemoveEmptyEntries)) Example.Program.run(line); };
-            Func<float> alpha = () => UnityEngine.GameObject.Find("/Entities/HeroEntity(Clone)").GetComponent<UnityEngine.SpriteRenderer>().color.a;
+            Func<float> alpha = () => GameObject.Find("/Entities/HeroEntity(Clone)").GetComponent<SpriteRenderer>().color.a;
             run(FirstRun);
-            int effects = UnityEngine.GameObject.Find("/Effects").transform.childCount;
+            int effects = GameObject.Find("/Effects").transform.childCount;
 
             run(Go + "\nwait 1" + ToBackground + "\nclick /Game/Pause/Inside/Restart\nwait 3");
-            Assert.Equal(effects, UnityEngine.GameObject.Find("/Effects").transform.childCount);
+            Assert.Equal(effects, GameObject.Find("/Effects").transform.childCount);
             Assert.InRange(alpha(), 0.01f, 0.99f);
             run("wait 2");
             Assert.Equal(1f, alpha());
