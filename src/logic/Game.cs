@@ -313,8 +313,7 @@ namespace logic
         }
         public void killMonster(string monsterName)
         {
-            int monsterScore = Common.ScoreForOneMonster;
-            gainScore(monsterScore);
+            gainScore(Common.ScoreForOneMonster);
             Goal.killMonster(monsterName);
             collectMonster(monsterName, 1);
         }
@@ -324,7 +323,7 @@ namespace logic
             // without changing _prevDist.
             if (_prevDist != dist)
             {
-                int increment = 0;
+                int increment;
                 if (_prevDist < dist)
                     increment = dist - _prevDist;
                 else
@@ -343,13 +342,13 @@ namespace logic
         }
         public void collectItem(string name, int count)
         {
-            int cnt = 0;
+            int cnt;
             _collectedItems.TryGetValue(name, out cnt);
             _collectedItems[name] = cnt + count;
         }
         public void collectMonster(string name, int count)
         {
-            int cnt = 0;
+            int cnt;
             _collectedMonsters.TryGetValue(name, out cnt);
             _collectedMonsters[name] = cnt + count;
         }
@@ -618,7 +617,7 @@ namespace logic
                 string maxStageFullIndex = appItselfLogData.maxStageFullIndex;
                 if (string.IsNullOrEmpty(maxStageFullIndex))
                     maxStageFullIndex = "0";
-                int maxStageReached = 0;
+                int maxStageReached;
                 if (!int.TryParse(maxStageFullIndex, out maxStageReached))
                     maxStageReached = -1;
                 // The stage index is encoded as chapter*100+99, so this compares against the whole
@@ -633,7 +632,7 @@ namespace logic
             int pointCount = Goal.getCurrentLogicCount();
             // Raw tick count, not milliseconds, despite the name.
             int elapsedTimeMS = (int)_timerSeq;
-            int rankValue = 0;
+            int rankValue;
             if (stage.type == "time")
                 rankValue = elapsedTimeMS;
             else
@@ -665,7 +664,7 @@ namespace logic
                 return;
             int pointCount = Goal.getCurrentLogicCount();
             int elapsedTimeMS = (int)_timerSeq;
-            int rankValue = 0;
+            int rankValue;
             if (stage.type == "time")
                 rankValue = elapsedTimeMS;
             else
