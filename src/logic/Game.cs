@@ -628,7 +628,7 @@ namespace logic
             }
 
             // 5. put rank value
-            string ddstageid = stage.chapter.id + stage.id;
+            string dailyStageId = stage.chapter.id + stage.id;
             int pointCount = Goal.getCurrentLogicCount();
             // Raw tick count, not milliseconds, despite the name.
             int elapsedTimeMS = (int)_timerSeq;
@@ -637,13 +637,13 @@ namespace logic
                 rankValue = elapsedTimeMS;
             else
                 rankValue = Common.maxRankValue - pointCount;
-            Networks.Instance().putDailyRankValue(ddstageid, stage.type, rankValue, pointCount, elapsedTimeMS, onPutDailyRankValue);
+            Networks.Instance().putDailyRankValue(dailyStageId, stage.type, rankValue, pointCount, elapsedTimeMS, onPutDailyRankValue);
         }
         static void onPutDailyRankValue(string text)
         {
             PortalToGame.Stage stage = PortalToGame.CurrentStage;
-            string ddstageid = stage.chapter.id + stage.id;
-            Networks.Instance().getDailyRank(ddstageid, 10, onGetDailyRank);
+            string dailyStageId = stage.chapter.id + stage.id;
+            Networks.Instance().getDailyRank(dailyStageId, 10, onGetDailyRank);
         }
         static void onGetDailyRank(string stageName)
         {
