@@ -197,7 +197,7 @@ namespace logic
             foreach (Data data in _data)
             {
                 writer.WriteObjectStart();
-                write(writer, "seq", (long)data.seq);
+                write(writer, "seq", data.seq);
                 write(writer, "kind", data.kind.ToString());
                 switch (data.kind)
                 {
@@ -209,18 +209,18 @@ namespace logic
                 case Kind.act:
                     write(writer, "act", data.act.ToString());
                     write(writer, "param", data.param);
-                    write(writer, "vx", (double)data.velocity.x);
-                    write(writer, "vy", (double)data.velocity.y);
+                    write(writer, "vx", data.velocity.x);
+                    write(writer, "vy", data.velocity.y);
                     break;
                 case Kind.effect:
                     write(writer, "name", data.name);
-                    write(writer, "dx", (double)data.diff.x);
-                    write(writer, "dy", (double)data.diff.y);
-                    write(writer, "lifetime", (double)data.lifetime);
+                    write(writer, "dx", data.diff.x);
+                    write(writer, "dy", data.diff.y);
+                    write(writer, "lifetime", data.lifetime);
                     write(writer, "follow", data.follow);
                     break;
                 case Kind.accX:
-                    write(writer, "value", (double)data.value);
+                    write(writer, "value", data.value);
                     break;
                 case Kind.point:
                     write(writer, "points", data.points);
