@@ -74,7 +74,7 @@ public class HeroShop : Platform
 	/// </summary>
 	public bool tryToBuy( string name, bool byCoins, VoidFunc actAfterRefill )
 	{
-		HeroDatum datum = null;
+		HeroDatum datum;
 		if( _heroData.TryGetValue( name, out datum ) == false )	return false;
 		if( datum.owned )	return false;
 
@@ -121,7 +121,7 @@ public class HeroShop : Platform
 	/// </summary>
 	public bool buy( string name, bool byCoins, VoidFunc actAfterRefill )
 	{
-		HeroDatum datum = null;
+		HeroDatum datum;
 		if( _heroData.TryGetValue( name, out datum ) == false )	return false;
 		if( datum.owned )	return false;
 
@@ -171,7 +171,7 @@ public class HeroShop : Platform
 	/// </summary>
 	public bool buyFree( string name )
 	{
-		HeroDatum datum = null;
+		HeroDatum datum;
 		if( _heroData.TryGetValue( name, out datum ) == false )	return false;
 		if( datum.owned )	return false;
 
@@ -191,7 +191,7 @@ public class HeroShop : Platform
 	/// </summary>
 	public bool tryToSelectStartHero( string name )
 	{
-		HeroDatum datum = null;
+		HeroDatum datum;
 		if( _heroData.TryGetValue( name, out datum ) == false )	return false;
 		if( datum.owned )	return false;
 
@@ -205,7 +205,7 @@ public class HeroShop : Platform
 	/// </summary>
 	public bool selectStartHero( string name )
 	{
-		HeroDatum datum = null;
+		HeroDatum datum;
 		if( _heroData.TryGetValue( name, out datum ) == false )	return false;
 		if( datum.owned )	return false;
 
