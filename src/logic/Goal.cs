@@ -256,11 +256,11 @@ namespace logic
 
         public int getReward()
         {
-            int Grade = getGrade();
-            if (Grade == 0) return 0;
+            int grade = getGrade();
+            if (grade == 0) return 0;
             // Rewards are indexed from grade 1, so rewards[0] is for grade 1; a max grade larger
             // than rewards.Count would go out of range.
-            int index = Grade - 1;
+            int index = grade - 1;
             return _goal.rewards[index];
         }
         // inner implementation
