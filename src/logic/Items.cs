@@ -160,11 +160,11 @@ namespace logic
 
             int cur = _stage.getVillageCoins();
             int need = Common.boostPrices[(int)type];
-            int gab = need - cur;
+            int shortfall = need - cur;
 
-            if (gab > 0)
+            if (shortfall > 0)
             {
-                _stage.PopupController.callIncidentFuncs(Platform.PopupIncident.BUYCOINS, gab, actAfterRefill, null);
+                _stage.PopupController.callIncidentFuncs(Platform.PopupIncident.BUYCOINS, shortfall, actAfterRefill, null);
                 return false;
             }
 
