@@ -193,7 +193,7 @@ namespace logic
                     tok = tok.Remove(tok.Length - 1, 1);
                     sameProbNames.Add(tok);
                     // This draw only advances the shared random sequence. Its result is not used.
-                    tok = sameProbNames[_platform.random.Next(sameProbNames.Count)];
+                    _platform.random.Next(sameProbNames.Count);
                     dropItems.dropItems.Add(new DropItem(sameProbNames));
                     sameProbNames = new List<string>();
                 }
@@ -228,14 +228,14 @@ namespace logic
                 {
                     string name = dropItem.names[j];
                     float expectation = (float)multi / dropItem.names.Count;
-                    float tmpVal;
-                    if (!_itemExpectations.TryGetValue(name, out tmpVal))
+                    float total;
+                    if (!_itemExpectations.TryGetValue(name, out total))
                     {
                         _itemExpectations.Add(name, expectation);
                     }
                     else
                     {
-                        _itemExpectations[name] = tmpVal + expectation;
+                        _itemExpectations[name] = total + expectation;
                     }
                 }
             }
