@@ -259,7 +259,7 @@ namespace logic
             _effectBeingGained = null;
 
             // Centres the item in its lane: lane index times width plus half a width.
-            setPosX((float)(uint)pos * Common.worldUnitWidth + Common.worldUnitWidth * 0.5f);
+            setPosX((uint)pos * Common.worldUnitWidth + Common.worldUnitWidth * 0.5f);
             setPosZ(ZOrder.item);
             setScale(1.0f);
 
@@ -279,7 +279,7 @@ namespace logic
 
         public override void update(uint seq)
         {
-            // The flag is set here but never read in the shown code.
+            // The flag is set here but never read.
             if(!_firstUpdatePassed)
             {
                 _firstUpdatePassed = true;
@@ -359,10 +359,10 @@ namespace logic
 
         private void decideType(string name)
         {
-            ItemType force_type;
-            if (!string.IsNullOrEmpty(name) && _mapTypes.TryGetValue(name, out force_type))
+            ItemType forcedType;
+            if (!string.IsNullOrEmpty(name) && _mapTypes.TryGetValue(name, out forcedType))
             {
-                _type = force_type;
+                _type = forcedType;
             }
             else
             {
@@ -500,7 +500,7 @@ namespace logic
             else if(_stateBeingGained == 2)
             {
                 Vector3 relPos = targetPos - Transform.position;
-                float distFromHero = relPos.magnitude;
+                float distToTarget = relPos.magnitude;
                 Vector3 relPosN = Vector3.Normalize(relPos);
                 Vector3 accel = relPosN * Common.boostMagnetCoef;
                 // The current speed is turned fully toward the target before accelerating, so the
@@ -511,9 +511,9 @@ namespace logic
                 float motionDist = maxSpeed * Common.fixedDeltaTime + 0.1f;
                 // Inside one unit of the target the speed cap shrinks with the distance. This
                 // slows the approach so the item does not overshoot.
-                if(distFromHero<1)
+                if(distToTarget<1)
                 {
-                    maxSpeed *= distFromHero;
+                    maxSpeed *= distToTarget;
                 }
                 if(_velocity.magnitude > maxSpeed)
                 {
@@ -522,7 +522,7 @@ namespace logic
 
                 // The item snaps once it is closer than one step's maximum travel plus a 0.1
                 // margin.
-                if(distFromHero < motionDist)
+                if(distToTarget < motionDist)
                 {
                     _stateBeingGained = 3;
                 }
@@ -592,7 +592,7 @@ namespace logic
             }
             else
             {
-                string goldEffect = string.Empty;
+                string goldEffect;
                 // Only coin pickups give a non-zero value here, so non-coin types fall to case 0
                 // and show no number. An unmatched coin value, such as an odd doubled total, shows
                 // the "1" effect.
