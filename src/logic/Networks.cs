@@ -180,7 +180,7 @@ namespace logic
             {
                 maxStageFullIndex = "0";
             }
-            int maxStageNumber = 0;
+            int maxStageNumber;
             if (!int.TryParse(maxStageFullIndex, out maxStageNumber))
             {
                 maxStageNumber = -1;
@@ -226,7 +226,7 @@ namespace logic
             {
                 maxStageFullIndex = "0";
             }
-            int maxStageNumber = 0;
+            int maxStageNumber;
             if (!int.TryParse(maxStageFullIndex, out maxStageNumber))
             {
                 maxStageNumber = -1;
@@ -394,7 +394,7 @@ namespace logic
                 return;
             }
 
-            int count = 0;
+            int count;
             if (!int.TryParse(result, out count))
             {
                 count = 0;
