@@ -238,7 +238,7 @@ namespace logic {
 			case NoticeType.REWARD_DIA:
 				_selectStage.addDiamonds((int)_detail.rewardCount, Platform.AddDiamondsChannel.BYNOTICEREWARD);
 				string messageForRewardDia = string.Format(Text.earnResourceDiamond, ((int)_detail.rewardCount).ToString("N0"));
-				// 1 appears to pick the diamond icon for RESOURCE_CONFIRM, and the coin case below
+				// 1 picks the diamond icon for RESOURCE_CONFIRM, and the coin case below
 				// passes 0.
 				_selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.RESOURCE_CONFIRM, 1, null, messageForRewardDia);
 				break;
