@@ -228,7 +228,7 @@ namespace logic.level
 					lane.setupLaneTypes(modulePos, _modules[m].config.length, _modules[m].config.lanePosTypes);
 				}
 
-				modulePos = (UnitPos)(modulePos + _modules[m].config.length);
+				modulePos = modulePos + _modules[m].config.length;
 			}
 
 			// elements
@@ -273,7 +273,7 @@ namespace logic.level
 						// Snippet positions are offsets inside the module. A module starting at 40
 						// with offset 5 places its elements at 45. Offsets at or past the module
 						// length are skipped.
-						UnitPos snippetPos = (UnitPos)(_snippetPos + modulePos);
+						UnitPos snippetPos = _snippetPos + modulePos;
 
 						if ((uint)snippetPos >= nextModulePos) {
 							continue;
@@ -322,7 +322,7 @@ namespace logic.level
 						}
 					}
 				}
-				modulePos = (UnitPos)(modulePos + _modules[m].config.length);
+				modulePos = modulePos + _modules[m].config.length;
 			}
 
 			uint len = 1;
@@ -361,7 +361,7 @@ namespace logic.level
 					                        _level.config.wallSetting.holeSizeMin, _level.config.wallSetting.holeSizeMax);
 				}
 
-				modulePos = (UnitPos)(modulePos + _modules[m].config.length);
+				modulePos = modulePos + _modules[m].config.length;
 			}
 
 
@@ -374,10 +374,10 @@ namespace logic.level
 			// decideTypes looks at both neighbours, so it runs only after every wall has its final
 			// shape. The top wall has no upper neighbour and floor 1 has no lower one, so null is
 			// passed for each.
-			for (Floor floor = (Floor)stage.WallsCount; floor >= (Floor)Floor.NO_1; --floor) {
+			for (Floor floor = (Floor)stage.WallsCount; floor >= Floor.NO_1; --floor) {
 				thisWall = stage.getWall(floor);
 				Wall upWall = (floor == (Floor)stage.WallsCount) ? null : stage.getWall(floor + 1);
-				Wall downWall = (floor == (Floor)Floor.NO_1) ? null : stage.getWall(floor - 1);
+				Wall downWall = (floor == Floor.NO_1) ? null : stage.getWall(floor - 1);
 				thisWall.decideTypes(upWall, downWall);
 			}
 
@@ -405,7 +405,7 @@ namespace logic.level
 			UnitPos pos = UnitPos.NO_0;
 			for (int i = 0; i < _modules.Count; ++i) {
 				lanesView.addImages(pos, _modules[i].config.length, _modules[i].config.lanes);
-				pos = (UnitPos)(pos + _modules[i].config.length);
+				pos = pos + _modules[i].config.length;
 			}
 
 			
@@ -424,7 +424,7 @@ namespace logic.level
 			pos = UnitPos.NO_0;
 			for (int i = 0; i < _modules.Count; ++i) {
 				wallsView.addImages(pos, _modules[i].config.length, _modules[i].config.walls);
-				pos = (UnitPos)(pos + _modules[i].config.length);
+				pos = pos + _modules[i].config.length;
 			}
 
 
@@ -787,7 +787,7 @@ namespace logic.level
 				// tileUnits throws.
 				tile.tileImages = new StageConfig.TileImages[tileData.Count];
 				for (int j = 1; j < tileData.Count; ++j) {
-					tile.tileImages[j] = tileUnits[(string)tileData[j].ToString()];
+					tile.tileImages[j] = tileUnits[tileData[j].ToString()];
 				}
 			}
 			tiles = tileList.ToArray();
@@ -809,7 +809,7 @@ namespace logic.level
 				tile.pos = pos;
 				tile.laneTypes = new int[tileData.Count];
 				for (int j = 1; j < tileData.Count; ++j) {
-					tile.laneTypes[j] = laneTypes[(string)tileData[j].ToString()];
+					tile.laneTypes[j] = laneTypes[tileData[j].ToString()];
 				}
 			}
 			lanePosTypes = tileList.ToArray();
