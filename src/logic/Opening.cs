@@ -66,7 +66,7 @@ public class Opening : Platform
 	//-------------------------------------------------------------------------
 	private void readSettings( string json )
 	{
-		JsonData root = null;
+		JsonData root;
 		try
 		{
 			JsonReader reader = new JsonReader( json );

@@ -630,7 +630,7 @@ public class Platform
 
     
     void showAddDiamondConfirmPopup (int diamonds, AddDiamondsChannel adc, int addInfo, string addInfoString) {
-        string message = null;
+        string message;
         switch (adc) {
         case AddDiamondsChannel.BYAD:
             message = string.Format(Text.successToBuyDiamondsByAd, diamonds.ToString("N0"), addInfoString);

@@ -86,7 +86,7 @@ namespace logic
 
 	        int len = lane.getLength();
 	        for (int i = 0; i < len; i += 2) {
-                int d = 0;
+                int d;
                 if (i + 1 >= len)
                 {
                     d = (((int)lane.getDatum((UnitPos)i) != (int)LaneType.empty) ? 1 : 0);

@@ -57,7 +57,7 @@ namespace logic.level
 
 		public bool loadStage(string stageFile, AssetBundle bundle)
 		{
-			TextAsset jsonText = null;
+			TextAsset jsonText;
 			if (bundle == null) {
 				jsonText = Resources.Load(stageFile) as TextAsset;
 			}
@@ -87,7 +87,7 @@ namespace logic.level
 			_level = level;
 			_modules = new List<Module>();
 
-			string stageFolder = string.Empty;
+			string stageFolder;
 			if (bundle == null) {
 				stageFolder = stageFile.Substring(0, stageFile.LastIndexOf("/") + 1);
 			} else {
@@ -104,7 +104,7 @@ namespace logic.level
 			
 			for (int i = 0; i < config.moduleOrder.Count; ++i) {
 				string order = config.moduleOrder[i];
-				List<string> modules = null;
+				List<string> modules;
 				if (!config.moduleSets.TryGetValue(order, out modules)) {
 					return false;
 				}
@@ -122,7 +122,7 @@ namespace logic.level
 					modules.RemoveAt(rand);
 				}
 
-				JsonData root = null;
+				JsonData root;
 
 				AssetBundle localBundle = null;
 				// Only names starting with "./" are resolved against the stage folder and loaded
@@ -333,7 +333,7 @@ namespace logic.level
 			}
 
 
-			Wall thisWall = null, upperWall = null;
+			Wall thisWall, upperWall;
 			// Walls are built from the highest lane-backed wall down to floor 1. Each wall after
 			// the first then calls addGradual with the wall above it, which is already built.
 			for (Floor floor = (Floor)stage.WallsCount - 1; floor >= Floor.NO_1; --floor) {
@@ -906,7 +906,7 @@ namespace logic.level
 				image = moduleConfig.moduleFile + localImagePath;
 			}
 
-			Texture2D texture = null;
+			Texture2D texture;
 			if (moduleConfig.assetBundle == null) {
 				texture = Resources.Load<Texture2D>(image);
 			}
