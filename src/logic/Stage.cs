@@ -301,14 +301,14 @@ namespace logic
             int lane = 1;
             // Lanes 1 to 5 are checked in order; if all are empty at that position, the loop ends
             // at 6 and lane 1 is used.
-            for (; lane <= 5; ++lane)
+            for (; lane <= Common.lanesCount; ++lane)
             {
                 LaneDatum datum = getLane((Floor)lane).getDatum((UnitPos)(uint)goalPos);
                 if ((uint)datum != (uint)LaneType.empty)
                     break;
             }
 
-            if (lane > 5)
+            if (lane > Common.lanesCount)
                 lane = 1;
 
             level.Equipment signpost = new level.Equipment();
