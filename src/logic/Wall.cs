@@ -122,7 +122,7 @@ namespace logic
             }
         }
 
-        public void addRandomHoles(UnitPos pos, uint length, float pobunit, int min, int max)
+        public void addRandomHoles(UnitPos pos, uint length, float probUnit, int min, int max)
         {
 	        float acc = 0;
 	        int remain = 0;
@@ -137,15 +137,15 @@ namespace logic
 			        continue;
 		        }
 		        int cur = _data.getDatum(i);
-		        // The chance grows by pobunit for each solid cell in a row, up to about 1, and
-		        // drops to zero at gaps. With pobunit 0.25 it reaches 0.25, 0.5, 0.75, 1.0.
+		        // The chance grows by probUnit for each solid cell in a row, up to about 1, and
+		        // drops to zero at gaps. With probUnit 0.25 it reaches 0.25, 0.5, 0.75, 1.0.
 		        if (cur == 0) {
 			        acc = 0;
 		        } else if (acc < 1) {
-			        acc += pobunit;
+			        acc += probUnit;
 		        }
 
-		        if (acc < pobunit) {
+		        if (acc < probUnit) {
 			        continue;
 		        }
 
@@ -171,10 +171,10 @@ namespace logic
 		        // Neighbour cells count as solid only when their value is a type 16 or more, so
 		        // upper and lower walls must already hold decided types. This row's left neighbour
 		        // is already rewritten by this loop, while the right one is still raw.
-		        int a = (upperWall == null ? 0 : (upperWall.getDatum(i) % 16 > 0 ? 1 : 0));
-		        int b = (lowerWall == null ? 0 : (lowerWall.getDatum(i) % 16 > 0 ? 1 : 0));
-		        int c = (i < 1 ? 0 :			(_data.getDatum(i - 1) % 16 > 0 ? 1 : 0));
-		        int d = (i >= len - 1 ? 0 :	(_data.getDatum(i + 1) % 16 > 0 ? 1 : 0));
+		        int up = (upperWall == null ? 0 : (upperWall.getDatum(i) % 16 > 0 ? 1 : 0));
+		        int down = (lowerWall == null ? 0 : (lowerWall.getDatum(i) % 16 > 0 ? 1 : 0));
+		        int left = (i < 1 ? 0 :			(_data.getDatum(i - 1) % 16 > 0 ? 1 : 0));
+		        int right = (i >= len - 1 ? 0 :	(_data.getDatum(i + 1) % 16 > 0 ? 1 : 0));
 		        // A plain solid cell becomes the full type. Tile heads and SUBTILE cells, and
 		        // zeros, get a type built only from their neighbours.
 		        if (cur == 1) {
@@ -183,10 +183,10 @@ namespace logic
 		        }
 		
 		        int type = 0;
-		        type += 128 * a;
-		        type += 64 * c;
-		        type += 32 * b;
-		        type += 16 * d;
+		        type += 128 * up;
+		        type += 64 * left;
+		        type += 32 * down;
+		        type += 16 * right;
 		        _data.setDatum(i, type);
 	        }
         }
