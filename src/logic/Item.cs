@@ -397,7 +397,7 @@ namespace logic
             }
             // When the magnet setting is on, every item is attracted even without the magnet
             // boost.
-            if(!Settings.magetField)
+            if(!Settings.magnetField)
             {
                 if(!stage.Game.boosts.isOn(Boosts.Type.MAGNET))
                 {

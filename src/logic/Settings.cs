@@ -7,7 +7,7 @@ namespace logic
     {
         public static bool infinitePower = false;
         public static bool infiniteHearts = false;
-        public static bool magetField = false;
+        public static bool magnetField = false;
         public static bool unlockAll = false;
         public static bool infiniteRefillHearts = false;
         public static bool stageTest = false;
