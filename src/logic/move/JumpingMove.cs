@@ -28,12 +28,12 @@ namespace logic.move
         {
             floor = (Floor)Mathf.Clamp((int)floor, (int)Floor.ONE, platform.LanesCount);
             float laneY = platform.getLane(floor).Transform.position.y + radius;
-            var iTemp = (long)(laneY * Common.discreteRatio);
+            var discreteLaneY = (long)(laneY * Common.discreteRatio);
 
             _isActive = true;
             _startSeq = seq;
             _start = start;
-            _target = new Vector3((uint)pos * Common.worldUnitWidth + Common.worldUnitWidth * 0.5f, iTemp / Common.discreteRatio, start.z);
+            _target = new Vector3((uint)pos * Common.worldUnitWidth + Common.worldUnitWidth * 0.5f, discreteLaneY / Common.discreteRatio, start.z);
             _gravity = gravity;
             _timeSec = timeSec;
         }
