@@ -658,15 +658,15 @@ public class Platform
             AnalyticsManager.newResourceEventDiamondByAd(diamonds);
             break;
         case AddDiamondsChannel.BYCASH:
-            string CashId = addInfoString;
+            string productId = addInfoString;
             AnalyticsData.payCash(diamonds);
-            AnalyticsManager.newResourceEventDiamondByCash(CashId, diamonds);
+            AnalyticsManager.newResourceEventDiamondByCash(productId, diamonds);
             break;
         case AddDiamondsChannel.BYCOINS:
-            CashId = addInfoString;
+            productId = addInfoString;
             int coins = addInfo;
             AnalyticsData.consumeCoins(coins, diamonds, 0);
-            AnalyticsManager.newResourceEventDiamondByCoin(CashId, coins, diamonds);
+            AnalyticsManager.newResourceEventDiamondByCoin(productId, coins, diamonds);
             break;
         case AddDiamondsChannel.BYCHAPTERREWARD:
             string chapterId = addInfoString;
