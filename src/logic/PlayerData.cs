@@ -78,12 +78,12 @@ namespace logic
         {
             // An empty stored string counts as absent. A new GUID is generated only then, and it
             // is stored so every later call returns the same one.
-            string SRID = UnityEngine.PlayerPrefs.GetString(PK_SRID);
-            if (!string.IsNullOrEmpty(SRID))
-                return SRID;
-            SRID = System.Guid.NewGuid().ToString();
-            UnityEngine.PlayerPrefs.SetString(PK_SRID, SRID);
-            return SRID;
+            string srid = UnityEngine.PlayerPrefs.GetString(PK_SRID);
+            if (!string.IsNullOrEmpty(srid))
+                return srid;
+            srid = System.Guid.NewGuid().ToString();
+            UnityEngine.PlayerPrefs.SetString(PK_SRID, srid);
+            return srid;
         }
         // 어드민에 표출되는 UserID 관리.
         public static void setGoogleID(string googleID)
