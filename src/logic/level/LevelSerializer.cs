@@ -577,12 +577,12 @@ namespace logic.level
 						item.name = string.Empty;
 						item.type = type;
 						
-						StageConfig.TypeAndNames item2 = (StageConfig.TypeAndNames)item;
+						StageConfig.TypeAndNames typeAndNames = (StageConfig.TypeAndNames)item;
 						JsonData possData = elementColor["names"];
 						for (int p = 0; p < possData.Count; ++p) {
 							var posData = possData[p];
 							StageConfig.TypeAndNames.OnePos onePos = new StageConfig.TypeAndNames.OnePos();
-							item2.poses.Add(onePos);
+							typeAndNames.poses.Add(onePos);
 							// Each position array alternates probability and name: [0.25, "a",
 							// 0.75, "b"] gives a 25% and a 75% pick.
 							for (int n = 0; n < posData.Count; n += 2) {
@@ -597,11 +597,11 @@ namespace logic.level
 							}
 						}
 					} else if (elementColor.Keys.Contains("name")) {
-						string name2 = (string)elementColor["name"];
+						string name = (string)elementColor["name"];
 						StageConfig.TypeAndName item = new StageConfig.TypeAndName();
 						config.elementColors.Add(color, item);
 						item.type = type;
-						item.name = name2;
+						item.name = name;
 						
 						// The colour typed laneUnitBase also sets the default lane unit that
 						// resetLane fills every lane with.
@@ -617,12 +617,11 @@ namespace logic.level
 
 		static bool readTileUnits(JsonData tileUnitsData, StageConfig.TileUnits tileUnits)
 		{
-			foreach (var tpUnitDataKey in tileUnitsData.Keys) {
-				string key = tpUnitDataKey;
+			foreach (var key in tileUnitsData.Keys) {
 				StageConfig.TileImages tileImages = new StageConfig.TileImages();
 				tileUnits.Add(key, tileImages);
 
-				JsonData tilesData = tileUnitsData[tpUnitDataKey];
+				JsonData tilesData = tileUnitsData[key];
 
 				foreach (var tilesKey in tilesData.Keys) {
 					// Tile keys are binary strings: "101" becomes 5.
@@ -642,12 +641,11 @@ namespace logic.level
 
 		static bool readLaneUnits(JsonData tileUnitsData, StageConfig.TileUnits tileUnits, StageConfig.LaneTypes laneTypes)
 		{
-			foreach (var tpUnitDataKey in tileUnitsData.Keys) {
-				string key = tpUnitDataKey;
+			foreach (var key in tileUnitsData.Keys) {
 				StageConfig.TileImages tileImages = new StageConfig.TileImages();
 				tileUnits.Add(key, tileImages);
 				
-				JsonData tilesData = tileUnitsData[tpUnitDataKey];
+				JsonData tilesData = tileUnitsData[key];
 				laneTypes.Add(key, (int)tilesData["laneType"]);
 				JsonData imagesData = tilesData["images"];
 				for (int i = 0; i < imagesData.Count; ++i) {
@@ -796,7 +794,7 @@ namespace logic.level
 
 		static bool readLanesMore(JsonData tilesData, uint length, StageConfig.LaneTypes laneTypes, ref ModuleConfig.LanePosType[] lanePosTypes)
 		{
-			List<ModuleConfig.LanePosType> tileList = new List<ModuleConfig.LanePosType>();
+			List<ModuleConfig.LanePosType> lanePosTypeList = new List<ModuleConfig.LanePosType>();
 			for (int i = 0; i < tilesData.Count; ++i) {
 				var tileData = tilesData[i];
 				uint pos = (uint)(int)tileData[0];
@@ -804,15 +802,15 @@ namespace logic.level
 					continue;
 				}
 				
-				ModuleConfig.LanePosType tile = new ModuleConfig.LanePosType();
-				tileList.Add(tile);
-				tile.pos = pos;
-				tile.laneTypes = new int[tileData.Count];
+				ModuleConfig.LanePosType lanePosType = new ModuleConfig.LanePosType();
+				lanePosTypeList.Add(lanePosType);
+				lanePosType.pos = pos;
+				lanePosType.laneTypes = new int[tileData.Count];
 				for (int j = 1; j < tileData.Count; ++j) {
-					tile.laneTypes[j] = laneTypes[tileData[j].ToString()];
+					lanePosType.laneTypes[j] = laneTypes[tileData[j].ToString()];
 				}
 			}
-			lanePosTypes = tileList.ToArray();
+			lanePosTypes = lanePosTypeList.ToArray();
 			return true;
 		}
 
@@ -941,9 +939,8 @@ namespace logic.level
 
 					StageConfig.TypeAndName typeAndName;
 					if (elementColors.TryGetValue(elementColor, out typeAndName) && typeAndName.type != "item") {
-						int curX = x;
 						if (preHole) {
-							addElementsToList<Hole>(string.Empty, (int)floor, 0, (uint)preX, (uint)(curX - preX), elements.holes);
+							addElementsToList<Hole>(string.Empty, (int)floor, 0, (uint)preX, (uint)(x - preX), elements.holes);
 							preHole = false;
 						}
 						preX = x + 1;
@@ -1165,7 +1162,7 @@ namespace logic.level
 		static void applyLanes(uint length, StageConfig.TileUnits tileUnits, StageConfig.LaneTypes laneTypes, ref ModuleConfig.Tile[] tiles, ref ModuleConfig.LanePosType[] lanePosTypes)
 		{
 			List<ModuleConfig.Tile> tileList = new List<ModuleConfig.Tile>();
-			List<ModuleConfig.LanePosType> tileList2 = new List<ModuleConfig.LanePosType>();
+			List<ModuleConfig.LanePosType> lanePosTypeList = new List<ModuleConfig.LanePosType>();
 			// Each snapshot becomes one tile and one lane-type entry. Snapshots past the module
 			// length are dropped, except position 0. Every unit name must exist in both tileUnits
 			// and laneTypes, or the lookup throws.
@@ -1181,18 +1178,18 @@ namespace logic.level
 				tile.pos = pos;
 				tile.tileImages = new StageConfig.TileImages[posUnits.floorUnits.Length];
 
-				ModuleConfig.LanePosType tile2 = new ModuleConfig.LanePosType();
-				tileList2.Add(tile2);
-				tile2.pos = pos;
-				tile2.laneTypes = new int[posUnits.floorUnits.Length];
+				ModuleConfig.LanePosType lanePosType = new ModuleConfig.LanePosType();
+				lanePosTypeList.Add(lanePosType);
+				lanePosType.pos = pos;
+				lanePosType.laneTypes = new int[posUnits.floorUnits.Length];
 				
 				for (int j = 1; j < posUnits.floorUnits.Length; ++j) {
 					tile.tileImages[j] = tileUnits[posUnits.floorUnits[j]];
-					tile2.laneTypes[j] = laneTypes[posUnits.floorUnits[j]];
+					lanePosType.laneTypes[j] = laneTypes[posUnits.floorUnits[j]];
 				}
 			}
 			tiles = tileList.ToArray();
-			lanePosTypes = tileList2.ToArray();
+			lanePosTypes = lanePosTypeList.ToArray();
 		}
 		
 
