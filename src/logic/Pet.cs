@@ -238,13 +238,13 @@ namespace logic
             {
                 // Facing only flips when the pet moves more than this margin in one tick, so tiny
                 // jitter around the hero does not make it flip back and forth.
-                float threshold_of_distance = 1 / Common.discreteRatio + 0.1f / Common.discreteRatio; // (펫 너비 / 2) + 여유 == (1/1024 유닛) + (0.1 픽셀)
+                float thresholdOfDistance = 1 / Common.discreteRatio + 0.1f / Common.discreteRatio; // (펫 너비 / 2) + 여유 == (1/1024 유닛) + (0.1 픽셀)
 
-                if (newX > posSelf.x + threshold_of_distance)
+                if (newX > posSelf.x + thresholdOfDistance)
                 {
                     IsLeft = false;
                 }
-                else if (posSelf.x > newX + threshold_of_distance)
+                else if (posSelf.x > newX + thresholdOfDistance)
                 {
                     IsLeft = true;
                 }
