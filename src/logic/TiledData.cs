@@ -51,8 +51,7 @@ namespace logic
             _tileSize = tileSize;
             // A tile size below 2 is recorded but leaves cells as plain 0/1 values.
             if (tileSize < 2) return;
-		    int length = _data.Count;
-            this.arrangeData(0, length);
+            this.arrangeData(0, _data.Count);
         }
 
 	    public bool patchDatum(int pos, bool on, ref int lpos, ref int rpos)

@@ -1060,10 +1060,9 @@ namespace logic.level
 					int prob = (int)(oneName.prob * PER);
 					sum += prob;
 					if (sum >= rand) {
-						string name = oneName.name;
 						// Each weighted position i is placed at column pos + i, so one colour can
 						// fill several columns.
-						addElementsToList<T>(name, lane, sub, pos + (uint)i, 1, set);
+						addElementsToList<T>(oneName.name, lane, sub, pos + (uint)i, 1, set);
 						break;
 					}
 				}
