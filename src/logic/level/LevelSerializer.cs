@@ -57,7 +57,7 @@ namespace logic.level
 
 		public bool loadStage(string stageFile, AssetBundle bundle)
 		{
-			TextAsset jsonText = null;
+			TextAsset jsonText;
 			if (bundle == null) {
 				jsonText = Resources.Load(stageFile) as TextAsset;
 			}
@@ -87,7 +87,7 @@ namespace logic.level
 			_level = level;
 			_modules = new List<Module>();
 
-			string stageFolder = string.Empty;
+			string stageFolder;
 			if (bundle == null) {
 				stageFolder = stageFile.Substring(0, stageFile.LastIndexOf("/") + 1);
 			} else {
@@ -104,7 +104,7 @@ namespace logic.level
 			
 			for (int i = 0; i < config.moduleOrder.Count; ++i) {
 				string order = config.moduleOrder[i];
-				List<string> modules = null;
+				List<string> modules;
 				if (!config.moduleSets.TryGetValue(order, out modules)) {
 					return false;
 				}
@@ -122,7 +122,7 @@ namespace logic.level
 					modules.RemoveAt(rand);
 				}
 
-				JsonData root = null;
+				JsonData root;
 
 				AssetBundle localBundle = null;
 				// Only names starting with "./" are resolved against the stage folder and loaded
@@ -228,7 +228,7 @@ namespace logic.level
 					lane.setupLaneTypes(modulePos, _modules[m].config.length, _modules[m].config.lanePosTypes);
 				}
 
-				modulePos = (UnitPos)(modulePos + _modules[m].config.length);
+				modulePos = modulePos + _modules[m].config.length;
 			}
 
 			// elements
@@ -273,7 +273,7 @@ namespace logic.level
 						// Snippet positions are offsets inside the module. A module starting at 40
 						// with offset 5 places its elements at 45. Offsets at or past the module
 						// length are skipped.
-						UnitPos snippetPos = (UnitPos)(_snippetPos + modulePos);
+						UnitPos snippetPos = _snippetPos + modulePos;
 
 						if ((uint)snippetPos >= nextModulePos) {
 							continue;
@@ -322,7 +322,7 @@ namespace logic.level
 						}
 					}
 				}
-				modulePos = (UnitPos)(modulePos + _modules[m].config.length);
+				modulePos = modulePos + _modules[m].config.length;
 			}
 
 			uint len = 1;
@@ -333,7 +333,7 @@ namespace logic.level
 			}
 
 
-			Wall thisWall = null, upperWall = null;
+			Wall thisWall, upperWall;
 			// Walls are built from the highest lane-backed wall down to floor 1. Each wall after
 			// the first then calls addGradual with the wall above it, which is already built.
 			for (Floor floor = (Floor)stage.WallsCount - 1; floor >= Floor.NO_1; --floor) {
@@ -361,7 +361,7 @@ namespace logic.level
 					                        _level.config.wallSetting.holeSizeMin, _level.config.wallSetting.holeSizeMax);
 				}
 
-				modulePos = (UnitPos)(modulePos + _modules[m].config.length);
+				modulePos = modulePos + _modules[m].config.length;
 			}
 
 
@@ -374,10 +374,10 @@ namespace logic.level
 			// decideTypes looks at both neighbours, so it runs only after every wall has its final
 			// shape. The top wall has no upper neighbour and floor 1 has no lower one, so null is
 			// passed for each.
-			for (Floor floor = (Floor)stage.WallsCount; floor >= (Floor)Floor.NO_1; --floor) {
+			for (Floor floor = (Floor)stage.WallsCount; floor >= Floor.NO_1; --floor) {
 				thisWall = stage.getWall(floor);
 				Wall upWall = (floor == (Floor)stage.WallsCount) ? null : stage.getWall(floor + 1);
-				Wall downWall = (floor == (Floor)Floor.NO_1) ? null : stage.getWall(floor - 1);
+				Wall downWall = (floor == Floor.NO_1) ? null : stage.getWall(floor - 1);
 				thisWall.decideTypes(upWall, downWall);
 			}
 
@@ -405,7 +405,7 @@ namespace logic.level
 			UnitPos pos = UnitPos.NO_0;
 			for (int i = 0; i < _modules.Count; ++i) {
 				lanesView.addImages(pos, _modules[i].config.length, _modules[i].config.lanes);
-				pos = (UnitPos)(pos + _modules[i].config.length);
+				pos = pos + _modules[i].config.length;
 			}
 
 			
@@ -424,7 +424,7 @@ namespace logic.level
 			pos = UnitPos.NO_0;
 			for (int i = 0; i < _modules.Count; ++i) {
 				wallsView.addImages(pos, _modules[i].config.length, _modules[i].config.walls);
-				pos = (UnitPos)(pos + _modules[i].config.length);
+				pos = pos + _modules[i].config.length;
 			}
 
 
@@ -577,12 +577,12 @@ namespace logic.level
 						item.name = string.Empty;
 						item.type = type;
 						
-						StageConfig.TypeAndNames item2 = (StageConfig.TypeAndNames)item;
+						StageConfig.TypeAndNames typeAndNames = (StageConfig.TypeAndNames)item;
 						JsonData possData = elementColor["names"];
 						for (int p = 0; p < possData.Count; ++p) {
 							var posData = possData[p];
 							StageConfig.TypeAndNames.OnePos onePos = new StageConfig.TypeAndNames.OnePos();
-							item2.poses.Add(onePos);
+							typeAndNames.poses.Add(onePos);
 							// Each position array alternates probability and name: [0.25, "a",
 							// 0.75, "b"] gives a 25% and a 75% pick.
 							for (int n = 0; n < posData.Count; n += 2) {
@@ -597,11 +597,11 @@ namespace logic.level
 							}
 						}
 					} else if (elementColor.Keys.Contains("name")) {
-						string name2 = (string)elementColor["name"];
+						string name = (string)elementColor["name"];
 						StageConfig.TypeAndName item = new StageConfig.TypeAndName();
 						config.elementColors.Add(color, item);
 						item.type = type;
-						item.name = name2;
+						item.name = name;
 						
 						// The colour typed laneUnitBase also sets the default lane unit that
 						// resetLane fills every lane with.
@@ -617,12 +617,11 @@ namespace logic.level
 
 		static bool readTileUnits(JsonData tileUnitsData, StageConfig.TileUnits tileUnits)
 		{
-			foreach (var tpUnitDataKey in tileUnitsData.Keys) {
-				string key = tpUnitDataKey;
+			foreach (var key in tileUnitsData.Keys) {
 				StageConfig.TileImages tileImages = new StageConfig.TileImages();
 				tileUnits.Add(key, tileImages);
 
-				JsonData tilesData = tileUnitsData[tpUnitDataKey];
+				JsonData tilesData = tileUnitsData[key];
 
 				foreach (var tilesKey in tilesData.Keys) {
 					// Tile keys are binary strings: "101" becomes 5.
@@ -642,12 +641,11 @@ namespace logic.level
 
 		static bool readLaneUnits(JsonData tileUnitsData, StageConfig.TileUnits tileUnits, StageConfig.LaneTypes laneTypes)
 		{
-			foreach (var tpUnitDataKey in tileUnitsData.Keys) {
-				string key = tpUnitDataKey;
+			foreach (var key in tileUnitsData.Keys) {
 				StageConfig.TileImages tileImages = new StageConfig.TileImages();
 				tileUnits.Add(key, tileImages);
 				
-				JsonData tilesData = tileUnitsData[tpUnitDataKey];
+				JsonData tilesData = tileUnitsData[key];
 				laneTypes.Add(key, (int)tilesData["laneType"]);
 				JsonData imagesData = tilesData["images"];
 				for (int i = 0; i < imagesData.Count; ++i) {
@@ -787,7 +785,7 @@ namespace logic.level
 				// tileUnits throws.
 				tile.tileImages = new StageConfig.TileImages[tileData.Count];
 				for (int j = 1; j < tileData.Count; ++j) {
-					tile.tileImages[j] = tileUnits[(string)tileData[j].ToString()];
+					tile.tileImages[j] = tileUnits[tileData[j].ToString()];
 				}
 			}
 			tiles = tileList.ToArray();
@@ -796,7 +794,7 @@ namespace logic.level
 
 		static bool readLanesMore(JsonData tilesData, uint length, StageConfig.LaneTypes laneTypes, ref ModuleConfig.LanePosType[] lanePosTypes)
 		{
-			List<ModuleConfig.LanePosType> tileList = new List<ModuleConfig.LanePosType>();
+			List<ModuleConfig.LanePosType> lanePosTypeList = new List<ModuleConfig.LanePosType>();
 			for (int i = 0; i < tilesData.Count; ++i) {
 				var tileData = tilesData[i];
 				uint pos = (uint)(int)tileData[0];
@@ -804,15 +802,15 @@ namespace logic.level
 					continue;
 				}
 				
-				ModuleConfig.LanePosType tile = new ModuleConfig.LanePosType();
-				tileList.Add(tile);
-				tile.pos = pos;
-				tile.laneTypes = new int[tileData.Count];
+				ModuleConfig.LanePosType lanePosType = new ModuleConfig.LanePosType();
+				lanePosTypeList.Add(lanePosType);
+				lanePosType.pos = pos;
+				lanePosType.laneTypes = new int[tileData.Count];
 				for (int j = 1; j < tileData.Count; ++j) {
-					tile.laneTypes[j] = laneTypes[(string)tileData[j].ToString()];
+					lanePosType.laneTypes[j] = laneTypes[tileData[j].ToString()];
 				}
 			}
-			lanePosTypes = tileList.ToArray();
+			lanePosTypes = lanePosTypeList.ToArray();
 			return true;
 		}
 
@@ -906,7 +904,7 @@ namespace logic.level
 				image = moduleConfig.moduleFile + localImagePath;
 			}
 
-			Texture2D texture = null;
+			Texture2D texture;
 			if (moduleConfig.assetBundle == null) {
 				texture = Resources.Load<Texture2D>(image);
 			}
@@ -941,9 +939,8 @@ namespace logic.level
 
 					StageConfig.TypeAndName typeAndName;
 					if (elementColors.TryGetValue(elementColor, out typeAndName) && typeAndName.type != "item") {
-						int curX = x;
 						if (preHole) {
-							addElementsToList<Hole>(string.Empty, (int)floor, 0, (uint)preX, (uint)(curX - preX), elements.holes);
+							addElementsToList<Hole>(string.Empty, (int)floor, 0, (uint)preX, (uint)(x - preX), elements.holes);
 							preHole = false;
 						}
 						preX = x + 1;
@@ -1063,10 +1060,9 @@ namespace logic.level
 					int prob = (int)(oneName.prob * PER);
 					sum += prob;
 					if (sum >= rand) {
-						string name = oneName.name;
 						// Each weighted position i is placed at column pos + i, so one colour can
 						// fill several columns.
-						addElementsToList<T>(name, lane, sub, pos + (uint)i, 1, set);
+						addElementsToList<T>(oneName.name, lane, sub, pos + (uint)i, 1, set);
 						break;
 					}
 				}
@@ -1165,7 +1161,7 @@ namespace logic.level
 		static void applyLanes(uint length, StageConfig.TileUnits tileUnits, StageConfig.LaneTypes laneTypes, ref ModuleConfig.Tile[] tiles, ref ModuleConfig.LanePosType[] lanePosTypes)
 		{
 			List<ModuleConfig.Tile> tileList = new List<ModuleConfig.Tile>();
-			List<ModuleConfig.LanePosType> tileList2 = new List<ModuleConfig.LanePosType>();
+			List<ModuleConfig.LanePosType> lanePosTypeList = new List<ModuleConfig.LanePosType>();
 			// Each snapshot becomes one tile and one lane-type entry. Snapshots past the module
 			// length are dropped, except position 0. Every unit name must exist in both tileUnits
 			// and laneTypes, or the lookup throws.
@@ -1181,18 +1177,18 @@ namespace logic.level
 				tile.pos = pos;
 				tile.tileImages = new StageConfig.TileImages[posUnits.floorUnits.Length];
 
-				ModuleConfig.LanePosType tile2 = new ModuleConfig.LanePosType();
-				tileList2.Add(tile2);
-				tile2.pos = pos;
-				tile2.laneTypes = new int[posUnits.floorUnits.Length];
+				ModuleConfig.LanePosType lanePosType = new ModuleConfig.LanePosType();
+				lanePosTypeList.Add(lanePosType);
+				lanePosType.pos = pos;
+				lanePosType.laneTypes = new int[posUnits.floorUnits.Length];
 				
 				for (int j = 1; j < posUnits.floorUnits.Length; ++j) {
 					tile.tileImages[j] = tileUnits[posUnits.floorUnits[j]];
-					tile2.laneTypes[j] = laneTypes[posUnits.floorUnits[j]];
+					lanePosType.laneTypes[j] = laneTypes[posUnits.floorUnits[j]];
 				}
 			}
 			tiles = tileList.ToArray();
-			lanePosTypes = tileList2.ToArray();
+			lanePosTypes = lanePosTypeList.ToArray();
 		}
 		
 
