@@ -144,9 +144,9 @@ namespace view
 			{
 				Transform dayTransform = Days[i].transform;
 				Image itemImg = dayTransform.Find("Item").GetComponent<Image>();
-				Transform CountTransform = dayTransform.Find("Count");
-				Text countText = CountTransform.GetComponent<Text>();
-				RectTransform CountRect = CountTransform.GetComponent<RectTransform>();
+				Transform countTransform = dayTransform.Find("Count");
+				Text countText = countTransform.GetComponent<Text>();
+				RectTransform countRect = countTransform.GetComponent<RectTransform>();
 
 				int day = i + 1;
 				logic.AttendanceBookCache.RewardInfo rewardInfo = logic.AttendanceBookCache.Instance().getRewardInfo(_cycle, day);
@@ -160,11 +160,11 @@ namespace view
 					{
 						// A one-digit count is nudged one unit right, for example 5 sits at x 1
 						// and 50 at x 0.
-						CountRect.anchoredPosition = new Vector2(+1, CountRect.anchoredPosition.y);
+						countRect.anchoredPosition = new Vector2(+1, countRect.anchoredPosition.y);
 					}
 					else
 					{
-						CountRect.anchoredPosition = new Vector2(+0, CountRect.anchoredPosition.y);
+						countRect.anchoredPosition = new Vector2(+0, countRect.anchoredPosition.y);
 					}
 
 					string imgName = "book_coins";
@@ -243,7 +243,7 @@ namespace view
 				}
 			}
 			
-			string heroAnimName = "hero0";
+			string heroAnimName;
 			if (_needReward)
 			{
 				// With a pending reward the hero animates from the previous day, for example
