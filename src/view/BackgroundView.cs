@@ -65,7 +65,7 @@ namespace view {
             var stage = _platform as logic.Stage;
 			for (int i = 0; i < posBGs.Count; ++i) {
 				var posBG = posBGs[i];
-                int pos = 0;
+                int pos;
                 // A negative pos counts back from the stage end, e.g. -30 on a length of 500 gives
                 // 470. The result is clamped at 0. Without a Stage, negative values simply become
                 // 0.
