@@ -70,23 +70,23 @@ namespace view
 
 			setupDesc();
 
-			RectTransform Content = GameObject.Find(_inside + "/Scroll/Viewport/Content").GetComponent<RectTransform>();
+			RectTransform content = GameObject.Find(_inside + "/Scroll/Viewport/Content").GetComponent<RectTransform>();
 
 			// These lookups run only while the static reference is still null, so later openings
 			// reuse the widgets found the first time.
-			if (ItemFree == (Transform)null)
+			if (ItemFree == null)
 			{
-				ItemFree = Content.Find("ItemFree");
+				ItemFree = content.Find("ItemFree");
 			}
-			if (ItemFreeTimerText == (Text)null)
+			if (ItemFreeTimerText == null)
 			{
 				ItemFreeTimerText = ItemFree.Find("Timer/Time/Text").GetComponent<Text>();
 			}
-			if (ItemFreeDiaCount == (Text)null)
+			if (ItemFreeDiaCount == null)
 			{
 				ItemFreeDiaCount = ItemFree.Find("Back/Diamonds/Cnt").GetComponent<Text>();
 			}
-			if (ItemFreeBtn == (Button)null)
+			if (ItemFreeBtn == null)
 			{
 				ItemFreeBtn = ItemFree.Find("GetFree").GetComponent<Button>();
 			}
@@ -96,28 +96,28 @@ namespace view
 			int leftsec = _platform.Shop.getWaitingSecForFreeDiamonds();
 			setInteractable(leftsec == 0 ? true : false);
 
-			if (ItemOffer == (Transform)null)
+			if (ItemOffer == null)
 			{
-				ItemOffer = Content.Find("ItemOffer");
+				ItemOffer = content.Find("ItemOffer");
 			}
-			if (ItemOfferText == (Text)null)
+			if (ItemOfferText == null)
 			{
 				ItemOfferText = ItemOffer.Find("OfferWall/Text").GetComponent<Text>();
 			}
-			if (ItemOfferBtn == (Button)null)
+			if (ItemOfferBtn == null)
 			{
 				ItemOfferBtn = ItemOffer.Find("OfferWall").GetComponent<Button>();
 			}
 
-			setupItem(Content, "ItemFree", 0);
-			setupOfferItem(Content, "ItemOffer");
+			setupItem(content, "ItemFree", 0);
+			setupOfferItem(content, "ItemOffer");
 			// Index 0 of ProductsList.diamonds is the free pack, so paid items run from Item1 to
 			// Item(Length-1); each index needs a matching child object in the content.
 			for (int i = 1; i <= ProductsList.diamonds.Length - 1; i++)
 			{
-				setupItem(Content, "Item" + i.ToString(), i);
+				setupItem(content, "Item" + i.ToString(), i);
 			}
-			setupCouponItem(Content, "ItemCoupon", arg > 0);
+			setupCouponItem(content, "ItemCoupon", arg > 0);
 
 			float width = contentWidth;
 
@@ -125,7 +125,7 @@ namespace view
 			{
 				width = contentWidthWithoutCoupon;
 			}
-			Content.sizeDelta = new Vector2(width, Content.sizeDelta.y);
+			content.sizeDelta = new Vector2(width, content.sizeDelta.y);
 
 			_platform.InputManager.pushAndroidBackFunc(closeAndResetAndroidBack);
 
@@ -289,11 +289,11 @@ namespace view
 				return;
 			}
 
-			// The bonus is cast to float before comparing, so only values equal to these exact
-			// float literals show a badge; any other bonus shows none.
-			itemTransform.Find("Bonus/5").gameObject.SetActive((float)pdata.bonus == 0.05f);
-			itemTransform.Find("Bonus/10").gameObject.SetActive((float)pdata.bonus == 0.1f);
-			itemTransform.Find("Bonus/15").gameObject.SetActive((float)pdata.bonus == 0.15f);
+			// Only bonus values equal to these exact float literals show a badge; any other bonus
+			// shows none.
+			itemTransform.Find("Bonus/5").gameObject.SetActive(pdata.bonus == 0.05f);
+			itemTransform.Find("Bonus/10").gameObject.SetActive(pdata.bonus == 0.1f);
+			itemTransform.Find("Bonus/15").gameObject.SetActive(pdata.bonus == 0.15f);
 
 			Transform button = itemTransform.Find("BuyByCash");
 			Transform button2 = itemTransform.Find("BuyByCoins");
@@ -347,11 +347,8 @@ namespace view
 		{
 			Transform itemTransform = content.Find(objName);
 
-			Button useBtn = null;
-			Text useBtnText = null;
-
-			useBtn = itemTransform.Find("Use").GetComponent<Button>();
-			useBtnText = itemTransform.Find("Use/Text").GetComponent<Text>();
+			Button useBtn = itemTransform.Find("Use").GetComponent<Button>();
+			Text useBtnText = itemTransform.Find("Use/Text").GetComponent<Text>();
 
 			InputField inputField = itemTransform.Find("Back/InputField").GetComponent<InputField>();
 
@@ -476,14 +473,14 @@ namespace view
 
 			Transform timer = ItemFree.Find("Timer");
 
-			Animator anim0 = timer.Find("Clock/Min").GetComponent<Animator>();
-			Animator anim1 = timer.Find("Clock/Sec").GetComponent<Animator>();
+			Animator minAnim = timer.Find("Clock/Min").GetComponent<Animator>();
+			Animator secAnim = timer.Find("Clock/Sec").GetComponent<Animator>();
 
-			Image img1 = timer.Find("Clock/Sec").GetComponent<Image>();
+			Image secImage = timer.Find("Clock/Sec").GetComponent<Image>();
 
-			anim0.enabled = !interactable;
-			anim1.enabled = !interactable;
-			img1.color = (interactable ? Color.gray : Color.white);
+			minAnim.enabled = !interactable;
+			secAnim.enabled = !interactable;
+			secImage.color = (interactable ? Color.gray : Color.white);
 
 			// A dt of 1 forces an immediate timer update. It calls back here when the state
 			// disagrees with the wait; the flag is set again after it to match the button below.
