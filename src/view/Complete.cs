@@ -364,8 +364,8 @@ namespace view
             int stageCoins = _stage.Game.Coins;
             count.text = stageCoins.ToString();
 
-            bool show_AdDoubleBtn = (!deactivateAdDoubleBtn) && checkIfShowAdDoubleBtn();
-            AdDoubleBtn.SetActive(show_AdDoubleBtn);
+            bool showAdDoubleBtn = (!deactivateAdDoubleBtn) && checkIfShowAdDoubleBtn();
+            AdDoubleBtn.SetActive(showAdDoubleBtn);
         }
 
         /// <summary>
@@ -385,11 +385,11 @@ namespace view
             if (_stage.Game.boosts.isOn(Boosts.Type.DOUBLECOINS)) return false;
             if (_stage.Game.Coins < minCoins) return false;
             long curTime = Helper.GetUtcSec();
-            string prevTime_str = PlayerData.getStageStringValue(stage.chapter.id, stage.id, "timeCoinDoubled");
+            string loggedTimeText = PlayerData.getStageStringValue(stage.chapter.id, stage.id, "timeCoinDoubled");
             // With no stored time the value becomes 0, so the wait is always over.
-            if (string.IsNullOrEmpty(prevTime_str)) prevTime_str = "0";
+            if (string.IsNullOrEmpty(loggedTimeText)) loggedTimeText = "0";
             // Convert.ToInt64 throws when the stored string is not a number.
-            long loggedTime = Convert.ToInt64(prevTime_str);
+            long loggedTime = Convert.ToInt64(loggedTimeText);
 
             long availableTime = loggedTime + waitingSec;
             if (curTime < availableTime) return false;
@@ -579,24 +579,24 @@ namespace view
                 Networks.Instance().confirmNotice(timestamp);
 
                 string reward = (string)Notice.CurrentNotice.rewardItem;
-                int reward_count = (int)Notice.CurrentNotice.rewardCount;
+                int rewardCount = (int)Notice.CurrentNotice.rewardCount;
                 int limit = Notice.CurrentNotice.limit;
                 // The success count shown is capped at the limit: confCount 4 with limit 5 gives
                 // 5, and confCount 5 also gives 5.
-                int conf_count = Mathf.Min((Notice.CurrentNotice.confCount + 1), limit);
+                int confCount = Mathf.Min((Notice.CurrentNotice.confCount + 1), limit);
 
-                string str = string.Format(logic.Text.eventStageSuccess, limit.ToString("N0"), conf_count.ToString("N0"));
+                string str = string.Format(logic.Text.eventStageSuccess, limit.ToString("N0"), confCount.ToString("N0"));
 
                 // Reward types other than coin or diamond add nothing, but the popup still shows.
                 switch (reward)
                 {
                     case "coin":
-                        _stage.addVillageCoins(reward_count, Platform.AddCoinsChannel.BYNOTICEREWARD);
-                        str += "\n" + string.Format(logic.Text.coin, reward_count.ToString("N0"));
+                        _stage.addVillageCoins(rewardCount, Platform.AddCoinsChannel.BYNOTICEREWARD);
+                        str += "\n" + string.Format(logic.Text.coin, rewardCount.ToString("N0"));
                         break;
                     case "diamond":
-                        _stage.addDiamonds(reward_count, Platform.AddDiamondsChannel.BYNOTICEREWARD, 0, string.Empty);
-                        str += "\n" + string.Format(logic.Text.diamond, reward_count.ToString("N0"));
+                        _stage.addDiamonds(rewardCount, Platform.AddDiamondsChannel.BYNOTICEREWARD, 0, string.Empty);
+                        str += "\n" + string.Format(logic.Text.diamond, rewardCount.ToString("N0"));
                         break;
                 }
 
@@ -622,16 +622,16 @@ namespace view
             if (stage.chapter.gameType == PortalToGame.Chapter.GameType.Normal)
             {
                 AnalyticsData.AppItselfLogData appItselfLogData = AnalyticsData.getAppItselfLogData();
-                string maxStageFullIndex = appItselfLogData.maxStageFullIndex;
-                if (string.IsNullOrEmpty(maxStageFullIndex)) maxStageFullIndex = "0";
-                int maxStageFullIndex_int = 0;
-                if (!int.TryParse(maxStageFullIndex, out maxStageFullIndex_int))
-                    maxStageFullIndex_int = -1;
+                string maxStageFullIndexText = appItselfLogData.maxStageFullIndex;
+                if (string.IsNullOrEmpty(maxStageFullIndexText)) maxStageFullIndexText = "0";
+                int maxStageFullIndex;
+                if (!int.TryParse(maxStageFullIndexText, out maxStageFullIndex))
+                    maxStageFullIndex = -1;
                 // The stage full index is (chapter.index + 1) * 100 + 99: chapter index 2 gives
                 // 399. The popup is skipped when this is below the recorded maximum. An unparsable
                 // maximum becomes -1 and never blocks it.
                 int curStageFullIndex = (stage.chapter.index + 1) * 100 + 99;
-                if (curStageFullIndex < maxStageFullIndex_int) return;
+                if (curStageFullIndex < maxStageFullIndex) return;
             }
 
             string stageID = stage.chapter.id + stage.id;
@@ -643,11 +643,11 @@ namespace view
             PortalToGame.Stage stage = PortalToGame.CurrentStage;
             if (stage.chapter.gameType != PortalToGame.Chapter.GameType.Contest) return;
 
-            string CurrentRankTimestamps = PlayerData.getDailyContest("gradeTS");
+            string gradeTimestamp = PlayerData.getDailyContest("gradeTS");
             // "(null)" is the stored marker for no contest grade timestamp yet.
-            if (CurrentRankTimestamps != "(null)")
+            if (gradeTimestamp != "(null)")
             {
-                _stage.PopupController.callIncidentFuncs(Platform.PopupIncident.DAILYCONTESTRANK, 0, null, CurrentRankTimestamps);
+                _stage.PopupController.callIncidentFuncs(Platform.PopupIncident.DAILYCONTESTRANK, 0, null, gradeTimestamp);
             }
         }
 
@@ -667,16 +667,16 @@ namespace view
 
             if (stage.chapter.gameType != PortalToGame.Chapter.GameType.Contest) return;
 
-            string ct = "";
+            string timeLeftText;
             long secLeft = DailyContestCache.Instance().mSecLeft();
             // The cast is taken before the check. Values of one second or more are shown as mm:ss,
             // for example 125 gives "02:05".
             int secLeftInt = (int)secLeft;
             if (secLeft >= 1)
-                ct = string.Format("{0:D2}:{1:D2}", secLeftInt / 60, secLeftInt % 60);
+                timeLeftText = string.Format("{0:D2}:{1:D2}", secLeftInt / 60, secLeftInt % 60);
             else
-                ct = logic.Text.dailyContestEnd;
-            ContestInfoTime.text = ct;
+                timeLeftText = logic.Text.dailyContestEnd;
+            ContestInfoTime.text = timeLeftText;
 
             string ts = PlayerData.getDailyContest("gradeTS");
             if (ts != "(null)")
