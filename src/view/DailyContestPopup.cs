@@ -88,22 +88,22 @@ namespace view {
 			// lookup only its own marker is kept visible, and the Gr01 coin cost is filled in.
 			if (ContestGr01 == null) {
 				ContestGr01 = GameObject.Find(_inside + "/ContestOpen/Gr01");
-				Transform Needed = ContestGr01.transform.Find("Bottom/Enter/Needed");
-				Needed.Find("Gr02").gameObject.SetActive(false);
-				Needed.Find("Gr03").gameObject.SetActive(false);
-				Needed.Find("Gr01/Count").GetComponent<Text>().text = Common.CoinsForGr01.ToString();
+				Transform needed = ContestGr01.transform.Find("Bottom/Enter/Needed");
+				needed.Find("Gr02").gameObject.SetActive(false);
+				needed.Find("Gr03").gameObject.SetActive(false);
+				needed.Find("Gr01/Count").GetComponent<Text>().text = Common.CoinsForGr01.ToString();
 			}
 			if (ContestGr02 == null) {
 				ContestGr02 = GameObject.Find(_inside + "/ContestOpen/Gr02");
-				Transform Needed = ContestGr02.transform.Find("Bottom/Enter/Needed");
-				Needed.Find("Gr01").gameObject.SetActive(false);
-				Needed.Find("Gr03").gameObject.SetActive(false);
+				Transform needed = ContestGr02.transform.Find("Bottom/Enter/Needed");
+				needed.Find("Gr01").gameObject.SetActive(false);
+				needed.Find("Gr03").gameObject.SetActive(false);
 			}
 			if (ContestGr03 == null) {
 				ContestGr03 = GameObject.Find(_inside + "/ContestOpen/Gr03");
-				Transform Needed = ContestGr03.transform.Find("Bottom/Enter/Needed");
-				Needed.Find("Gr01").gameObject.SetActive(false);
-				Needed.Find("Gr02").gameObject.SetActive(false);
+				Transform needed = ContestGr03.transform.Find("Bottom/Enter/Needed");
+				needed.Find("Gr01").gameObject.SetActive(false);
+				needed.Find("Gr02").gameObject.SetActive(false);
 			}
 			if (Title == null) {
 				Title = GameObject.Find(_inside + "/ContestOpen/TitleBack/Title").GetComponent<Text>();
@@ -198,16 +198,16 @@ namespace view {
 				_refreshCounterForResult++;
 				return;
 			} else if (_refreshCounterForResult == 2) {
-				Animator HeroAnimator = ContestResult.transform.Find("Hero").GetComponent<Animator>();
-				BaseHero.HeroType current_hero = (BaseHero.HeroType)PlayerData.getHero();
-				string current_hero_name = Helper.GetHeroName(current_hero);
+				Animator heroAnimator = ContestResult.transform.Find("Hero").GetComponent<Animator>();
+				BaseHero.HeroType currentHero = (BaseHero.HeroType)PlayerData.getHero();
+				string currentHeroName = Helper.GetHeroName(currentHero);
 				// The controller is looked up by "ContestResult" plus the hero name, so a
 				// controller with that key must exist for every hero.
-				HeroAnimator.runtimeAnimatorController = AnimatorsHolder.GetRuntimeAnimatorControllers()[("ContestResult" + current_hero_name)];
+				heroAnimator.runtimeAnimatorController = AnimatorsHolder.GetRuntimeAnimatorControllers()[("ContestResult" + currentHeroName)];
 				if (_resultWin) {
-					HeroAnimator.SetTrigger("laugh");
+					heroAnimator.SetTrigger("laugh");
 				} else {
-					HeroAnimator.SetTrigger("cry");
+					heroAnimator.SetTrigger("cry");
 				}
 				_refreshCounterForResult++;
 				return;
@@ -369,7 +369,7 @@ namespace view {
 			int rewardCount = PlayerData.getDailyContestInt("rewardCount");
 
 			string textStr = logic.Text.dailyContestResultFail;
-			string CoinRewardText = null;
+			string coinRewardText = null;
 			Sprite rewardIcon = null;
 			bool isWin = false;
 			// A reward count of zero or less means a loss: the fail text, no icon and the lose
@@ -385,19 +385,19 @@ namespace view {
 					// count gives trophies but no coins.
 					if (rewardCount == 10) {
 						int coin = PlayerData.getDailyContestInt("crw1");
-						CoinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
+						coinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
 						giveRewardCoins(string.Format(logic.Text.dailyContestOrdinalRank, 1), coin);
 					} else if (rewardCount == 7) {
 						int coin = PlayerData.getDailyContestInt("crw2");
-						CoinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
+						coinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
 						giveRewardCoins(string.Format(logic.Text.dailyContestOrdinalRank, 2), coin);
 					} else if (rewardCount == 5) {
 						int coin = PlayerData.getDailyContestInt("crw3");
-						CoinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
+						coinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
 						giveRewardCoins(string.Format(logic.Text.dailyContestOrdinalRank, 3), coin);
 					} else if (rewardCount == 3) {
 						int coin = PlayerData.getDailyContestInt("crw30p");
-						CoinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
+						coinRewardText = string.Format(logic.Text.dailyContestResultRewardCoin, coin.ToString("N0"));
 						giveRewardCoins(string.Format(logic.Text.dailyContestPercentRank, 30), coin);
 					}
 				} else if (rewardName == "ticketGr03") {
@@ -417,21 +417,21 @@ namespace view {
 			Image image = ContestResult.transform.Find("RewardItem").GetComponent<Image>();
 
 			// The description box is made taller only when a coin line is shown.
-			desc.sizeDelta = new Vector2(desc.sizeDelta.x, (CoinRewardText != null) ? ResultDescHeightWithCoins : ResultDescHeightForNormal);
+			desc.sizeDelta = new Vector2(desc.sizeDelta.x, (coinRewardText != null) ? ResultDescHeightWithCoins : ResultDescHeightForNormal);
 
 			// The rank line stays empty until setupResultRank fills it from the rank fetched
 			// below.
 			rankDesc.text = null;
 			rewardDesc.text = textStr;
-			rewardCoinDesc.text = CoinRewardText;
+			rewardCoinDesc.text = coinRewardText;
 			image.enabled = (rewardIcon != null);
 			image.sprite = rewardIcon;
 			image.SetNativeSize();
 
-			GameObject LoseCover = ContestResult.transform.Find("LoseCover").gameObject;
-			GameObject WinCover = ContestResult.transform.Find("WinCover").gameObject;
-			WinCover.SetActive(isWin);
-			LoseCover.SetActive(!isWin);
+			GameObject loseCover = ContestResult.transform.Find("LoseCover").gameObject;
+			GameObject winCover = ContestResult.transform.Find("WinCover").gameObject;
+			winCover.SetActive(isWin);
+			loseCover.SetActive(!isWin);
 
 			_resultWin = isWin;
 
@@ -487,12 +487,12 @@ namespace view {
 		/// </summary>
 		private void setupCurrentContest() {
 			_myGaugeRT = _currentContest.transform.Find("MyRank/Back/MyGauge").GetComponent<RectTransform>();
-			Transform tmp = _currentContest.transform.Find("MyRank/Back/MyPoint");
-			_myRankPointImage = tmp.GetComponent<Image>();
-			_myRankPointRT = tmp.GetComponent<RectTransform>();
-			_myRankPointPercentText = tmp.Find("Percent").GetComponent<Text>();
-			_myRankPointOrdinalText = tmp.Find("Ordinal").GetComponent<Text>();
-			_myRankPointFaceImage = tmp.Find("Face").GetComponent<Image>();
+			Transform myPoint = _currentContest.transform.Find("MyRank/Back/MyPoint");
+			_myRankPointImage = myPoint.GetComponent<Image>();
+			_myRankPointRT = myPoint.GetComponent<RectTransform>();
+			_myRankPointPercentText = myPoint.Find("Percent").GetComponent<Text>();
+			_myRankPointOrdinalText = myPoint.Find("Ordinal").GetComponent<Text>();
+			_myRankPointFaceImage = myPoint.Find("Face").GetComponent<Image>();
 			_rewardItemImage = _currentContest.transform.Find("MyRank/Back/Reward/Item").GetComponent<Image>();
 			_desc = _currentContest.transform.Find("MyRank/Desc").gameObject;
 			_backDesc = _currentContest.transform.Find("MyRank/Back/Desc").gameObject;
@@ -510,10 +510,10 @@ namespace view {
 			}
 			_rewardItemImage.SetNativeSize();
 
-			BaseHero.HeroType current_hero = (BaseHero.HeroType)PlayerData.getHero();
-			string current_hero_name = Helper.GetHeroName(current_hero);
-			string face_name = "face_" + current_hero_name;
-			_myRankPointFaceImage.sprite = SpritesPool.loadSprite("interfacedata/" + face_name);
+			BaseHero.HeroType currentHero = (BaseHero.HeroType)PlayerData.getHero();
+			string currentHeroName = Helper.GetHeroName(currentHero);
+			string faceName = "face_" + currentHeroName;
+			_myRankPointFaceImage.sprite = SpritesPool.loadSprite("interfacedata/" + faceName);
 
 			GameObject enter = _currentContest.transform.Find("Bottom/Enter").gameObject;
 			GameObject rank = _currentContest.transform.Find("Bottom/Rank").gameObject;
@@ -541,7 +541,7 @@ namespace view {
 			string gradeTS = _currentContestGrade + contest.timestamp.ToString();
 			int rank = PlayerData.getDailyContestEachValue(gradeTS, "myRank");
 			int totalCount = PlayerData.getDailyContestEachValue(gradeTS, "totalCount");
-			float faceRT = 0;
+			float gaugeFill;
 			if (rank == 0) {
 				// 기본값
 				_desc.SetActive(true);
@@ -549,7 +549,7 @@ namespace view {
 				_myRankPointPercentText.text = null;
 				_myRankPointOrdinalText.text = null;
 
-				faceRT = 0;
+				gaugeFill = 0;
 			} else if (rank < 1000) {
 				// 실제순위
 				_desc.SetActive(false);
@@ -558,13 +558,13 @@ namespace view {
 				_myRankPointOrdinalText.text = string.Format(logic.Text.dailyContestOrdinalRank, rank);
 
 				if (totalCount == 0) {
-					faceRT = 0;
+					gaugeFill = 0;
 				} else {
 					// Rank 1 maps to the full gauge. For example, rank 5 of 100 gives 1 - 4/100 =
 					// 0.96, which puts the marker at x = 8 + 768 × 0.96 = 745.28.
-					faceRT = 1.0f - (float)(rank - 1) / (float)totalCount;
+					gaugeFill = 1.0f - (rank - 1) / (float)totalCount;
 				}
-				faceRT = Mathf.Clamp(faceRT, 0, 1);
+				gaugeFill = Mathf.Clamp(gaugeFill, 0, 1);
 			} else {
 				// 퍼센트
 				_desc.SetActive(false);
@@ -576,13 +576,13 @@ namespace view {
 				_myRankPointPercentText.text = string.Format(logic.Text.dailyContestPercentRank, rankPercent);
 				_myRankPointOrdinalText.text = null;
 
-				faceRT = 1.0f - rankPercent / 100.0f;
+				gaugeFill = 1.0f - rankPercent / 100.0f;
 			}
 
 			// The marker's x position and the gauge width share the same 0 to 1 fraction, so the
 			// marker always stays at the end of the filled bar.
-			_myRankPointRT.anchoredPosition = new Vector2(RankBaseX + RankWidth * faceRT, _myRankPointRT.anchoredPosition.y);
-			_myGaugeRT.sizeDelta = new Vector2(RankWidth * faceRT, _myGaugeRT.sizeDelta.y);
+			_myRankPointRT.anchoredPosition = new Vector2(RankBaseX + RankWidth * gaugeFill, _myRankPointRT.anchoredPosition.y);
+			_myGaugeRT.sizeDelta = new Vector2(RankWidth * gaugeFill, _myGaugeRT.sizeDelta.y);
 
 			Text backDesc = _backDesc.GetComponent<Text>();
 			string backDescString = logic.Text.dailyContestRankDescForGr01;
@@ -595,7 +595,7 @@ namespace view {
 			// This converts the fill back to a top-percent figure, where 0.96 gives 4%. The hint
 			// shows only for the top 30 percent, and because of the clamp to at least 1 it never
 			// reads "0%". With no rank the fill is 0, so p is 100 and the hint stays hidden.
-			int p = (int)((1.0f - faceRT) * 100);
+			int p = (int)((1.0f - gaugeFill) * 100);
 			p = Mathf.Clamp(p, 1, 100);
 			if (p > 30) {
 				backDesc.text = null;
