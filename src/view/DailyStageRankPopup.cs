@@ -210,40 +210,40 @@ namespace view
 
                 item.SetActive(true);
 
-                Text RankText = item.transform.Find("Rank").GetComponent<Text>();
-                Text NameText = item.transform.Find("Name").GetComponent<Text>();
-                Text ScoreText = item.transform.Find("Score").GetComponent<Text>();
-                Image RankImage = item.transform.Find("Back").GetComponent<Image>();
-                Image FaceImage = item.transform.Find("Face/Image").GetComponent<Image>();
+                Text rankText = item.transform.Find("Rank").GetComponent<Text>();
+                Text nameText = item.transform.Find("Name").GetComponent<Text>();
+                Text scoreText = item.transform.Find("Score").GetComponent<Text>();
+                Image rankImage = item.transform.Find("Back").GetComponent<Image>();
+                Image faceImage = item.transform.Find("Face/Image").GetComponent<Image>();
 
                 string rankName = "rank_list3";
                 if (ri.rank == 1)
                 {
-                    RankText.text = string.Format(logic.Text.dailyStageRank_rank_1, 1);
+                    rankText.text = string.Format(logic.Text.dailyStageRank_rank_1, 1);
                     rankName = "rank_list1";
                 }
                 else if (ri.rank == 2)
                 {
-                    RankText.text = string.Format(logic.Text.dailyStageRank_rank_2, 2);
+                    rankText.text = string.Format(logic.Text.dailyStageRank_rank_2, 2);
                     rankName = "rank_list2";
                 }
                 else if (ri.rank == 3)
                 {
-                    RankText.text = string.Format(logic.Text.dailyStageRank_rank_3, 3);
+                    rankText.text = string.Format(logic.Text.dailyStageRank_rank_3, 3);
                     rankName = "rank_list2";
                 }
                 else
                 {
-                    RankText.text = string.Format(logic.Text.dailyStageRank_rank_others, ri.rank);
+                    rankText.text = string.Format(logic.Text.dailyStageRank_rank_others, ri.rank);
                 }
 
-                NameText.text = ri.name;
-                ScoreText.text = ri.score;
+                nameText.text = ri.name;
+                scoreText.text = ri.score;
 
                 var hero = Helper.GetHeroName((BaseHero.HeroType)ri.hero);
                 hero = "face_" + hero;
-                FaceImage.sprite = SpritesPool.loadSprite("interfacedata/" + hero);
-                RankImage.sprite = SpritesPool.loadSprite("interfacedata/" + rankName);
+                faceImage.sprite = SpritesPool.loadSprite("interfacedata/" + hero);
+                rankImage.sprite = SpritesPool.loadSprite("interfacedata/" + rankName);
             }
         }
 
