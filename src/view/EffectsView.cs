@@ -143,10 +143,10 @@ namespace view {
 				var goc = pool.getObject();
 				var gameObject = goc.gameObject;
 				{
-					var tmp = gameObject.transform.position;
-					tmp.x = 3;
-					tmp.y = 3;
-					gameObject.transform.position = tmp;
+					var position = gameObject.transform.position;
+					position.x = 3;
+					position.y = 3;
+					gameObject.transform.position = position;
 				}
 				playEffectGameObject(goc);
 				_preloadedGameObjects.Add(goc);
@@ -166,7 +166,7 @@ namespace view {
 		{
 			obj.SetActive(false);
 			string name = obj.name;
-			GOCache goc = null; 
+			GOCache goc; 
 			if (_idtoGoc.TryGetValue((uint)id, out goc)) {
 				_gameObjectPools[name].releaseObject(goc);
 				_idtoGoc.Remove((uint)id);
@@ -176,7 +176,7 @@ namespace view {
 		// ------  GroupView -----
 		protected override GroupItemView makeObject(Body body, bool forPreload)
 		{
-			var effect = ((logic.Effect)body);;
+			var effect = ((logic.Effect)body);
 			string name = effect.Name; 
 			var goc = _gameObjectPools[name].getObject();
 			// An id already in use is overwritten, so only the latest object is released for that
