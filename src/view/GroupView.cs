@@ -81,7 +81,7 @@ namespace view
             // are being matched against it.
             foreach (KeyValuePair<uint, GroupItemView> e in _removeTargets)
 	        {
-                _aliveGameObjects.Remove((uint)e.Key);
+                _aliveGameObjects.Remove(e.Key);
 		        removeObject((BodyId)e.Key, e.Value.obj);
                 e.Value.release();
 	        }
