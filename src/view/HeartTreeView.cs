@@ -61,15 +61,15 @@ namespace view
                     }
 
                     Transform textTransform = treeHeartsLabel.Find("Text");
-                    Text textText = textTransform.GetComponent<Text>();
+                    Text labelText = textTransform.GetComponent<Text>();
 
-                    if(textText == null)
+                    if(labelText == null)
                     {
                         return;
                     }
 
                     heartTree.setupText(treeHearts, secTimeNeedToRegen);
-                    textText.text = heartTree.TimeText;
+                    labelText.text = heartTree.TimeText;
 
                     // Assumes treeHearts is at most 3; a higher count would index past the array.
                     for(int i = 0; i < treeHearts; ++i)
