@@ -303,7 +303,7 @@ namespace view
 			_currentHeroName = selectedName;
 			foreach (KeyValuePair<string, HeroSlot> item in _heroes) {
 				string name = item.Key;
-				Animator herAnimator = item.Value.animator;
+				Animator heroAnimator = item.Value.animator;
 				GameObject selecting = item.Value.selecting;
 				if (name == selectedName) {
 					var heroData = _heroShop.getHeroData();
@@ -312,14 +312,14 @@ namespace view
 					// selected, so re-tapping stays quiet.
 					if (!selecting.activeSelf) {
 						if (datum.hasVoice) {
-							herAnimator.Play("talk");
+							heroAnimator.Play("talk");
 						}
 						playHello(selectedName);
 					}
 					selecting.SetActive(true);
 				}
 				else {
-					herAnimator.Play("idle");
+					heroAnimator.Play("idle");
 					selecting.SetActive(false);
 				}
 			}
@@ -333,15 +333,15 @@ namespace view
 			}
 			foreach (KeyValuePair<string, HeroSlot> item in _heroes) {
 				string name = item.Key;
-				Animator herAnimator = item.Value.animator;
+				Animator heroAnimator = item.Value.animator;
 				GameObject decided = item.Value.decided;
 				if (name == decidedName) {
-					herAnimator.Play("decide");
+					heroAnimator.Play("decide");
 					decided.SetActive(true);
 					playChosen(decidedName);
 				}
 				else {
-					herAnimator.Play("idle");
+					heroAnimator.Play("idle");
 					decided.SetActive(false);
 				}
 			}
@@ -441,16 +441,16 @@ namespace view
 			SelectedStatusBuy.SetActive(shouldShowBuy);
 			SelectedStatusBuyFree.SetActive(shouldShowBuyFree);
 			if (shouldShowBuy) {
-				Transform BuyByCoins = SelectedStatusBuy.transform.Find("BuyByCoins");
-				Transform BuyByDias = SelectedStatusBuy.transform.Find("BuyByDias");
-				Text textCoins = BuyByCoins.Find("Count").GetComponent<Text>();
-				Text textDias = BuyByDias.Find("Count").GetComponent<Text>();
+				Transform buyByCoins = SelectedStatusBuy.transform.Find("BuyByCoins");
+				Transform buyByDias = SelectedStatusBuy.transform.Find("BuyByDias");
+				Text textCoins = buyByCoins.Find("Count").GetComponent<Text>();
+				Text textDias = buyByDias.Find("Count").GetComponent<Text>();
 				textCoins.text = datum.priceCoins.ToString("N0");
 				textDias.text = datum.priceDias.ToString("N0");
-				misc.ViewHelper.setupButton(BuyByCoins.gameObject, () => {
+				misc.ViewHelper.setupButton(buyByCoins.gameObject, () => {
 					tryToBuy(selectedName, true, null);
 				});
-				misc.ViewHelper.setupButton(BuyByDias.gameObject, () => {
+				misc.ViewHelper.setupButton(buyByDias.gameObject, () => {
 					tryToBuy(selectedName, false, null);
 				});
 			}
@@ -493,7 +493,7 @@ namespace view
 		void succeedToBuy(string name, bool quit)
 		{
 			decideToUse(name);
-			HeroSlot slot = null;
+			HeroSlot slot;
 			if (_heroes.TryGetValue(name, out slot)) {
 				slot.image.sprite = SpritesPool.loadSprite("interfacedata/runner_yellow");
 				slot.newHero.SetActive(false);
@@ -505,7 +505,7 @@ namespace view
 				Dictionary<string, logic.HeroShop.HeroDatum> heroData = _heroShop.getHeroData();
 				logic.HeroShop.HeroDatum datum = heroData[name];
 				string str = string.Format(logic.Text.successToBuyHero, datum.name);
-				_heroShop.PopupController.callIncidentFuncs(logic.Platform.PopupIncident.CONFIRM, 12, null, str);
+				_heroShop.PopupController.callIncidentFuncs(logic.Platform.PopupIncident.CONFIRM, (int)ConfirmPopup.Type.GOOD, null, str);
 			}
 		}
 
