@@ -50,9 +50,9 @@ namespace view
 			
 			if (_skippedFrame == 2)
 			{
-				Animator mask = GameObject.Find(_inside + "/RectMask/Hero").GetComponent<Animator>();
-				mask.runtimeAnimatorController =  AnimatorsHolder.GetRuntimeAnimatorControllers()["HeroShop" + _heroName];
-				mask.Play("buy");
+				Animator heroAnim = GameObject.Find(_inside + "/RectMask/Hero").GetComponent<Animator>();
+				heroAnim.runtimeAnimatorController =  AnimatorsHolder.GetRuntimeAnimatorControllers()["HeroShop" + _heroName];
+				heroAnim.Play("buy");
 			}
 		}
 
@@ -102,15 +102,15 @@ namespace view
 				
 				if (_byCoins)
 				{
-					Text price1 = GameObject.Find(_inside + "/Buy/BuyByCoins/Price/Count").GetComponent<Text>();
-					price1.text = item.priceCoins.ToString("N0");
+					Text coinsPrice = GameObject.Find(_inside + "/Buy/BuyByCoins/Price/Count").GetComponent<Text>();
+					coinsPrice.text = item.priceCoins.ToString("N0");
 
 					ViewHelper.setupButton(buyCoinBtn, buy);
 				}
 				else
 				{
-					Text price2 = GameObject.Find(_inside + "/Buy/BuyByDias/Price/Count").GetComponent<Text>();
-					price2.text = item.priceDias.ToString("N0");
+					Text diasPrice = GameObject.Find(_inside + "/Buy/BuyByDias/Price/Count").GetComponent<Text>();
+					diasPrice.text = item.priceDias.ToString("N0");
 
 					ViewHelper.setupButton(buyDiaBtn, buy);
 				}
