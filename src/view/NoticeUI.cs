@@ -347,7 +347,7 @@ namespace view
 			// Best grade of 1 to 3 selects that star image; any other value, such as unplayed,
 			// shows star0.
 			int star = logic.PlayerData.getStageValue(logic.PortalToGame.EventChapterID, _detail.eventStageID, "BestGrade");
-			Sprite starSprite = null;
+			Sprite starSprite;
 			switch (star)
 			{
 				case 1: starSprite = SpritesPool.loadSprite("interfacedata/star1"); break;

@@ -282,7 +282,7 @@ namespace view
             }
 
             string gradeTS = PlayerData.getDailyContest("gradeTS");
-            string rankString = string.Empty;
+            string rankString;
             int rank = 0;
             // "(null)" is the stored value meaning no grade is recorded. Substring(4) drops the
             // first four characters and compares the rest with the contest timestamp.

@@ -333,7 +333,7 @@ namespace view
             }
 
             float posXForInitialScroll = 0;
-            int j = 0;
+            int j;
             for (j = 0; j < 5; ++j)
             {
                 // Stage items start 34 units in from the page edge. Each later item adds its width
