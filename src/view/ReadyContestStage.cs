@@ -103,7 +103,7 @@ namespace view
 			}
 			_isReadyForContestStage = false;
 
-			string timeStr = string.Empty;
+			string timeStr;
 			long secondsLeft = DailyContestCache.Instance ().mSecLeft ();
 			// mSecLeft is treated as seconds here; e.g. 125 shows "02:05".
 			int iSecondsLeft = ((int)secondsLeft);
@@ -151,44 +151,44 @@ namespace view
 				return;
 			}
 
-			var MyPoint = ContestInfo.transform.Find ("MyPoint");
-			var MyPointImage = MyPoint.GetComponent<Image> ();
-			var Percent = MyPoint.Find ("Percent").GetComponent<Text> ();
-			var Ordinal = MyPoint.Find ("Ordinal").GetComponent<Text> ();
-			var Face = MyPoint.Find ("Face").GetComponent<Image> ();
+			var myPoint = ContestInfo.transform.Find ("MyPoint");
+			var myPointImage = myPoint.GetComponent<Image> ();
+			var percentText = myPoint.Find ("Percent").GetComponent<Text> ();
+			var ordinalText = myPoint.Find ("Ordinal").GetComponent<Text> ();
+			var face = myPoint.Find ("Face").GetComponent<Image> ();
 
-			var Title = ContestInfo.transform.Find ("Title").GetComponent<Text> ();
-			var Target = ContestInfo.transform.Find ("Objective").GetComponent<Text> ();
-			var RewardItem = ContestInfo.transform.Find ("RewardItem").GetComponent<Image> ();
-			var Reward = ContestInfo.transform.Find ("RewardCount").GetComponent<Text> ();
+			var title = ContestInfo.transform.Find ("Title").GetComponent<Text> ();
+			var target = ContestInfo.transform.Find ("Objective").GetComponent<Text> ();
+			var rewardItem = ContestInfo.transform.Find ("RewardItem").GetComponent<Image> ();
+			var reward = ContestInfo.transform.Find ("RewardCount").GetComponent<Text> ();
 
 			int rank = PlayerData.getDailyContestEachValue (c, "myRank");
 			int count = PlayerData.getDailyContestEachValue (c, "totalCount");
 			if (rank == 0) {
-				MyPointImage.enabled = false;
-				Percent.text = null;
-				Ordinal.text = null;
+				myPointImage.enabled = false;
+				percentText.text = null;
+				ordinalText.text = null;
 			} else if (rank < 1000) {
-				MyPointImage.enabled = true;
-				Percent.text = null;
-				Ordinal.text = string.Format (logic.Text.dailyContestOrdinalRank, rank);
+				myPointImage.enabled = true;
+				percentText.text = null;
+				ordinalText.text = string.Format (logic.Text.dailyContestOrdinalRank, rank);
 			} else {
-				MyPointImage.enabled = true;
+				myPointImage.enabled = true;
 				int percent = rank / 1000;
 				percent = Mathf.Clamp (percent, 1, 99);
-				Percent.text = string.Format (logic.Text.dailyContestPercentRank, percent);
-				Ordinal.text = null;
+				percentText.text = string.Format (logic.Text.dailyContestPercentRank, percent);
+				ordinalText.text = null;
 			}
 			BaseHero.HeroType hero = (BaseHero.HeroType)PlayerData.getHero ();
 			string heroName = "face_" + Helper.GetHeroName (hero);
-			Face.sprite = SpritesPool.loadSprite ("interfacedata/" + heroName);
+			face.sprite = SpritesPool.loadSprite ("interfacedata/" + heroName);
 
 			// The first four characters of the grade key name the league; anything other than Gr02
 			// or Gr03 is shown as Gr01.
 			var league = c.Substring (0, 4);
-			string titleStr = string.Empty;
-			Sprite rewardItemSprite = null;
-			string rewardStr = string.Empty;
+			string titleStr;
+			Sprite rewardItemSprite;
+			string rewardStr;
 			if (league == "Gr02") {
 				titleStr = logic.Text.dailyContestLeagues [league] + logic.Text.dailyContestLeague;
 				rewardItemSprite = SpritesPool.loadSprite ("interfacedata/ticketGr03");
@@ -203,30 +203,30 @@ namespace view
 				rewardStr = "x1";
 			}
 
-			Title.text = titleStr;
-			RewardItem.sprite = rewardItemSprite;
-			Reward.text = rewardStr;
-			RewardItem.SetNativeSize ();
+			title.text = titleStr;
+			rewardItem.sprite = rewardItemSprite;
+			reward.text = rewardStr;
+			rewardItem.SetNativeSize ();
 		}
 
 		private void setupStart ()
 		{
 			var blueCount = PlayerData.getBlueHeart ("Count");
-			var BlueHearts = Start.transform.Find ("BlueHearts").transform;
+			var blueHearts = Start.transform.Find ("BlueHearts").transform;
 			// There are always three heart icons, named "1" to "3", and the first blueCount of
 			// them are lit.
 			for (int i = 0, cnt = 3; i < cnt; ++i) {
-				GameObject Heart = BlueHearts.Find ((i + 1).ToString ()).gameObject;
-				Heart.SetActive (i < blueCount);
+				GameObject heart = blueHearts.Find ((i + 1).ToString ()).gameObject;
+				heart.SetActive (i < blueCount);
 			}
 		}
 
 		private void setupRefill ()
 		{
-			var BuyRefillPlayHeartsPriceDia = Refill.transform.Find ("Buy/Diamonds/Cnt").GetComponent<Text> ();
-			var BuyRefillPlayHeartsPriceCoin = Refill.transform.Find ("BuyByCoin/Coins/Cnt").GetComponent<Text> ();
-			BuyRefillPlayHeartsPriceDia.text = PlayerData.getBlueHeart ("DiaCost").ToString ("N0");
-			BuyRefillPlayHeartsPriceCoin.text = PlayerData.getBlueHeart ("CoinCost").ToString ("N0");	
+			var buyRefillPlayHeartsPriceDia = Refill.transform.Find ("Buy/Diamonds/Cnt").GetComponent<Text> ();
+			var buyRefillPlayHeartsPriceCoin = Refill.transform.Find ("BuyByCoin/Coins/Cnt").GetComponent<Text> ();
+			buyRefillPlayHeartsPriceDia.text = PlayerData.getBlueHeart ("DiaCost").ToString ("N0");
+			buyRefillPlayHeartsPriceCoin.text = PlayerData.getBlueHeart ("CoinCost").ToString ("N0");	
 		}
 
 		bool checkNeedRefill ()
