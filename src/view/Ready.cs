@@ -262,10 +262,10 @@ namespace view
 			Refill.SetActive (_needRefill);
 			StageInfo.SetActive (true);
 
-			var StageInfoBack = StageInfo.transform.Find ("Back").GetComponent<Image> ();
-			var StageInfoTopBack = StageInfo.transform.Find ("Top").GetComponent<Image> ();
-			StageInfoBack.enabled = !_needRefill;
-			StageInfoTopBack.enabled = _needRefill;
+			var stageInfoBack = StageInfo.transform.Find ("Back").GetComponent<Image> ();
+			var stageInfoTopBack = StageInfo.transform.Find ("Top").GetComponent<Image> ();
+			stageInfoBack.enabled = !_needRefill;
+			stageInfoTopBack.enabled = _needRefill;
 
 			var go = Start.transform.Find ("Go").GetComponent<Button> ();
 			go.onClick.RemoveAllListeners ();
@@ -275,14 +275,13 @@ namespace view
 			var playHeartCountText = Start.transform.Find ("HeartCountText").GetComponent<Text> ();
 			var goText = Start.transform.Find ("Go/Text").GetComponent<Text> ();
 			playHeartCountText.text = infinitePlayHearts ? string.Empty : string.Format (logic.Text.remainedHeart, playHearts);
-			string goString = logic.Text.go;
-			goText.text = goString;
+			goText.text = logic.Text.go;
 			// With no lives, the heart count and Go label turn gray and Go stops taking clicks.
 			playHeartCountText.color = goText.color = _needRefill ? Color.gray : Color.white;
 			go.interactable = !_needRefill;
 			
-			var PrevDistText = StageInfo.transform.Find ("PrevDist").GetComponent<Text> ();
-			int prevDist = 0;
+			var prevDistText = StageInfo.transform.Find ("PrevDist").GetComponent<Text> ();
+			int prevDist;
 			// A fresh game shows the stage's stored dist; a restarted game reads the saved
 			// "PrevDist" value instead.
 			if (!_stage.Game.IsRestartedGame) {
@@ -293,14 +292,14 @@ namespace view
 			// Percent of the full course, rounded down; e.g. prevDist 1234 with maxDistValue 5000
 			// shows 24%.
 			int prevPercent = Mathf.FloorToInt (100.0f * prevDist / Game.maxDistValue);
-			PrevDistText.text = prevPercent.ToString () + "%";
+			prevDistText.text = prevPercent.ToString () + "%";
 
-			var DescText = StageInfo.transform.Find ("Desc").GetComponent<Text> ();
+			var descText = StageInfo.transform.Find ("Desc").GetComponent<Text> ();
 
-			var gameObjectHero = _stage.OtherHeroManager.getHero (goal.type);
+			var otherHero = _stage.OtherHeroManager.getHero (goal.type);
 			BaseHero.HeroType heroType = BaseHero.HeroType.NONE;
-			if (gameObjectHero != null) {
-				heroType = gameObjectHero.heroType;
+			if (otherHero != null) {
+				heroType = otherHero.heroType;
 			}
 			string heroName = logic.Text.heroNames [(int)heroType];
 			// An empty hero name, including the NONE slot used when no opposing hero is present,
@@ -310,24 +309,24 @@ namespace view
 			}
 			switch (goal.type) {
 			case "time":
-				DescText.text = string.Format (logic.Text.stageInfo_time, heroName);
+				descText.text = string.Format (logic.Text.stageInfo_time, heroName);
 				break;
 			case "item":	
 				string itemString;
 				if (!logic.Text.itemNames.TryGetValue (goal.targetName, out itemString)) {
 					itemString = logic.Text.itemNames ["default"];	
 				}
-				DescText.text = string.Format (logic.Text.stageInfo_item, heroName, itemString);
+				descText.text = string.Format (logic.Text.stageInfo_item, heroName, itemString);
 				break;
 			case "monster":
 				if (!logic.Text.monsterNames.TryGetValue (goal.targetName, out itemString)) {
 					itemString = logic.Text.monsterNames ["default"];
 				}
-				DescText.text = string.Format (logic.Text.stageInfo_monster, heroName, itemString);
+				descText.text = string.Format (logic.Text.stageInfo_monster, heroName, itemString);
 				break;
 			case "coin":
 				// Coin goals read the count from conditions[2], so that entry must exist.
-				DescText.text = string.Format (logic.Text.stageInfo_coin, goal.conditions [2].count);
+				descText.text = string.Format (logic.Text.stageInfo_coin, goal.conditions [2].count);
 				break;
 			}
 
@@ -378,8 +377,8 @@ namespace view
 				refillingPlayHeartsText.text = string.Format (logic.Text.refillingPlayHearts, Common.RefillPlayHeartsByWaiting);
 
 				// Goal text and previous progress are blanked so the refill panel has the space.
-				DescText.text = string.Empty;
-				PrevDistText.text = string.Empty;
+				descText.text = string.Empty;
+				prevDistText.text = string.Empty;
 			} else {
 				_disabledGoText = null;
 			}
@@ -400,18 +399,18 @@ namespace view
 				TitleEvent.SetActive (false);
 				TitleContest.SetActive (false);
 
-				var StageText = StageTitle.transform.Find ("Normal/Stage").GetComponent<Text> ();
-				var WorldText = StageTitle.transform.Find ("Normal/World").GetComponent<Text> ();
+				var stageText = StageTitle.transform.Find ("Normal/Stage").GetComponent<Text> ();
+				var worldText = StageTitle.transform.Find ("Normal/World").GetComponent<Text> ();
 				var danger = StageTitle.transform.Find ("Normal/Danger").gameObject;
 				TitleNormal.SetActive (true);
 				if (stage.isHard) {
 					danger.SetActive (true);
-					WorldText.text = string.Empty;
-					StageText.text = string.Empty;
+					worldText.text = string.Empty;
+					stageText.text = string.Empty;
 				} else {
 					danger.SetActive (false);
-					WorldText.text = stage.chapter.title;
-					StageText.text = stage.title;
+					worldText.text = stage.chapter.title;
+					stageText.text = stage.title;
 				}
 			}
 		}
@@ -503,8 +502,7 @@ namespace view
 		private void onRecordOnOff (bool value)
 		{
 			SoundManager.Instance ().play (SoundManager.Instance ().soundClick);
-			bool recordOnOff = value;
-			PlayerData.setOptionRecord (recordOnOff ? 1 : 0);
+			PlayerData.setOptionRecord (value ? 1 : 0);
 			AnalyticsManager.newDesignEventOptionRecord (value);
 			setupRecordBtn ();
 		}
