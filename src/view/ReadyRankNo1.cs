@@ -91,10 +91,10 @@ namespace view
 			// Cache key is the chapter id followed by the stage id.
 			string stageID = currentStage.chapter.id + currentStage.id;
 			logic.StageRankCache.Items items = logic.StageRankCache.Instance().getStageRanks(stageID);
-			bool isShownDialy = (items != null) && (items.items.Count > 0);
-			DailyStageRank.SetActive(isShownDialy);
+			bool isShownDaily = (items != null) && (items.items.Count > 0);
+			DailyStageRank.SetActive(isShownDaily);
 
-			if (!isShownDialy)
+			if (!isShownDaily)
 			{
 				if (needToGetRanks)
 				{
@@ -116,10 +116,10 @@ namespace view
 			
 			obj.SetActive(true);
 
-			UnityEngine.UI.Text uiRank = obj.transform.Find("Name").GetComponent<UnityEngine.UI.Text>();
+			UnityEngine.UI.Text uiName = obj.transform.Find("Name").GetComponent<UnityEngine.UI.Text>();
 			UnityEngine.UI.Text uiScore = obj.transform.Find("Score").GetComponent<UnityEngine.UI.Text>();
 
-			uiRank.text = item.name;
+			uiName.text = item.name;
 			uiScore.text = item.score;
 		}
 
@@ -147,10 +147,10 @@ namespace view
 			}
 
 			logic.DailyContestCache.RankItems items = logic.DailyContestCache.Instance().getContestRanks(gradeTS);
-			bool isShownDialy = (items != null) && (items.items.Count > 0);
-			DailyStageRank.SetActive(isShownDialy);
+			bool isShownDaily = (items != null) && (items.items.Count > 0);
+			DailyStageRank.SetActive(isShownDaily);
 
-			if (!isShownDialy)
+			if (!isShownDaily)
 			{
 				if (needToGetRanks)
 				{
@@ -171,10 +171,10 @@ namespace view
 			
 			obj.SetActive(true);
 
-			UnityEngine.UI.Text uiRank = obj.transform.Find("Name").GetComponent<UnityEngine.UI.Text>();
+			UnityEngine.UI.Text uiName = obj.transform.Find("Name").GetComponent<UnityEngine.UI.Text>();
 			UnityEngine.UI.Text uiScore = obj.transform.Find("Score").GetComponent<UnityEngine.UI.Text>();
 
-			uiRank.text = item.name;
+			uiName.text = item.name;
 			uiScore.text = item.score;
 		}
 
