@@ -152,8 +152,8 @@ namespace view
 
 			if (isEnded)
 			{
-				UnityEngine.UI.Text rewardUiText = Start.transform.Find("Go/Text").GetComponent<UnityEngine.UI.Text>();
-				rewardUiText.text = logic.Text.over;
+				UnityEngine.UI.Text goUiText = Start.transform.Find("Go/Text").GetComponent<UnityEngine.UI.Text>();
+				goUiText.text = logic.Text.over;
 			}
 		}
 
