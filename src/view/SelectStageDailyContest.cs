@@ -131,7 +131,7 @@ namespace view
                 }
 
                 // 10 / 0.25f is 40 ticks, the same 10 seconds as GetRankRefreshSec.
-                if(_refreshCounterForGetRank++ % (10 / 0.25f) == 0)
+                if(_refreshCounterForGetRank++ % (GetRankRefreshSec / 0.25f) == 0)
                 {
                     requestRank();
                 }
