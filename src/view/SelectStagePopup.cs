@@ -194,7 +194,7 @@ namespace view
             float pageWidth = scrollRT.sizeDelta.x;
             float pageHeight = scrollRT.sizeDelta.y;
 
-            int currentchapterIndex = _selectStage.PortalToGame.getCurrentChapterIndex();
+            int currentChapterIndex = _selectStage.PortalToGame.getCurrentChapterIndex();
             int perPage = stageCountPerPage;
 
             RectTransform content = GameObject.Find(_inside + "/SelectChapter/Back/Scroll/Viewport/Content").GetComponent<RectTransform>();
@@ -215,7 +215,7 @@ namespace view
             }
 
             float posXForInitialScroll = 0;
-            int j = 0;
+            int j;
             for (j = 0; j < 5; ++j)
             {
                 // Each page lays out its items from x=0. _currentPosX is shared state that
@@ -249,7 +249,7 @@ namespace view
                     var numberText = chapterItem.transform.Find("Number").GetComponent<Text>();
                     var titleText = chapterItem.transform.Find("Title").GetComponent<Text>();
                     var topperObject = chapterItem.transform.Find("Topper").gameObject;
-                    var BG = chapterItem.transform.Find("BG");
+                    var bg = chapterItem.transform.Find("BG");
 
                     button.onClick.RemoveAllListeners();
                     // index is declared inside the loop, so each lambda captures its own value
@@ -265,9 +265,9 @@ namespace view
                     topperObject.SetActive(chapter.hided);
                     titleText.color = (chapter.hided == true) ? Color.gray : Color.white;
                     numberText.color = (chapter.hided == true) ? Color.gray : Color.white;
-                    setupBG(BG, chapter);
+                    setupBG(bg, chapter);
 
-                    if (index == currentchapterIndex)
+                    if (index == currentChapterIndex)
                     {
                         posXForInitialScroll = -page.anchoredPosition.x;
                     }
@@ -344,9 +344,9 @@ namespace view
 
                 bool ended = false;
 
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < stageCountPerPage; ++i)
                 {
-                    int index = i + (j * 4);
+                    int index = i + (j * stageCountPerPage);
                     var stage = _selectStage.PortalToGame.getStage(index);
                     if (stage == null)
                     {
@@ -672,8 +672,8 @@ namespace view
 
             if (needStarCount > 0)
             {
-                var UnlockDescText = UnlockDescObject.transform.Find("Text").GetComponent<Text>();
-                UnlockDescText.text = string.Format(logic.Text.worldUnlockDesc, needStarCount);
+                var unlockDescText = UnlockDescObject.transform.Find("Text").GetComponent<Text>();
+                unlockDescText.text = string.Format(logic.Text.worldUnlockDesc, needStarCount);
             }
             else
             {
@@ -890,7 +890,7 @@ namespace view
             }
 
             var targetItem = stageItemRT.Find("Target").Find("Item").GetComponent<Image>();
-            Sprite targetSprite = null;
+            Sprite targetSprite;
             if (stage.isHard == true)
             {
                 targetSprite = SpritesPool.loadSprite("interfacedata/skull");
@@ -919,9 +919,9 @@ namespace view
         RectTransform setupGoToChapter(RectTransform content)
         {
             var chapter = _selectStage.PortalToGame.getSelectedChapter();
-            int totalchapterCount = _selectStage.PortalToGame.getTotalChaptersCount();
+            int totalChapterCount = _selectStage.PortalToGame.getTotalChaptersCount();
 
-            if (chapter.index + 1 >= totalchapterCount)
+            if (chapter.index + 1 >= totalChapterCount)
             {
                 return null;
             }
@@ -1234,8 +1234,7 @@ namespace view
             var text = go.GetComponent<Text>();
             // "N0" adds group separators with no decimals. For example, 12345 shows as 12,345 in
             // an English culture.
-            var coinsText = coins.ToString("N0");
-            text.text = coinsText;
+            text.text = coins.ToString("N0");
         }
 
         void setDiamonds(int diamonds)
@@ -1247,8 +1246,7 @@ namespace view
             }
 
             var text = go.GetComponent<Text>();
-            var diamondsText = diamonds.ToString("N0");
-            text.text = diamondsText;
+            text.text = diamonds.ToString("N0");
         }
 
 
