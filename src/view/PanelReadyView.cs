@@ -49,12 +49,8 @@ namespace view
                 return;
             }
 
-            string targetType = panelReady.TargetType;
-            string targetName = panelReady.TargetName;
-
             // The icon shows the entity the panel refers to, chosen by its type and name.
-            Sprite icon = ViewHelper.getEntityIcon(targetType, targetName, true);
-            _targetSprite.sprite = icon;
+            _targetSprite.sprite = ViewHelper.getEntityIcon(panelReady.TargetType, panelReady.TargetName, true);
         }
 
         /// <summary>
