@@ -56,8 +56,8 @@ namespace view
             }
 
             // The chest prefab must have an Animator with a "click" trigger.
-            Animator treeAnim = _obj.GetComponent<Animator>();
-            treeAnim.SetTrigger("click");
+            Animator chestAnimator = _obj.GetComponent<Animator>();
+            chestAnimator.SetTrigger("click");
 
             SoundManager.Instance().play(SoundManager.Instance().soundVillageChestClick);
             // A tap opens the buy-diamonds popup; the 0 and nulls are passed as they stand.
