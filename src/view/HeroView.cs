@@ -523,7 +523,7 @@ namespace view
             _availableSeqForShout = 0;
 			_shoutSprites = new List<List<Sprite>> ();
             // Nine slots, indexed by HeroShout value; shout rejects values beyond this list.
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < (int)BaseHero.HeroShout.COUNT; ++i)
             {
                 _shoutSprites.Add(new List<Sprite>());
             }
@@ -616,19 +616,19 @@ namespace view
                 return;
             }
             string boostName = string.Empty;
-            if (boost == 2)
+            if (boost == (int)Boosts.Type.DOUBLECOINS)
             {
                 boostName = "boostDoubleCoins";
             }
-            else if (boost == 1)
+            else if (boost == (int)Boosts.Type.INVINCIBILITY)
             {
                 boostName = "boostInvincibility";
             }
-            else if (boost == 0)
+            else if (boost == (int)Boosts.Type.MAGNET)
             {
                 boostName = "boostMagnet";
             }
-            else if (boost == 3)
+            else if (boost == (int)Boosts.Type.SHIELD)
             {
                 boostName = "boostShield";
             }
