@@ -131,7 +131,7 @@ namespace view
                 }
 
                 // 10 / 0.25f is 40 ticks, the same 10 seconds as GetRankRefreshSec.
-                if(_refreshCounterForGetRank++ % (10 / 0.25f) == 0)
+                if(_refreshCounterForGetRank++ % (GetRankRefreshSec / 0.25f) == 0)
                 {
                     requestRank();
                 }
@@ -282,7 +282,7 @@ namespace view
             }
 
             string gradeTS = PlayerData.getDailyContest("gradeTS");
-            string rankString = string.Empty;
+            string rankString;
             int rank = 0;
             // "(null)" is the stored value meaning no grade is recorded. Substring(4) drops the
             // first four characters and compares the rest with the contest timestamp.
