@@ -6,7 +6,7 @@ public class BGMScript : MonoBehaviour
     AudioSource _audioSource;
 
     logic.Stage _stage;
-    float _fFadeOut;
+    float _fadeFactor;
     float _volume;
     bool _muted;
     string _name;
@@ -31,23 +31,23 @@ public class BGMScript : MonoBehaviour
 
         if (_stop) // fade out
         {
-            if (_fFadeOut >= 0f)
+            if (_fadeFactor >= 0f)
             {
                 // Capture the base volume only when the fade begins, so the fade scales down from
                 // whatever volume was set then.
-                if (_fFadeOut == 1f)
+                if (_fadeFactor == 1f)
                 {
                     _volume = _audioSource.volume;
                 }
 
-                _fFadeOut -= deltaTime * _fadeOutSpeed;
+                _fadeFactor -= deltaTime * _fadeOutSpeed;
                 // One frame can push the factor below zero, so clamp it to keep the volume from
                 // going negative.
-                _audioSource.volume = _volume * System.Math.Max(0f, _fFadeOut);
+                _audioSource.volume = _volume * System.Math.Max(0f, _fadeFactor);
 
-                if (_fFadeOut < 0f)
+                if (_fadeFactor < 0f)
                 {
-                    _fFadeOut = 0f;
+                    _fadeFactor = 0f;
 					_audioSource.Pause();
                 }
             }
@@ -62,32 +62,32 @@ public class BGMScript : MonoBehaviour
                     _softTime = 0f;
                 }
 
-                if (_fFadeOut >= _softFadeOutTarget)
+                if (_fadeFactor >= _softFadeOutTarget)
                 {
-                    if (_fFadeOut == 1f)
+                    if (_fadeFactor == 1f)
                     {
                         _volume = _audioSource.volume;
                     }
 
-                    _fFadeOut -= deltaTime * _fadeOutSpeed;
+                    _fadeFactor -= deltaTime * _fadeOutSpeed;
 
-                    if (_fFadeOut < _softFadeOutTarget)
+                    if (_fadeFactor < _softFadeOutTarget)
                     {
-                        _fFadeOut = _softFadeOutTarget;
+                        _fadeFactor = _softFadeOutTarget;
                     }
-                    _audioSource.volume = _volume * System.Math.Max(0f, _fFadeOut);
+                    _audioSource.volume = _volume * System.Math.Max(0f, _fadeFactor);
                 }
             }
-            else if (_fFadeOut < 1f)
+            else if (_fadeFactor < 1f)
             {
                 // Fade-in always runs at 1 per second, ignoring _fadeOutSpeed. From 0 it takes one
                 // second, and from 0.6 it takes 0.4 s.
-                _fFadeOut += deltaTime;
-                if (_fFadeOut > 1f)
+                _fadeFactor += deltaTime;
+                if (_fadeFactor > 1f)
                 {
-                    _fFadeOut = 1f;
+                    _fadeFactor = 1f;
                 }
-                _audioSource.volume = _volume * _fFadeOut;
+                _audioSource.volume = _volume * _fadeFactor;
             }
         }
     }
