@@ -17,7 +17,7 @@ namespace misc
         public static Sprite getEntityIcon(string type, string name, bool flatCoin)
         {
             Sprite s = null;
-            string path = string.Empty;
+            string path;
 
             if (type == "monster")
             {
@@ -90,53 +90,53 @@ namespace misc
         /// </summary>
         public static string getPetACName(BaseHero.HeroType type)
         {
-            string strAC = "Pet-Chick";
+            string acName;
             switch (type)
             {
                 case BaseHero.HeroType.SG:
-                    strAC = "Pet-GrayCat";
+                    acName = "Pet-GrayCat";
                     break;
                 case BaseHero.HeroType.DT:
-                    strAC = "Pet-DiaSword";
+                    acName = "Pet-DiaSword";
                     break;
                 case BaseHero.HeroType.TK:
-                    strAC = "Pet-FatChicken";
+                    acName = "Pet-FatChicken";
                     break;
                 case BaseHero.HeroType.PH:
-                    strAC = "Pet-FlowerPot";
+                    acName = "Pet-FlowerPot";
                     break;
                 case BaseHero.HeroType.BC:
-                    strAC = "Pet-Coke";
+                    acName = "Pet-Coke";
                     break;
                 case BaseHero.HeroType.BM:
-                    strAC = "Pet-CuteCat";
+                    acName = "Pet-CuteCat";
                     break;
                 case BaseHero.HeroType.CN:
-                    strAC = "Pet-SoccerBall";
+                    acName = "Pet-SoccerBall";
                     break;
                 case BaseHero.HeroType.MR:
-                    strAC = "Pet-Kkiya";
+                    acName = "Pet-Kkiya";
                     break;
                 case BaseHero.HeroType.TD:
-                    strAC = "Pet-Alyac";
+                    acName = "Pet-Alyac";
                     break;
                 case BaseHero.HeroType.KB:
-                    strAC = "Pet-Galchi";
+                    acName = "Pet-Galchi";
                     break;
                 case BaseHero.HeroType.QT:
-                    strAC = "Pet-Queentori";
+                    acName = "Pet-Queentori";
                     break;
                 case BaseHero.HeroType.RR:
-                    strAC = "Pet-Lamb";
+                    acName = "Pet-Lamb";
                     break;
                 case BaseHero.HeroType.KJ:
-                    strAC = "Pet-KJPet";
+                    acName = "Pet-KJPet";
                     break;
                 default:
-                    strAC = "Pet-Chick";
+                    acName = "Pet-Chick";
                     break;
             }
-            return strAC;
+            return acName;
         }
         /// <summary>
         /// Wraps one background layer endlessly across a span of `width`. reset must be called
