@@ -20,15 +20,15 @@ namespace scene {
 
         public MainMenu()
         {
-            GameObject MainMenu = GameObject.Find("Scenes/MainMenu");
-            MainMenu.transform.localPosition = UI.sceneLocalPosition;
+            GameObject mainMenu = GameObject.Find("Scenes/MainMenu");
+            mainMenu.transform.localPosition = UI.sceneLocalPosition;
 
-            GameObject StartBtnObj = GameObject.Find("Scenes/MainMenu/StartBtn");
-            Button Startbtn = StartBtnObj.GetComponent<Button>();
+            GameObject startBtnObj = GameObject.Find("Scenes/MainMenu/StartBtn");
+            Button startBtn = startBtnObj.GetComponent<Button>();
             // The start button outlives this object, so older listeners are removed to avoid
             // firing more than once.
-            Startbtn.onClick.RemoveAllListeners();
-            Startbtn.onClick.AddListener(onStartClick);
+            startBtn.onClick.RemoveAllListeners();
+            startBtn.onClick.AddListener(onStartClick);
 
             reset();
         }
@@ -39,9 +39,9 @@ namespace scene {
 
         public void releaseGameObjects()
         {
-            GameObject MainMenu = GameObject.Find("Scenes/MainMenu");
+            GameObject mainMenu = GameObject.Find("Scenes/MainMenu");
             // Moves the menu off screen rather than destroying it, so it can be reused.
-            MainMenu.transform.localPosition = new Vector3(15, -20, 1);
+            mainMenu.transform.localPosition = new Vector3(15, -20, 1);
             clearLevels();
         }
 
@@ -71,8 +71,8 @@ namespace scene {
         void clearLevels()
         {
             //already loaded stages list clear
-            GameObject Content = GameObject.Find("/Scenes/MainMenu/LevelList/Viewport/Content");
-            foreach (Transform t in Content.transform) {
+            GameObject content = GameObject.Find("/Scenes/MainMenu/LevelList/Viewport/Content");
+            foreach (Transform t in content.transform) {
                 // Destroy is deferred until the end of the frame, so children removed here are
                 // still present during this frame.
                 Object.Destroy(t.gameObject);
@@ -81,17 +81,17 @@ namespace scene {
 
         void loadStages()
         {
-            GameObject Content = GameObject.Find("/Scenes/MainMenu/LevelList/Viewport/Content");
-            RectTransform ContentRect = Content.GetComponent<RectTransform>();
+            GameObject content = GameObject.Find("/Scenes/MainMenu/LevelList/Viewport/Content");
+            RectTransform contentRect = content.GetComponent<RectTransform>();
             var jsons = Resources.LoadAll(STAGEFOLDER);
             
-            float w = ContentRect.sizeDelta.x;
+            float w = contentRect.sizeDelta.x;
             float start = -0.8f;
             float margin = 0.3f;
             float btnHeight = 1.0f;
             // Content height fits every loaded asset, including skipped non-text ones: count ×
             // (1.0 + 0.3) + 0.3, e.g. 4 assets give 5.5.
-            ContentRect.sizeDelta = new Vector2(w, jsons.Length * (btnHeight + margin) + margin);
+            contentRect.sizeDelta = new Vector2(w, jsons.Length * (btnHeight + margin) + margin);
 
 			for (int i = 0; i < jsons.Length; ++i) {
                 TextAsset tx = jsons[i] as TextAsset;
@@ -103,7 +103,7 @@ namespace scene {
                 if (rectTransform == null) {
                     continue;
                 }
-                rectTransform.SetParent(Content.transform);
+                rectTransform.SetParent(content.transform);
                 btnObj.name = "Btn" + i;
                 // Buttons stack downward from -0.8 at a pitch of 1.3, e.g. the third one (i = 2)
                 // sits at -3.4.
