@@ -147,11 +147,10 @@ class SoundManager{
     public class SoundType {
         private AudioClip _audioClip;
         /// <summary>
-        /// Volume is an AudioSource volume in the range 0 to 1. The default of 0.6 repeats
-        /// soundDefaultVolume, so changing one without the other makes unset sounds and
-        /// default-loaded sounds differ.
+        /// Volume is an AudioSource volume in the range 0 to 1. The default is
+        /// soundDefaultVolume.
         /// </summary>
-        private float _volume = 0.6f;
+        private float _volume = soundDefaultVolume;
         public SoundType() {
         }
         public AudioClip get() {
@@ -163,7 +162,7 @@ class SoundManager{
         /// <summary>
         /// Calling this with no arguments clears the clip, and play then skips the sound.
         /// </summary>
-        public void set(AudioClip audioClip = null, float volume = 0.6f) {
+        public void set(AudioClip audioClip = null, float volume = soundDefaultVolume) {
             _audioClip = audioClip;
             _volume = volume;
         }
@@ -365,7 +364,7 @@ class SoundManager{
     /// of 0.6 applies, as for cn, mr and td.
     /// </summary>
     private void loadEachHeroShout(int heroType, string prefix, int[] sizes, float volume = soundDefaultVolume) {
-        for (int i = 0; i < 9; ++i) {
+        for (int i = 0; i < (int)logic.BaseHero.HeroShout.COUNT; ++i) {
             soundHeroShout[heroType].Add(new List<SoundType>());
         }
         addHeroVoice(soundHeroShout[heroType][0], prefix + "-start", sizes[0], volume);
