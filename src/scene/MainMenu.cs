@@ -153,16 +153,14 @@ namespace scene {
             }
 
             StageConfig levelConfig = new StageConfig();
-            bool result = LevelSerializer.readLevelConfig(jsonData, levelConfig, false);
-            if (!result) {
+            if (!LevelSerializer.readLevelConfig(jsonData, levelConfig, false)) {
                 return false;
             }
 
             // The cast binds only to speedScale, so it is truncated before multiplying by bpm.
             rectTransform.Find("Bpm").gameObject.GetComponent<Text>().text = ((int)logic.Common.speedScale * levelConfig.bpm).ToString()+"bpm";
             for (int i = 0; i < 3; ++i) {
-                string name = levelConfig.goal.targetName; 
-                var sprite = view.SpritesPool.loadSprite("stagedata/items/" + name);
+                var sprite = view.SpritesPool.loadSprite("stagedata/items/" + levelConfig.goal.targetName);
                 reward[i].GetComponent<Image>().sprite = sprite;
                 // Sprite size in world units: e.g. 64 px at 100 pixels per unit gives 0.64.
                 reward[i].GetComponent<RectTransform>().sizeDelta = sprite.rect.size / sprite.pixelsPerUnit;
