@@ -365,12 +365,12 @@ public static class AnalyticsManager {
         // carries its count as the float value.
         string header = "AttSum:" + sld.chapterID + sld.stageID +":";
 
-        GameAnalytics.NewDesignEvent(header + "usedHeart", (float)sld.usedHeartCount);
-        GameAnalytics.NewDesignEvent(header + "consumeCoins", (float)sld.consumeCoins);
-        GameAnalytics.NewDesignEvent(header + "consumeDias", (float)sld.consumeDias);
-        GameAnalytics.NewDesignEvent(header + "dieCount", (float)sld.dieCount);
-        GameAnalytics.NewDesignEvent(header + "failCount", (float)sld.failCount);
-        GameAnalytics.NewDesignEvent(header + "succCount", (float)sld.successCount);
+        GameAnalytics.NewDesignEvent(header + "usedHeart", sld.usedHeartCount);
+        GameAnalytics.NewDesignEvent(header + "consumeCoins", sld.consumeCoins);
+        GameAnalytics.NewDesignEvent(header + "consumeDias", sld.consumeDias);
+        GameAnalytics.NewDesignEvent(header + "dieCount", sld.dieCount);
+        GameAnalytics.NewDesignEvent(header + "failCount", sld.failCount);
+        GameAnalytics.NewDesignEvent(header + "succCount", sld.successCount);
     }
     
     public static void newDesignEventStageDieDist(string chapterID, string stageID, int unitPos) {
