@@ -388,23 +388,23 @@ public static class AnalyticsManager {
     }
     
     public static void newDesignEventUseBoost(string chapterID, string stageID, string name) {
-        string x = "UseBoost:" + name + ":" + chapterID + stageID;
-        GameAnalytics.NewDesignEvent(x);
+        string eventId = "UseBoost:" + name + ":" + chapterID + stageID;
+        GameAnalytics.NewDesignEvent(eventId);
     }
 
     public static void newDesignEarnByNotice(string name, int count) {
-        string x = "EarnByNotice:" + name;
-        GameAnalytics.NewDesignEvent(x, count);
+        string eventId = "EarnByNotice:" + name;
+        GameAnalytics.NewDesignEvent(eventId, count);
     }
     
     public static void newDesignBuyHero(string name, bool byCoins) {
-        string x = "BuyHero:" + (byCoins ? "ByCoins:" : "ByDias:") + name;
-        GameAnalytics.NewDesignEvent(x);
+        string eventId = "BuyHero:" + (byCoins ? "ByCoins:" : "ByDias:") + name;
+        GameAnalytics.NewDesignEvent(eventId);
     }
     
     public static void newDesignBuyHeroFree(string name) {
-        string x = "BuyHero:ByFree:" + name;
-        GameAnalytics.NewDesignEvent(x);
+        string eventId = "BuyHero:ByFree:" + name;
+        GameAnalytics.NewDesignEvent(eventId);
     }
 }
 
