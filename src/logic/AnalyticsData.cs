@@ -73,10 +73,10 @@ public static class AnalyticsData {
     }
 
     private static void updateMaxStage(string stageFullIndex) {
-        string maxStateFullIndexStr = getString(AK_APPITSELF_MAXSTAGEFULLINDEX);
-        int maxStageFullIndex = string.IsNullOrEmpty(maxStateFullIndexStr) ?
+        string maxStageFullIndexStr = getString(AK_APPITSELF_MAXSTAGEFULLINDEX);
+        int maxStageFullIndex = string.IsNullOrEmpty(maxStageFullIndexStr) ?
                                 0 :
-                                int.Parse(maxStateFullIndexStr);
+                                int.Parse(maxStageFullIndexStr);
         int currentStageFullIndex = string.IsNullOrEmpty(stageFullIndex) ?
                                     0 :
                                     int.Parse(stageFullIndex);
