@@ -748,7 +748,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(-Common.heroWalkingSpeed, 0, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
             }
             break;
         case ActState.WALK_RIGHT:
@@ -762,7 +762,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(Common.heroWalkingSpeed, 0, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
             }
             break;
         case ActState.CLIMB_UP:
@@ -775,7 +775,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(0f, Common.heroWalkingSpeed, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
                 _isClimbingNow = true;
             }
             break;
@@ -789,7 +789,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(0f, -Common.heroWalkingSpeed, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
                 _isClimbingNow = true;
             }
             break;
