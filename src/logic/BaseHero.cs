@@ -538,14 +538,14 @@ public class BaseHero : Entity {
                         // Airborne time in ticks, clamped to 17..32, chooses the double-jump boost
                         // from Common.doubleJumpCoefs. That table must therefore have at least 33
                         // entries. Example: 20 ticks in the air uses doubleJumpCoefs[20].
-                        int jumpingSec = (int)(_elapsedTimeForJumping / Common.fixedDeltaTime);
+                        int jumpingSeq = (int)(_elapsedTimeForJumping / Common.fixedDeltaTime);
                         const int tMin = 17;
                         const int tMax = 32;
-                        jumpingSec = Math.Max(Math.Min(jumpingSec, tMax), tMin);
+                        jumpingSeq = Math.Max(Math.Min(jumpingSeq, tMax), tMin);
                         // A double jump fires only once the hero is descending after the long-jump
                         // delay. A press made earlier is reserved and replayed by proceedLongJump.
                         // A high jumper push (param 2) also requires at least 24 ticks.
-                        if (isLongJumpState() && jumpingSec >= _doubleJumpMinSeqAmount) {
+                        if (isLongJumpState() && jumpingSeq >= _doubleJumpMinSeqAmount) {
                             if (_whereIam == Where.STAGE) {
                                 _actNext = ActState.RUN;
                             } else {
@@ -560,7 +560,7 @@ public class BaseHero : Entity {
                             }
                             _isDoubleJumpReserved = false;
                             _doubleJumpMinSeqAmount = 0;
-                            float coef = Common.doubleJumpCoefs[jumpingSec];
+                            float coef = Common.doubleJumpCoefs[jumpingSeq];
                             // Downward speed is cancelled before the boost, so the height of a
                             // double jump does not depend on how fast the hero was falling.
                             if (_velocity.y < 0f) {
