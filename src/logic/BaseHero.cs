@@ -654,8 +654,7 @@ public class BaseHero : Entity {
             } else {
                 setPos(new Vector3(Common.heroInitialPosXForVillage, 0, ZOrder.hero));
                 Village village = _platform as Village;
-                Floor floor = Floor.ONE;
-                moveToLane(floor);
+                moveToLane(Floor.ONE);
                 village.Camera.resetPosToTarget();
             }
             break;
