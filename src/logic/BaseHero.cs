@@ -1090,11 +1090,11 @@ public class BaseHero : Entity {
                 // again each tick by whatever detects a ladder. If it is not set when a step ends,
                 // the hero falls.
                 if (_conditionClimbable) { // keep to wait
-                    ActState tmp = _act;
+                    ActState stepAct = _act;
                     act(_actNext);
-                    if (tmp == ActState.CLIMB_UP || tmp == ActState.CLIMB_DOWN) {
+                    if (stepAct == ActState.CLIMB_UP || stepAct == ActState.CLIMB_DOWN) {
                         _jumpCon.actFromInput(_lastSeq);
-                    } else if (tmp == ActState.CLIMB_LEFT || tmp == ActState.CLIMB_RIGHT) {
+                    } else if (stepAct == ActState.CLIMB_LEFT || stepAct == ActState.CLIMB_RIGHT) {
                         _walkCon.actFromInput(_lastSeq);
                     }
                 } else {
@@ -1143,17 +1143,17 @@ public class BaseHero : Entity {
     /// before the signpost, on its lane.
     /// </summary>
     private void moveToSpawnPos() {
-        float spawnPosXTemp = _spawnPosX - Common.laneUnitWidth * 1f;
-        Floor spawnLaneTemp = _spawnLane;
+        float posX = _spawnPosX - Common.laneUnitWidth * 1f;
+        Floor floor = _spawnLane;
         if (_lastHelpSignpostPosX != 0f &&
             _lastHelpSignpostLane != Floor.NONE &&
             _lastHelpSignpostPosX + Common.laneUnitWidth * 12f >
             _spawnPosX) {
-            spawnPosXTemp = _lastHelpSignpostPosX - Common.laneUnitWidth * 8f;
-            spawnLaneTemp = _lastHelpSignpostLane;
+            posX = _lastHelpSignpostPosX - Common.laneUnitWidth * 8f;
+            floor = _lastHelpSignpostLane;
         }
-        moveToLane(spawnLaneTemp);
-        setPosX(spawnPosXTemp);
+        moveToLane(floor);
+        setPosX(posX);
     }
     protected virtual void pauseRecord() {
     }
