@@ -329,13 +329,13 @@ public class BaseHero : Entity {
             _speedUpShoutSeq = _lastSeq + (uint)(Common.heroSpeedUpShoutTermSec / Common.fixedDeltaTime);
         }
         float max = Mathf.Min(Mathf.Abs(addSpeedX) * 2f, Common.heroMaxAddSpeed);
-        float temp = _addSpeedX + addSpeedX;
-        if (temp > 0f) {
-            temp = Mathf.Min(temp, max);
-            _addSpeedX = Mathf.Max(_addSpeedX, temp);
-        } else if (temp < 0f) {
-            temp = Mathf.Max(temp, -Common.heroRunningSpeed);
-            _addSpeedX = Mathf.Min(_addSpeedX, temp);
+        float combined = _addSpeedX + addSpeedX;
+        if (combined > 0f) {
+            combined = Mathf.Min(combined, max);
+            _addSpeedX = Mathf.Max(_addSpeedX, combined);
+        } else if (combined < 0f) {
+            combined = Mathf.Max(combined, -Common.heroRunningSpeed);
+            _addSpeedX = Mathf.Min(_addSpeedX, combined);
         }
     }
     public void pushUp(int power) {
@@ -1163,7 +1163,7 @@ public class BaseHero : Entity {
     }
     protected virtual void recordInput(bool isJump, TwoWaysControllerAct.State state, TwoWaysControllerAct.Dir dir) {
     }
-    protected virtual void recordAct(ActState act, int param, Vector3 _velocity) {
+    protected virtual void recordAct(ActState act, int param, Vector3 velocity) {
     }
     protected virtual void recordEffect(string name, Vector3 diff, float lifetime, bool follow) {
     }
