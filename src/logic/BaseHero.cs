@@ -1206,9 +1206,8 @@ public class BaseHero : Entity {
         float laneY = lane.Transform.position.y + _radius;
         // The lane top is truncated to the discrete grid before comparing, so this matches only
         // when physics has snapped the hero exactly onto the lane.
-        var iTemp = (long)(laneY * Common.discreteRatio);
-        float diffTemp = iTemp / Common.discreteRatio;
-        if (Transform.position.y == diffTemp) {
+        float laneYOnGrid = (long)(laneY * Common.discreteRatio) / Common.discreteRatio;
+        if (Transform.position.y == laneYOnGrid) {
             return true;
         }
         return false;
