@@ -51,8 +51,7 @@ namespace logic
             Lane lane = _platform.getLane(floor);
             float laneY = lane.Transform.position.y + _radius;
             laneY += sub * Common.lanesSubYDistance;
-            var iTemp = (long)(laneY * Common.discreteRatio);
-            setPosY(iTemp / Common.discreteRatio);
+            setPosY((long)(laneY * Common.discreteRatio) / Common.discreteRatio);
         }
 
         public LaneDatum getCurrentLaneDatum(Floor floor)
