@@ -121,8 +121,8 @@ public class Camera : Body {
                 }
             }
         } else {
-            _targetX = heroX = Common.cameraInitialPosX;
-            _targetY = heroY = villageCameraPosY;
+            _targetX = Common.cameraInitialPosX;
+            _targetY = villageCameraPosY;
         }
         
         updateShake();
