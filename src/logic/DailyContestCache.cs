@@ -184,10 +184,10 @@ public class DailyContestCache {
 	}
 
 	/// <summary>
-	/// Despite the name, the SECONDS left in the running contest (0 with none; negative once it has
-	/// ended): every caller reads seconds.
+	/// The seconds left in the running contest (0 with none; negative once it has
+	/// ended).
 	/// </summary>
-	public long mSecLeft() {
+	public long secLeft() {
 		if (_contest == null) {
 			return 0;
 		}
@@ -232,7 +232,7 @@ public class DailyContestCache {
 	/// server. The Gr01 entry fee is paid before this (Shop.payToEnterGr01).
 	/// </summary>
 	public bool requestJoin(string gradeTS) {
-		if (_contest == null || !_contest.enable || mSecLeft() <= 0) {
+		if (_contest == null || !_contest.enable || secLeft() <= 0) {
 			return false;
 		}
 		if (gradeTS == PlayerData.getDailyContest("gradeTS")) {

@@ -582,7 +582,7 @@ namespace logic
             if (stage.chapter.gameType != PortalToGame.Chapter.GameType.Contest)
                 return;
 
-            long msLeft = DailyContestCache.Instance().mSecLeft();
+            long msLeft = DailyContestCache.Instance().secLeft();
             if (msLeft <= 0)
             {
                 _stage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, 13, 

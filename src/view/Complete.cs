@@ -668,7 +668,7 @@ namespace view
             if (stage.chapter.gameType != PortalToGame.Chapter.GameType.Contest) return;
 
             string ct = "";
-            long secLeft = DailyContestCache.Instance().mSecLeft();
+            long secLeft = DailyContestCache.Instance().secLeft();
             // The cast is taken before the check. Values of one second or more are shown as mm:ss,
             // for example 125 gives "02:05".
             int secLeftInt = (int)secLeft;

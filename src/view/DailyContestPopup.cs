@@ -173,7 +173,7 @@ namespace view {
 			// a second is left the contest counts as ended and the popup closes.
 			string timestr = "OVER";
 			if (_isEnabled) {
-				long leftsecs = DailyContestCache.Instance().mSecLeft();
+				long leftsecs = DailyContestCache.Instance().secLeft();
 				if (leftsecs >= 1) {
 					int sec = (int)leftsecs;
 					timestr = string.Format("{0:D2}:{1:D2}", sec / 60, sec % 60);

@@ -124,7 +124,7 @@ namespace view
             string strTime = string.Empty;
             if (_isEnabled == true)
             {
-                long remained = DailyContestCache.Instance().mSecLeft();
+                long remained = DailyContestCache.Instance().secLeft();
 
                 // Once the time left goes negative the contest is marked over and stays over until
                 // a newer cache version sets enable again.

@@ -84,7 +84,7 @@ namespace view
 				setupStart ();
 			}
 
-			if (PlayerData.getDailyContest ("gradeTS") == "(null)" || DailyContestCache.Instance ().mSecLeft () <= 0) {
+			if (PlayerData.getDailyContest ("gradeTS") == "(null)" || DailyContestCache.Instance ().secLeft () <= 0) {
 				return false;
 			}
 
@@ -104,8 +104,8 @@ namespace view
 			_isReadyForContestStage = false;
 
 			string timeStr = string.Empty;
-			long secondsLeft = DailyContestCache.Instance ().mSecLeft ();
-			// mSecLeft is treated as seconds here; e.g. 125 shows "02:05".
+			long secondsLeft = DailyContestCache.Instance ().secLeft ();
+			// secLeft is treated as seconds here; e.g. 125 shows "02:05".
 			int iSecondsLeft = ((int)secondsLeft);
 			if (secondsLeft >= 1) {
 				timeStr = string.Format ("{0:D2}:{1:D2}", iSecondsLeft / 60, iSecondsLeft % 60);	
@@ -242,7 +242,7 @@ namespace view
 			if (checkNeedRefill ()) {
 				return;
 			}
-			long secondsLeft = DailyContestCache.Instance ().mSecLeft ();
+			long secondsLeft = DailyContestCache.Instance ().secLeft ();
 			if (PlayerData.getDailyContest ("gradeTS") == "(null)" || secondsLeft <= 0) {
 				_ready.exit ();
 				return;

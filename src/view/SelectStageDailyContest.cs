@@ -229,7 +229,7 @@ namespace view
         private void refreshOpenInfoTimeLeft()
         {
             DailyContestCache dcache = DailyContestCache.Instance();
-            long mSecLeft = dcache.mSecLeft();
+            long mSecLeft = dcache.secLeft();
             // Negative values count as 0, and 0 shows the confirm-result text.
             if (mSecLeft < 0) { mSecLeft = 0; }
 
