@@ -53,37 +53,37 @@ public class AttendanceBookCache {
     /// timestamp untouched.
     /// </summary>
     public void setInfo(string json) {
- 		JsonData parser;
+ 		JsonData root;
  		try {
  			JsonReader reader = new JsonReader(json);
-			parser = JsonMapper.ToObject(reader);
+			root = JsonMapper.ToObject(reader);
  		}
  		catch {
- 			parser = null;
+ 			root = null;
  		}
         
-        if (parser == null) {
+        if (root == null) {
             return;
         }
         
-		if (!parser.Keys.Contains("cycle") ||
-		    !parser.Keys.Contains("day") ||
-		    !parser.Keys.Contains("reward") ||
-		    !parser.Keys.Contains("leftDays")) {
+		if (!root.Keys.Contains("cycle") ||
+		    !root.Keys.Contains("day") ||
+		    !root.Keys.Contains("reward") ||
+		    !root.Keys.Contains("leftDays")) {
 			return;
 		}
 		
 		_info = new Info();
 		// These casts run outside the try; a key holding another JSON type throws here, after
 		// _info has already been replaced.
-		_info.cycle = (int)parser["cycle"];
-		_info.day = (int)parser["day"];
+		_info.cycle = (int)root["cycle"];
+		_info.day = (int)root["day"];
 
 		bool localReward = PlayerData.getAttendNeedReward(_info.cycle, _info.day);
 		// A reward is pending if either the server or the local player data says so.
-		_info.reward = (bool)parser["reward"] || localReward;
+		_info.reward = (bool)root["reward"] || localReward;
 		
-		_info.leftDays = (int)parser["leftDays"];
+		_info.leftDays = (int)root["leftDays"];
 		
 		_info.processed = false;
 
