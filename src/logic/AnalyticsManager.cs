@@ -365,12 +365,12 @@ public static class AnalyticsManager {
         // carries its count as the float value.
         string header = "AttSum:" + sld.chapterID + sld.stageID +":";
 
-        GameAnalytics.NewDesignEvent(header + "usedHeart", (float)sld.usedHeartCount);
-        GameAnalytics.NewDesignEvent(header + "consumeCoins", (float)sld.consumeCoins);
-        GameAnalytics.NewDesignEvent(header + "consumeDias", (float)sld.consumeDias);
-        GameAnalytics.NewDesignEvent(header + "dieCount", (float)sld.dieCount);
-        GameAnalytics.NewDesignEvent(header + "failCount", (float)sld.failCount);
-        GameAnalytics.NewDesignEvent(header + "succCount", (float)sld.successCount);
+        GameAnalytics.NewDesignEvent(header + "usedHeart", sld.usedHeartCount);
+        GameAnalytics.NewDesignEvent(header + "consumeCoins", sld.consumeCoins);
+        GameAnalytics.NewDesignEvent(header + "consumeDias", sld.consumeDias);
+        GameAnalytics.NewDesignEvent(header + "dieCount", sld.dieCount);
+        GameAnalytics.NewDesignEvent(header + "failCount", sld.failCount);
+        GameAnalytics.NewDesignEvent(header + "succCount", sld.successCount);
     }
     
     public static void newDesignEventStageDieDist(string chapterID, string stageID, int unitPos) {
@@ -388,23 +388,23 @@ public static class AnalyticsManager {
     }
     
     public static void newDesignEventUseBoost(string chapterID, string stageID, string name) {
-        string x = "UseBoost:" + name + ":" + chapterID + stageID;
-        GameAnalytics.NewDesignEvent(x);
+        string eventId = "UseBoost:" + name + ":" + chapterID + stageID;
+        GameAnalytics.NewDesignEvent(eventId);
     }
 
     public static void newDesignEarnByNotice(string name, int count) {
-        string x = "EarnByNotice:" + name;
-        GameAnalytics.NewDesignEvent(x, count);
+        string eventId = "EarnByNotice:" + name;
+        GameAnalytics.NewDesignEvent(eventId, count);
     }
     
     public static void newDesignBuyHero(string name, bool byCoins) {
-        string x = "BuyHero:" + (byCoins ? "ByCoins:" : "ByDias:") + name;
-        GameAnalytics.NewDesignEvent(x);
+        string eventId = "BuyHero:" + (byCoins ? "ByCoins:" : "ByDias:") + name;
+        GameAnalytics.NewDesignEvent(eventId);
     }
     
     public static void newDesignBuyHeroFree(string name) {
-        string x = "BuyHero:ByFree:" + name;
-        GameAnalytics.NewDesignEvent(x);
+        string eventId = "BuyHero:ByFree:" + name;
+        GameAnalytics.NewDesignEvent(eventId);
     }
 }
 

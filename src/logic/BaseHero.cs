@@ -329,13 +329,13 @@ public class BaseHero : Entity {
             _speedUpShoutSeq = _lastSeq + (uint)(Common.heroSpeedUpShoutTermSec / Common.fixedDeltaTime);
         }
         float max = Mathf.Min(Mathf.Abs(addSpeedX) * 2f, Common.heroMaxAddSpeed);
-        float temp = _addSpeedX + addSpeedX;
-        if (temp > 0f) {
-            temp = Mathf.Min(temp, max);
-            _addSpeedX = Mathf.Max(_addSpeedX, temp);
-        } else if (temp < 0f) {
-            temp = Mathf.Max(temp, -Common.heroRunningSpeed);
-            _addSpeedX = Mathf.Min(_addSpeedX, temp);
+        float combined = _addSpeedX + addSpeedX;
+        if (combined > 0f) {
+            combined = Mathf.Min(combined, max);
+            _addSpeedX = Mathf.Max(_addSpeedX, combined);
+        } else if (combined < 0f) {
+            combined = Mathf.Max(combined, -Common.heroRunningSpeed);
+            _addSpeedX = Mathf.Min(_addSpeedX, combined);
         }
     }
     public void pushUp(int power) {
@@ -538,14 +538,14 @@ public class BaseHero : Entity {
                         // Airborne time in ticks, clamped to 17..32, chooses the double-jump boost
                         // from Common.doubleJumpCoefs. That table must therefore have at least 33
                         // entries. Example: 20 ticks in the air uses doubleJumpCoefs[20].
-                        int jumpingSec = (int)(_elapsedTimeForJumping / Common.fixedDeltaTime);
+                        int jumpingSeq = (int)(_elapsedTimeForJumping / Common.fixedDeltaTime);
                         const int tMin = 17;
                         const int tMax = 32;
-                        jumpingSec = Math.Max(Math.Min(jumpingSec, tMax), tMin);
+                        jumpingSeq = Math.Max(Math.Min(jumpingSeq, tMax), tMin);
                         // A double jump fires only once the hero is descending after the long-jump
                         // delay. A press made earlier is reserved and replayed by proceedLongJump.
                         // A high jumper push (param 2) also requires at least 24 ticks.
-                        if (isLongJumpState() && jumpingSec >= _doubleJumpMinSeqAmount) {
+                        if (isLongJumpState() && jumpingSeq >= _doubleJumpMinSeqAmount) {
                             if (_whereIam == Where.STAGE) {
                                 _actNext = ActState.RUN;
                             } else {
@@ -560,7 +560,7 @@ public class BaseHero : Entity {
                             }
                             _isDoubleJumpReserved = false;
                             _doubleJumpMinSeqAmount = 0;
-                            float coef = Common.doubleJumpCoefs[jumpingSec];
+                            float coef = Common.doubleJumpCoefs[jumpingSeq];
                             // Downward speed is cancelled before the boost, so the height of a
                             // double jump does not depend on how fast the hero was falling.
                             if (_velocity.y < 0f) {
@@ -654,8 +654,7 @@ public class BaseHero : Entity {
             } else {
                 setPos(new Vector3(Common.heroInitialPosXForVillage, 0, ZOrder.hero));
                 Village village = _platform as Village;
-                Floor floor = Floor.ONE;
-                moveToLane(floor);
+                moveToLane(Floor.ONE);
                 village.Camera.resetPosToTarget();
             }
             break;
@@ -748,7 +747,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(-Common.heroWalkingSpeed, 0, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
             }
             break;
         case ActState.WALK_RIGHT:
@@ -762,7 +761,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(Common.heroWalkingSpeed, 0, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
             }
             break;
         case ActState.CLIMB_UP:
@@ -775,7 +774,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(0f, Common.heroWalkingSpeed, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
                 _isClimbingNow = true;
             }
             break;
@@ -789,7 +788,7 @@ public class BaseHero : Entity {
                 _velocity = new Vector3(0f, -Common.heroWalkingSpeed, 0);
                 _addSpeedX = 0;
                 _elapsedTimeForJumping = 0;
-                _walkOverSeq = (uint)(_lastSeq + Common.heroWalkOverSeqCount);
+                _walkOverSeq = _lastSeq + Common.heroWalkOverSeqCount;
                 _isClimbingNow = true;
             }
             break;
@@ -1091,11 +1090,11 @@ public class BaseHero : Entity {
                 // again each tick by whatever detects a ladder. If it is not set when a step ends,
                 // the hero falls.
                 if (_conditionClimbable) { // keep to wait
-                    ActState tmp = _act;
+                    ActState stepAct = _act;
                     act(_actNext);
-                    if (tmp == ActState.CLIMB_UP || tmp == ActState.CLIMB_DOWN) {
+                    if (stepAct == ActState.CLIMB_UP || stepAct == ActState.CLIMB_DOWN) {
                         _jumpCon.actFromInput(_lastSeq);
-                    } else if (tmp == ActState.CLIMB_LEFT || tmp == ActState.CLIMB_RIGHT) {
+                    } else if (stepAct == ActState.CLIMB_LEFT || stepAct == ActState.CLIMB_RIGHT) {
                         _walkCon.actFromInput(_lastSeq);
                     }
                 } else {
@@ -1144,17 +1143,17 @@ public class BaseHero : Entity {
     /// before the signpost, on its lane.
     /// </summary>
     private void moveToSpawnPos() {
-        float spawnPosXTemp = _spawnPosX - Common.laneUnitWidth * 1f;
-        Floor spawnLaneTemp = _spawnLane;
+        float posX = _spawnPosX - Common.laneUnitWidth * 1f;
+        Floor floor = _spawnLane;
         if (_lastHelpSignpostPosX != 0f &&
             _lastHelpSignpostLane != Floor.NONE &&
             _lastHelpSignpostPosX + Common.laneUnitWidth * 12f >
             _spawnPosX) {
-            spawnPosXTemp = _lastHelpSignpostPosX - Common.laneUnitWidth * 8f;
-            spawnLaneTemp = _lastHelpSignpostLane;
+            posX = _lastHelpSignpostPosX - Common.laneUnitWidth * 8f;
+            floor = _lastHelpSignpostLane;
         }
-        moveToLane(spawnLaneTemp);
-        setPosX(spawnPosXTemp);
+        moveToLane(floor);
+        setPosX(posX);
     }
     protected virtual void pauseRecord() {
     }
@@ -1164,7 +1163,7 @@ public class BaseHero : Entity {
     }
     protected virtual void recordInput(bool isJump, TwoWaysControllerAct.State state, TwoWaysControllerAct.Dir dir) {
     }
-    protected virtual void recordAct(ActState act, int param, Vector3 _velocity) {
+    protected virtual void recordAct(ActState act, int param, Vector3 velocity) {
     }
     protected virtual void recordEffect(string name, Vector3 diff, float lifetime, bool follow) {
     }
@@ -1207,9 +1206,8 @@ public class BaseHero : Entity {
         float laneY = lane.Transform.position.y + _radius;
         // The lane top is truncated to the discrete grid before comparing, so this matches only
         // when physics has snapped the hero exactly onto the lane.
-        var iTemp = (long)(laneY * Common.discreteRatio);
-        float diffTemp = iTemp / Common.discreteRatio;
-        if (Transform.position.y == diffTemp) {
+        float laneYOnGrid = (long)(laneY * Common.discreteRatio) / Common.discreteRatio;
+        if (Transform.position.y == laneYOnGrid) {
             return true;
         }
         return false;

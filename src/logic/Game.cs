@@ -581,8 +581,8 @@ namespace logic
             if (stage.chapter.gameType != PortalToGame.Chapter.GameType.Contest)
                 return;
 
-            long msLeft = DailyContestCache.Instance().mSecLeft();
-            if (msLeft <= 0)
+            long secLeft = DailyContestCache.Instance().secLeft();
+            if (secLeft <= 0)
             {
                 _stage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, 13, 
                     () =>

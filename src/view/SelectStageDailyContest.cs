@@ -229,21 +229,21 @@ namespace view
         private void refreshOpenInfoTimeLeft()
         {
             DailyContestCache dcache = DailyContestCache.Instance();
-            long mSecLeft = dcache.mSecLeft();
+            long secLeft = dcache.secLeft();
             // Negative values count as 0, and 0 shows the confirm-result text.
-            if (mSecLeft < 0) { mSecLeft = 0; }
+            if (secLeft < 0) { secLeft = 0; }
 
-            if (mSecLeft == 0)
+            if (secLeft == 0)
             {
                 InfoOpenTime.text = logic.Text.dailyContestIconInfoTimeLeftConfirmResult;
             }
-            else if (mSecLeft < 60)
+            else if (secLeft < 60)
             {
-                InfoOpenTime.text = string.Format(logic.Text.dailyContestIconInfoTimeLeftSec, mSecLeft);
+                InfoOpenTime.text = string.Format(logic.Text.dailyContestIconInfoTimeLeftSec, secLeft);
             }
             else
             {
-                InfoOpenTime.text = string.Format(logic.Text.dailyContestIconInfoTimeLeft, mSecLeft / 60);
+                InfoOpenTime.text = string.Format(logic.Text.dailyContestIconInfoTimeLeft, secLeft / 60);
             }
         }
 
