@@ -630,14 +630,13 @@ namespace logic
             // 5. put rank value
             string dailyStageId = stage.chapter.id + stage.id;
             int pointCount = Goal.getCurrentLogicCount();
-            // Raw tick count, not milliseconds, despite the name.
-            int elapsedTimeMS = (int)_timerSeq;
+            int elapsedSeq = (int)_timerSeq;
             int rankValue;
             if (stage.type == "time")
-                rankValue = elapsedTimeMS;
+                rankValue = elapsedSeq;
             else
                 rankValue = Common.maxRankValue - pointCount;
-            Networks.Instance().putDailyRankValue(dailyStageId, stage.type, rankValue, pointCount, elapsedTimeMS, onPutDailyRankValue);
+            Networks.Instance().putDailyRankValue(dailyStageId, stage.type, rankValue, pointCount, elapsedSeq, onPutDailyRankValue);
         }
         static void onPutDailyRankValue(string text)
         {
@@ -663,13 +662,13 @@ namespace logic
             if (stage.chapter.gameType != PortalToGame.Chapter.GameType.Contest)
                 return;
             int pointCount = Goal.getCurrentLogicCount();
-            int elapsedTimeMS = (int)_timerSeq;
+            int elapsedSeq = (int)_timerSeq;
             int rankValue;
             if (stage.type == "time")
-                rankValue = elapsedTimeMS;
+                rankValue = elapsedSeq;
             else
                 rankValue = Common.maxRankValue - pointCount;
-            DailyContestCache.Instance().putRankValue(stage.type, rankValue, pointCount, elapsedTimeMS);
+            DailyContestCache.Instance().putRankValue(stage.type, rankValue, pointCount, elapsedSeq);
         }
         private void setupOtherHeroes(StageConfig config)
         {
