@@ -204,14 +204,14 @@ namespace view
 			{
 		    	_platform.addDiamonds(count, logic.Platform.AddDiamondsChannel.BYATTENDANCEBOOK, 0, string.Empty);
 				string detailStr = string.Format(logic.Text.earnResourceDiamond, count.ToString("N0"));
-				_platform.PopupController.callIncidentFuncs(logic.Platform.PopupIncident.RESOURCE_CONFIRM, 1, null, detailStr);
+				_platform.PopupController.callIncidentFuncs(logic.Platform.PopupIncident.RESOURCE_CONFIRM, (int)ResourceConfirmPopup.ResourceType.diamond, null, detailStr);
 			}
 			else if (item == "coin")
 			{
 				SoundManager.Instance().play(SoundManager.Instance().soundBuyCoins);
 				_platform.addVillageCoins(count, logic.Platform.AddCoinsChannel.BYATTENDANCEBOOK);
 				string detailStr = string.Format(logic.Text.earnResourceCoin, count.ToString("N0"));
-				_platform.PopupController.callIncidentFuncs(logic.Platform.PopupIncident.RESOURCE_CONFIRM, 0, null, detailStr);
+				_platform.PopupController.callIncidentFuncs(logic.Platform.PopupIncident.RESOURCE_CONFIRM, (int)ResourceConfirmPopup.ResourceType.coin, null, detailStr);
 			}
 		}
 		

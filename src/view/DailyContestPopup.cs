@@ -458,7 +458,7 @@ namespace view {
 			_platform.addVillageCoins(count, Platform.AddCoinsChannel.BYCONTEST);
 
 			string message = string.Format(logic.Text.dailyContestCoinReward, rank, count.ToString("N0"));
-			_platform.PopupController.callIncidentFuncs(Platform.PopupIncident.RESOURCE_CONFIRM, 0, null, message);
+			_platform.PopupController.callIncidentFuncs(Platform.PopupIncident.RESOURCE_CONFIRM, (int)ResourceConfirmPopup.ResourceType.coin, null, message);
 		}
 
 		/// <summary>

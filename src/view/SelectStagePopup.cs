@@ -1004,20 +1004,20 @@ namespace view
                 PortalToGame.NeedToGiveReward > 0)
             {
                 _selectStage.addDiamonds(PortalToGame.NeedToGiveReward, Platform.AddDiamondsChannel.BYCHAPTERREWARD, 0, chapter.id);
-                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, 8, goToNextChapter);
+                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, (int)ConfirmPopup.Type.CHAPTERUNLOCKED_N_DIAMONDREWARDED, goToNextChapter);
             }
             else if (PortalToGame.NeedToShowChapterUnlock == true)
             {
-                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, 6, goToNextChapter);
+                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, (int)ConfirmPopup.Type.CHAPTERUNLOCKED, goToNextChapter);
             }
             else if (PortalToGame.NeedToShowLastChapterClear == true)
             {
-                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, 11);
+                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, (int)ConfirmPopup.Type.ENDOFCHAPTER);
             }
             else if (PortalToGame.NeedToGiveReward > 0)
             {
                 _selectStage.addDiamonds(PortalToGame.NeedToGiveReward, Platform.AddDiamondsChannel.BYCHAPTERREWARD, 0, chapter.id);
-                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, 7);
+                _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.CONFIRM, (int)ConfirmPopup.Type.DIAMONDREWARDED);
             }
 
             PortalToGame.resetNeededActs();
