@@ -130,7 +130,7 @@ namespace view
                     refreshCloseInfoTimeLeft();
                 }
 
-                // 10 / 0.25f is 40 ticks, the same 10 seconds as GetRankRefreshSec.
+                // GetRankRefreshSec / 0.25f is 40 quarter-second ticks: 10 seconds.
                 if(_refreshCounterForGetRank++ % (GetRankRefreshSec / 0.25f) == 0)
                 {
                     requestRank();
